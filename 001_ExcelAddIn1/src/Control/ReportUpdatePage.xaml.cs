@@ -1,0 +1,66 @@
+using ExcelAddIn1.Commands;
+using System.ComponentModel; 
+using System.Windows;
+using Syncfusion.UI.Xaml.Charts;
+using System.Windows.Controls;
+
+
+namespace ExcelAddIn1.Control
+{
+    /// <summary>
+    /// ReportUpdatePage.xaml の相互作用ロジック
+    /// </summary>
+    public partial class ReportUpdatePage : System.Windows.Controls.UserControl, INotifyPropertyChanged
+    {
+        /// <summary>
+        /// Must be set to a report that implements IReportUpdater before ReportUpdate runs.
+        /// </summary>
+        public BaseReport Report { get; set; }
+
+        public ReportUpdatePage()
+        {
+            InitializeComponent();
+        }
+        private void OnReportUpdate(object sender, RoutedEventArgs e)
+        {
+            ReportUpdate();
+        }
+
+        /// <summary>
+        /// ページ初期化処理.<br/>
+        /// 画面表示ごとに呼び出す想定.<br/>
+        /// </summary>
+        public void InitPage()
+        {
+            mButton.Visibility = Visibility.Visible;
+            mProgressBar.Visibility = Visibility.Collapsed;
+        }
+
+        /// <summary>
+        /// レポートアップデート処理.<br/>
+        /// </summary>
+        public void ReportUpdate()
+        {
+            // The cast yields null for a report without IReportUpdater, so the call below needs
+            // one that has it.
+            var updater = Report as IReportUpdater;
+
+            updater.UpdateReport();
+        }
+
+        #region INotifyPropertyChanged
+
+        public event PropertyChangedEventHandler PropertyChanged;
+        /// <summary>
+        /// Raises PropertyChanged for the given name if anyone has subscribed.
+        /// </summary>
+        private void NotifyPropertyChanged(string propertyName)
+        {
+            if (PropertyChanged != null)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.IO;
+using System.Windows.Forms;
+
+namespace ExcelAddIn1
+{
+    public class QuickGoManager
+    {
+        /// <summary>
+        /// Takes the third tab-separated column as the symbol, skipping comment lines, blanks and
+        /// duplicates while keeping first-seen order.
+        /// </summary>
+        public static List<string> GetSymbolFromQuickGoFile(string fileName)
+        {
+            List<string> symbolList = new List<string>();
+            
+            try
+            {
+                string[] comments = { "//", "'", "#", "!" };
+                string[] lines = File.ReadAllLines(fileName)
+                  .Where(X => !comments.Any(Y => X.StartsWith(Y))).ToArray();
+                // Loop over lines in file.
+
+                foreach (var line in lines)
+                {
+                    // Split each tab line.
+                    string[] parts = line.Split('\t');
+                    if (parts.Length > 2 && string.IsNullOrEmpty(parts[2]) == false && symbolList.Contains(parts[2]) == false)
+                    {
+                        symbolList.Add(parts[2]);
+                    }
+                }
+
+            }
+            catch (IOException e)
+            {
+                // File errors are shown to the user and whatever was collected so far is returned.
+                System.Windows.Forms.MessageBox.Show(e.Message, "GO");
+            }
+            catch (ArgumentException e)
+            {
+                System.Windows.Forms.MessageBox.Show("Dot Net Perls is awesome.", "Important Message");
+            }
+
+            return symbolList;
+        }
+
+        /// <summary>
+        /// Input is comma-separated; the first item is skipped, and in the rest the text after the
+        /// first space is kept when present.
+        /// </summary>
+        public static List<string> PCR_GetSymbolFromQuickGoFile(string geneList)
+        {
+            List<string> symbolList = new List<string>();
+
+            string[] symbollines = geneList.Split(',');
+            for (int i = 1; i < symbollines.Length; i++)
+            {
+                if( symbollines[i].Split(' ').Length > 1)
+                {
+                    string seq = symbollines[i].Split(' ')[1];
+                    symbolList.Add(seq);
+                }
+                else
+                {
+                    symbolList.Add(symbollines[i]);
+                }
+            }
+
+            return symbolList;
+        }
+    }
+}

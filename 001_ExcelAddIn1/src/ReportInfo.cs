@@ -1,0 +1,197 @@
+using System;
+using Excel = Microsoft.Office.Interop.Excel;
+
+namespace ExcelAddIn1
+{
+    /// <summary>
+    /// Reads report metadata from custom properties on one worksheet; it holds either a sheet or a
+    /// workbook, depending on the constructor used.
+    /// </summary>
+    public class ReportInfo
+    {
+        private const string LastUpdateVersion = "2.0";
+
+        private Excel.Worksheet sheet;
+        private Excel.Workbook Wb;
+
+        public ReportInfo(Excel.Worksheet sheet)
+        {
+            this.sheet = sheet;
+        }
+
+        /// <summary>
+        /// With this constructor the sheet stays null until IsLORDALOR finds the "Report" sheet, so
+        /// property getters used before that have no sheet.
+        /// </summary>
+        public ReportInfo(Excel.Workbook Wb)
+        {
+            this.Wb = Wb;
+        }
+
+        /// <summary>
+        /// Besides answering, this replaces the held sheet with the workbook's "Report" sheet, even
+        /// when the company check then fails.
+        /// </summary>
+        public bool IsLORDALOR()
+        {
+            if (Wb == null)
+                return false;
+
+            sheet = ExcelUtils.GetWorkSheetByID(Wb, "Report");
+            if (sheet == null)
+                return false;
+
+            foreach (Excel.CustomProperty prop in sheet.CustomProperties)
+            {
+                if (prop.Name == "Company")
+                {
+                    // A Company value that is not a string becomes null, and Equals on it then
+                    // throws; the comparison is case sensitive.
+                    string compname = prop.Value as string;
+                    if (compname.Equals("lordalor"))
+                    {
+                        return true;
+                    }
+                }               
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// True when the stored version is at least 2.0, so "1" gives false and "3.0" gives true.
+        /// An empty or non-numeric Version makes float.Parse throw, and parsing uses the current
+        /// culture's decimal separator.
+        /// </summary>
+        public bool IsLUVCheck()
+        {
+            return (float.Parse(LastUpdateVersion) <= float.Parse(Version));
+        }
+
+        public Excel.Workbook Workbook { get { return Wb; } }
+        public Excel.Worksheet Worksheet { get { return sheet; } }
+
+        public string Company
+        {
+            get
+            {
+                string company = ExcelUtils.GetProperties(sheet, "Company") as string;
+                return company;
+            }
+        }
+
+        public string Version
+        {
+            get
+            {
+                object obj = ExcelUtils.GetProperties(sheet, "Version");
+                // A missing property reads as an empty string, and so does a non-string value.
+                return (obj != null) ? obj as string : string.Empty;
+            }
+
+            set
+            {
+                ExcelUtils.SetProperties(sheet, "Version", value);
+            }
+        }
+
+        public string SheetID
+        {
+            get
+            {
+                object sheetID = ExcelUtils.GetProperties(sheet, "SheetID");
+                return (sheetID != null) ? sheetID as string : string.Empty;
+            }
+        }
+
+        
+
+
+        /// <summary>
+        /// Enum.Parse is case sensitive here and throws when the property is missing or names no
+        /// ReportType member.
+        /// </summary>
+        public ReportType ReportType
+        {
+            get { return (ReportType)Enum.Parse(typeof(ReportType), ExcelUtils.GetProperties(sheet, "ReportType")); }
+        }
+
+        public AnalysisType AnalysisType
+        {
+            get { return (AnalysisType)Enum.Parse(typeof(AnalysisType), ExcelUtils.GetProperties(sheet, "AnalysisType")); }
+        }
+
+        public string SampleList
+        {
+            get
+            {
+                object obj = ExcelUtils.GetProperties(sheet, "SampleList");
+                return (obj != null) ? obj as string : string.Empty;
+            }
+        }
+
+        public string GoList
+        {
+            get
+            {
+                object obj = ExcelUtils.GetProperties(sheet, "GoList");
+                return (obj != null) ? obj as string : string.Empty;
+            }
+        }
+
+        public string GeneGroupList
+        {
+            get
+            {
+                object obj = ExcelUtils.GetProperties(sheet, "GeneGroupList");
+                return (obj != null) ? obj as string : string.Empty;
+            }
+        }
+
+        public void SetProperties(string groupName, string info)
+        {
+            ExcelUtils.SetProperties(sheet, groupName, info);
+        }
+
+        /// <summary>
+        /// A general getter with the same rule as the named ones: a missing property or a
+        /// non-string value comes back as an empty string.
+        /// </summary>
+        public string GetProperties(string groupName)
+        {
+            object obj = ExcelUtils.GetProperties(sheet, groupName);
+            return (obj != null) ? obj as string : string.Empty;
+        }
+
+        public string JSONDataTable
+        {
+            get
+            {
+                string jsondata = ExcelUtils.GetProperties(sheet, "DataTable") as string;
+                return jsondata;
+            }
+        }
+
+        /// <summary>
+        /// bool.Parse accepts only "True" or "False" in any case; a missing property gives null and
+        /// throws.
+        /// </summary>
+        public bool IsExportData
+        {
+            get
+            {
+                string isexport = ExcelUtils.GetProperties(sheet, "IsExportData") as string;
+                return bool.Parse(isexport);
+            }
+        }
+
+        public string DataPath
+        {
+            get
+            {
+                string datapath = ExcelUtils.GetProperties(sheet, "DataPath") as string;
+                return datapath;
+            }
+        }
+    }
+}

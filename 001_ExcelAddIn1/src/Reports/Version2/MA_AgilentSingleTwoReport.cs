@@ -1,0 +1,378 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+
+namespace ExcelAddIn1.Reports.Version2
+{
+    /// <summary>
+    /// Single-colour report variant in which detection is read from one [sample]_Flags column per
+    /// comparison, rather than from the control and external arrays.
+    /// </summary>
+    public class MA_AgilentSingleTwoReport : Report, IReportInfo, IReportController, IReportGOGraph, IReportGeneGraph, IReportVennController_2, IReportVennController_1, IReportVennController
+    {
+        public MA_AgilentSingleTwoReport(ReportInfo ri) : base(ri)
+        {
+            // The gene-graph lookups match rows on this column.
+            this.PrimaryKey = "Systematic";
+        }
+
+        string IReportInfo.FC_Title_Values
+        {
+            get
+            {
+                return "Fold change";
+            }
+        }
+
+        string[] IReportInfo.FC_Values
+        {
+            get
+            {
+                return new string[] { "1.3", "1.5", "2", "3", "4" };
+            }
+        }
+
+        int IReportInfo.Default_FC_Index
+        {
+            get
+            {
+                // Index 2 gives a default fold of "2".
+                return 2;
+            }
+        }
+
+        string IReportInfo.B_Controller_Title
+        {
+            get
+            {
+                return "Raw (log2)";
+            }
+        }
+
+        string[] IReportInfo.NRC_Values
+        {
+            get
+            {
+                return new string[] { "0", "0.2", "0.4", "0.6", "0.8", "1", "1.5", "2", "3", "4", "5", "6", "7", "8", "9", "10" };
+            }
+        }
+
+        int IReportInfo.Default_NRC_Index
+        {
+            get
+            {
+                // Index 5 gives a default signal cut-off of "1" (log2).
+                return 5;
+            }
+        }
+
+        string IReportInfo.C_Controller_Title
+        {
+            get
+            {
+                return "p-value";
+            }
+        }
+
+        string[] IReportInfo.PV_Values
+        {
+            get
+            {
+                return new string[] { "-", "0.001", "0.005", "0.01", "0.05", "0.1" };
+            }
+        }
+
+        int IReportInfo.Default_PV_Index
+        {
+            get
+            {
+                // Index 0 is "-", so by default no p-value is used.
+                return 0;
+            }
+        }
+
+        string IReportInfo.GeneGraphTitle
+        {
+            get
+            {
+                return "Selected Gene Plot (Systematic)";
+            }
+        }
+
+        /// <summary>
+        /// The fold test and the 'P' flag are grouped in one parenthesised clause. Every selected
+        /// row must therefore be flagged 'P' for the sample, whatever the direction. pValue is not
+        /// used.
+        /// </summary>
+        public override string GetSignificantExpression(string sample, float upfold, float dnfold, float raw_log2, float pValue, FoldType foldType)
+        {
+            string exp = string.Empty;
+            string controlName = this.GetControlName(sample);
+            string externalName = this.GetExternalName(sample);
+
+            if (foldType == FoldType.Both)
+            {
+                // The inner parentheses keep the OR between the two fold tests from escaping the
+                // AND with the flag.
+                exp = $"(([{sample}_FC] > {upfold} OR [{sample}_FC] < {dnfold}) AND [{sample}_Flags] = 'P')";
+            }
+            else if (foldType == FoldType.Up)
+            {
+                exp = $"([{sample}_FC] > {upfold} AND [{sample}_Flags] = 'P')";
+            }
+            else if (foldType == FoldType.Dn)
+            {
+                exp = $"([{sample}_FC] < {dnfold} AND [{sample}_Flags] = 'P')";
+            }
+
+            // This passes when either the control or the external raw log2 signal is above
+            // raw_log2.
+            exp += " AND (";
+            exp += $"[{controlName}_Raw_Log2] > {raw_log2}";
+
+            exp += " OR ";
+            exp += $"[{externalName}_Raw_Log2] > {raw_log2}";
+
+            exp += ")";  
+
+                return exp;
+        }
+
+        /// <summary>
+        /// Selects rows flagged 'O' in the given GO column. With an empty go this returns "()".
+        /// </summary>
+        string IReportGOGraph.GetTotalExpression(string go = "")
+        {
+            string goExp = "";
+
+            if (!String.IsNullOrEmpty(go))
+            {
+                goExp += "[" + go + "] = 'O'";
+            }
+
+            return $"({goExp})";
+        }
+
+        /// <summary>
+        /// A p1 or p2 equal to float.MinValue (the defaults) falls back to UPFoldchange or
+        /// NormalizedRC. p3 is not read.
+        /// </summary>
+        string IReportGOGraph.GetUpExpression(string sample, float p1 = -3.4028235E+38f, float p2 = -3.4028235E+38f, float p3 = float.NaN, string go ="")
+        {
+            string exp = string.Empty;
+            string controlName = this.GetControlName(sample);
+            string externalName = this.GetExternalName(sample);
+
+
+            float newFold = float.MinValue == p1 ? UPFoldchange : p1;
+            float newRaw_log2 = float.MinValue == p2 ? this.NormalizedRC : p2;
+
+            if (!String.IsNullOrEmpty(go))
+            {
+                exp += "[" + go + "] = 'O'";
+                exp += " AND ";
+            }
+
+
+            exp += $"([{sample}_FC] > {newFold} AND [{sample}_Flags] = 'P')";
+
+            exp += " AND (";
+            exp += $"[{controlName}_Raw_Log2] > {newRaw_log2}";
+
+            exp += " OR ";
+            exp += $"[{externalName}_Raw_Log2] > {newRaw_log2}";
+            exp += ")";
+
+            // The outer parentheses let callers join this result with other clauses.
+            return $"({exp})";
+        }
+
+        string IReportGOGraph.GetDnExpression(string sample, float p1 = -3.4028235E+38f, float p2 = -3.4028235E+38f, float p3 = float.NaN, string go="")
+        {
+            string exp = string.Empty;
+            string controlName = this.GetControlName(sample);
+            string externalName = this.GetExternalName(sample);
+
+            // For down-regulation, the fallback is DNFoldchange and the test is "<".
+            float newFold = float.MinValue == p1 ? DNFoldchange : p1;
+            float newRaw_log2 = float.MinValue == p2 ? this.NormalizedRC : p2;
+
+            if (!String.IsNullOrEmpty(go))
+            {
+                exp += "[" + go + "] = 'O'";
+                exp += " AND ";
+            }
+
+            exp += $"([{sample}_FC] < {newFold} AND [{sample}_Flags] = 'P')";
+
+            exp += " AND (";
+            exp += $"[{controlName}_Raw_Log2] > {newRaw_log2}";
+
+            exp += " OR ";
+            exp += $"[{externalName}_Raw_Log2] > {newRaw_log2}";
+            exp += ")";
+
+            return $"({exp})";
+        }
+
+        /// <summary>
+        /// The fold test uses log2 units (fvlog2 1 corresponds to fold 2). normalizedRC is the raw
+        /// log2 cut-off. pValue is not used.
+        /// </summary>
+        string IReportVennController_1.GetUpExpression(string sample, float fvlog2, float normalizedRC, float pValue)
+        {
+            string exp = string.Empty;
+            string controlName = this.GetControlName(sample);
+            string externalName = this.GetExternalName(sample);
+
+            exp = $"([{sample}_FC_Log2] > {fvlog2} AND [{sample}_Flags] = 'P')";
+            exp += "AND (";
+            exp += $"[{controlName}_Raw_Log2] > {normalizedRC}";
+
+            exp += " OR ";
+            exp += $"[{externalName}_Raw_Log2] > {normalizedRC}";
+           exp += ")";
+
+            return exp;
+        }
+
+        /// <summary>
+        /// The down-regulated Venn filter uses the same structure with "&lt;" on FC_Log2.
+        /// </summary>
+        string IReportVennController_1.GetDnExpression(string sample, float fvlog2, float normalizedRC, float pValue)
+        {
+            string exp = string.Empty;
+            string controlName = this.GetControlName(sample);
+            string externalName = this.GetExternalName(sample);
+
+            exp += $"([{sample}_FC_Log2] < {fvlog2} AND [{sample}_Flags] = 'P')";
+            exp += "AND (";
+            exp += $"[{controlName}_Raw_Log2] > {normalizedRC}";
+
+            exp += " OR ";
+            exp += $"[{externalName}_Raw_Log2] > {normalizedRC}";
+            exp += ")";
+            return exp;
+        }
+
+
+        Dictionary<string, string> IReportGeneGraph.AxisYTitle
+        {
+            get
+            {
+                Dictionary<string, string> dic = new Dictionary<string, string>();
+
+                dic.Add("Chart1", "Raw (log2)");
+                dic.Add("Chart2", "Fold Change (log2)");
+
+                return dic;
+            }
+        }
+
+
+        /// <summary>
+        /// Returns the linear FC of the first row whose Systematic value equals key, one per
+        /// compared sample, joined by commas. An empty string means no match.
+        /// </summary>
+        string IReportGeneGraph.GetFoldchange(string key)
+        {
+
+            string syst;
+
+            int rowIndex = int.MinValue;
+
+            for (int i = 0; i < table.Rows.Count; i++)
+            {
+                syst = table.Rows[i][this.PrimaryKey] as string;
+
+                if (syst == key)
+                {
+                    rowIndex = i;
+                    break;
+                }
+            }
+
+            if (rowIndex >= 0)
+            {
+                DataRow dr = table.Rows[rowIndex];
+
+                List<float> foldList = new List<float>();
+
+                foreach (string sample in this.compareList)
+                {
+                    // The cast requires a double column. DBNull throws.
+                    double fold = (double)dr[sample + "_FC"];
+
+                    foldList.Add((float)fold);
+                }
+
+                return string.Join(",", foldList.ToArray());
+            }
+
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// Emits "prefix|value" pairs from [prefix]_Raw_Log2 for each distinct control and external
+        /// name, in first-seen order.
+        /// </summary>
+        string IReportGeneGraph.GetExpressionValue(string key)
+        {
+            string syst;
+
+            int rowIndex = int.MinValue;
+
+            for (int i = 0; i < table.Rows.Count; i++)
+            {
+                syst = table.Rows[i][this.PrimaryKey] as string;
+
+                if (syst == key)
+                {
+                    rowIndex = i;
+                    break;
+                }
+            }
+
+            if (rowIndex >= 0)
+            {
+                DataRow dr = table.Rows[rowIndex];
+
+                List<string> colPrefixs = new List<string>();
+
+                foreach (string sample in this.compareList)
+                {
+                    string controlName = this.GetControlName(sample);
+                    string externalName = this.GetExternalName(sample);
+
+                    colPrefixs.Add(controlName);
+                    colPrefixs.Add(externalName);
+                }
+
+                colPrefixs = colPrefixs.Distinct().ToList();
+
+                List<string> expList = new List<string>();
+
+                foreach (string sample in colPrefixs)
+                {
+                    // The cast requires a double column. DBNull throws.
+                    double norms = (double)dr[sample + "_Raw_Log2"];
+                    expList.Add(sample + "|" + norms);
+                }
+
+                return string.Join(",", expList.ToArray());
+            }
+
+            return string.Empty;
+        }
+
+        string IReportGeneGraph.ErrorMassage
+        {
+            get
+            {
+                // The message names the key column the gene plot must be given.
+                return "[" + this.PrimaryKey + "] 값을 사용해야 합니다.";
+            }
+        }
+    }
+}

@@ -1,0 +1,228 @@
+#pragma warning disable CS1591
+
+namespace ExDEGASetup {
+    using System.Diagnostics;
+    using System;
+    using System.IO;
+    using System.ComponentModel;
+    using System.IO.Compression;
+    using System.Net;
+    using System.Windows;
+    using System.Windows.Markup;
+    using System.ComponentModel;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Shapes;
+
+    public partial class MainWindow : System.Windows.Window {
+        private static string directoryPath;
+        private const string urlInfo = "http://www.contoso.example/downloads/ExDEGA/version.info";
+        private const string urlExDEGA = "http://www.contoso.example/downloads/ExDEGA/ExDEGA%20";
+        
+        public MainWindow() {
+            Create_Shortcut();
+            InitializeComponent();
+        }
+
+        private void SetupFileDownload(string path) {
+            using (WebClient wc = new WebClient()) {
+                //web에 저장된 setup파일을 로컬경로로 다운로드 함
+                wc.DownloadFile(urlInfo, path + "version.info");
+
+                string version = File.ReadAllText(path + "version.info");
+                version = version.Replace("_T", "");
+
+                wc.DownloadFile(urlExDEGA + version + ".zip", path + "data.zip");
+            }
+        }
+
+        private void RunSetupFile() {
+            ProcessStartInfo psi = new ProcessStartInfo();
+            psi.FileName = directoryPath + "setup.exe";
+
+            psi.WindowStyle = ProcessWindowStyle.Hidden;
+            psi.CreateNoWindow = true;
+
+            int exitCode;
+
+            using (Process proc = Process.Start(psi)) {
+                proc.WaitForExit();
+
+                Process[] Processes = Process.GetProcessesByName("VSTOInstaller");
+                if (Processes.Length > 0) {
+                    Processes[0].WaitForExit();
+                }
+
+                RemoveApplicationFiles();
+                RemoveSetupFile();
+                exitCode = proc.ExitCode;
+
+                this.Dispatcher.Invoke(() =>
+                {
+                    Close();
+                });
+            }
+        }
+
+        private static void RemoveDownloadFile() {
+            File.Delete(directoryPath + "version.info");
+            File.Delete(directoryPath + "data.zip");
+        }
+
+        private static void RemoveSetupFile() {
+            File.Delete(directoryPath + "setup.exe");
+            File.Delete(directoryPath + "ExDEGA.vsto");
+        }
+
+        private static void RemoveApplicationFiles() {
+            DirectoryInfo di = new DirectoryInfo(directoryPath + "Application Files");
+
+            if (!di.Exists) return;
+
+            foreach (FileInfo file in di.GetFiles()) {
+                file.Delete();
+            }
+            foreach (DirectoryInfo dir in di.GetDirectories()) {
+                dir.Delete(true);
+            }
+
+            Directory.Delete(directoryPath + "Application Files");
+        }
+
+        private void OnLoaded(object sender, RoutedEventArgs args) {
+            BackgroundWorker worker = new BackgroundWorker();
+
+            worker.DoWork += new DoWorkEventHandler(DoWork);
+            worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(WorkerCompleted);
+
+            worker.RunWorkerAsync();
+        }
+
+        private void WorkerCompleted(object sender, RunWorkerCompletedEventArgs args) {
+            Close();
+        }
+
+        private void DoWork(object sender, DoWorkEventArgs args) {
+            try {
+                directoryPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + "lordalor" + "\\" + "ExDEGA" + "\\";
+
+                if(!Directory.Exists(directoryPath)) {
+                    Directory.CreateDirectory(directoryPath);
+                }
+
+                RemoveApplicationFiles();
+                RemoveSetupFile();
+
+                //Registry Setting. 
+                var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\\\Microsoft\\\\Windows\\\\CurrentVersion\\\\Internet Settings\\\\ZoneMap\\\\Domains")
+                    .CreateSubKey("contoso.example")
+                    .CreateSubKey("www");
+
+                key.SetValue("http", 2);
+
+                string zipPath = "data.zip";
+                if (FindSetupFile()) {
+                    CopySetupFile(directoryPath);
+                }
+                else {
+                    //setup 파일 다운로드
+                    SetupFileDownload(directoryPath);
+                    zipPath = "data.zip";
+                }
+
+                //압축 해제
+                ZipFile.ExtractToDirectory(directoryPath + zipPath, directoryPath);
+
+                //사용한 리소스 제거
+                RemoveDownloadFile();
+
+                this.Dispatcher.Invoke(() =>
+                {
+                    
+                });
+
+                RunSetupFile();
+            }
+            catch (WebException webExc) {
+                MessageBox.Show("인터넷 환경이 원활하지 않습니다. 인터넷 연결을 확인해 주세요.", "Contoso");
+            }
+
+            catch (Exception exc) {
+                MessageBox.Show(exc.ToString());
+            }
+        }
+
+        private void CopySetupFile(string setupPath) {
+            string path = AppDomain.CurrentDomain.BaseDirectory + "Data\\";
+
+            string version = File.ReadAllText(path + "version.info");
+            File.Copy(path + "ExDEGA " + version + ".zip", setupPath + "data.zip");
+        }
+
+        private bool FindSetupFile() {
+            string path = AppDomain.CurrentDomain.BaseDirectory + "Data\\";
+
+            if (!Directory.Exists(path)) return false;
+
+            //Data안에 데이터 없으면
+            if (!File.Exists(path + "version.info")) MessageBox.Show(path);
+            string version = File.ReadAllText(path + "version.info");
+
+            if (!File.Exists(path + "ExDEGA " + version + ".zip")) return false;
+            return true;
+        }
+
+        private void Create_Shortcut() {
+            string strLnkFile = "ExDEGA_GraphicPlus_v2.0.lnk";
+            FileInfo fi = new FileInfo(strLnkFile);
+
+            string strTargetFile = @"Data\\ExDEGA_GraphicPlus_v2.0\\ExDEGA_GraphicPlus_v2.0.exe";
+            string strTargetFolder = @"Data\\ExDEGA_GraphicPlus_v2.0";
+
+            string sourcepath = @"Data\\Sample_data";
+            string source1path = @"Data\\User_Manual";
+
+            string strTargetFolderPath = System.IO.Path.GetFullPath(strTargetFile);
+            string strTargetFolder2 = System.IO.Path.GetFullPath(strTargetFolder);
+
+            string Sample_datapath = System.IO.Path.GetFullPath(@"Sample_data");
+            string Sample_data1path = System.IO.Path.GetFullPath(sourcepath);
+            string User_manual_path = System.IO.Path.GetFullPath(source1path);
+            string User_manual1path = System.IO.Path.GetFullPath(@"User_Manual");
+            try {
+                IWshRuntimeLibrary.WshShell objWsh = new IWshRuntimeLibrary.WshShell();
+
+                IWshRuntimeLibrary.IWshShortcut objLink = (IWshRuntimeLibrary.IWshShortcut)objWsh.CreateShortcut(strLnkFile);
+
+                objLink.TargetPath = strTargetFolderPath;
+                objLink.WorkingDirectory = strTargetFolder2;
+
+                objLink.Save();
+
+                CopyFolde(Sample_data1path, Sample_datapath);
+                CopyFolde(User_manual_path, User_manual1path);
+            }
+            catch (Exception ex) {
+            }
+        }
+        public void CopyFolde(string source, string dest)
+        {
+            if (!Directory.Exists(dest))
+            {
+                Directory.CreateDirectory(dest);
+
+            }
+
+            string[] files = Directory.GetFiles(source);
+            string[] dirs = Directory.GetFiles(source);
+
+            foreach (string file in files)
+            {
+                string name = System.IO.Path.GetFileName(file);
+                string dest1 = System.IO.Path.Combine(dest, name);
+                File.Copy(file, dest1, true);
+            }
+        }
+    }
+}
+#pragma warning restore CS1591
