@@ -120,11 +120,11 @@ namespace ExcelAddIn1
             {
                 // Only the two corner cells are released. Ranges created inside the loops are left
                 // to the runtime.
-                if (startCell != null)
+                if (startCell != null && System.Runtime.InteropServices.Marshal.IsComObject(startCell))
                 {
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(startCell);
                 }
-                if (endCell != null)
+                if (endCell != null && System.Runtime.InteropServices.Marshal.IsComObject(endCell))
                 {
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(endCell);
                 }
@@ -172,11 +172,11 @@ namespace ExcelAddIn1
             }
             finally
             {
-                if (startCell != null)
+                if (startCell != null && System.Runtime.InteropServices.Marshal.IsComObject(startCell))
                 {
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(startCell);
                 }
-                if (endCell != null)
+                if (endCell != null && System.Runtime.InteropServices.Marshal.IsComObject(endCell))
                 {
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(endCell);
                 }
@@ -315,7 +315,7 @@ namespace ExcelAddIn1
             } 
             finally
             {
-                if (range != null)
+                if (range != null && System.Runtime.InteropServices.Marshal.IsComObject(range))
                 {
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(range);
                 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Newtonsoft.Json;
 using Excel = Microsoft.Office.Interop.Excel;
 
 namespace ExcelAddIn1
@@ -113,12 +115,12 @@ namespace ExcelAddIn1
         /// </summary>
         public ReportType ReportType
         {
-            get { return (ReportType)Enum.Parse(typeof(ReportType), ExcelUtils.GetProperties(sheet, "ReportType")); }
+            get { return (ReportType)Enum.Parse(typeof(ReportType), (string)ExcelUtils.GetProperties(sheet, "ReportType")); }
         }
 
         public AnalysisType AnalysisType
         {
-            get { return (AnalysisType)Enum.Parse(typeof(AnalysisType), ExcelUtils.GetProperties(sheet, "AnalysisType")); }
+            get { return (AnalysisType)Enum.Parse(typeof(AnalysisType), (string)ExcelUtils.GetProperties(sheet, "AnalysisType")); }
         }
 
         public string SampleList
@@ -161,6 +163,25 @@ namespace ExcelAddIn1
         {
             object obj = ExcelUtils.GetProperties(sheet, groupName);
             return (obj != null) ? obj as string : string.Empty;
+        }
+
+        /// <summary>
+        /// One entry a stored table: each of its column headers, and "TableType" naming the
+        /// property that lists those headers (the data table's is "DataHeaders").
+        /// </summary>
+        public List<Dictionary<string, string>> ColumnInfos
+        {
+            get
+            {
+                List<string> headers = JsonConvert.DeserializeObject<List<string>>(GetProperties("DataHeaders")) ?? new List<string>();
+                Dictionary<string, string> columns = new Dictionary<string, string>();
+                foreach (string header in headers)
+                {
+                    columns[header] = "DataHeaders";
+                }
+                columns["TableType"] = "DataHeaders";
+                return new List<Dictionary<string, string>> { columns };
+            }
         }
 
         public string JSONDataTable

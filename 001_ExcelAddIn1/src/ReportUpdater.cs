@@ -69,8 +69,8 @@ namespace ExcelAddIn1
             }
             finally
             {
-                if (oRangeFrom != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeFrom); }
-                if (oRangeTo != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeTo); }
+                if (oRangeFrom != null && System.Runtime.InteropServices.Marshal.IsComObject(oRangeFrom)) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeFrom); }
+                if (oRangeTo != null && System.Runtime.InteropServices.Marshal.IsComObject(oRangeTo)) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeTo); }
 
             }
         }
@@ -162,9 +162,9 @@ namespace ExcelAddIn1
             }
             finally
             {
-                if (oRangeTop != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeTop); }
-                if (oRangeStart != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeStart); }
-                if (oRangeEnd != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeEnd); }
+                if (oRangeTop != null && System.Runtime.InteropServices.Marshal.IsComObject(oRangeTop)) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeTop); }
+                if (oRangeStart != null && System.Runtime.InteropServices.Marshal.IsComObject(oRangeStart)) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeStart); }
+                if (oRangeEnd != null && System.Runtime.InteropServices.Marshal.IsComObject(oRangeEnd)) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeEnd); }
             }
             return filteredValues;
         }
@@ -230,9 +230,9 @@ namespace ExcelAddIn1
             }
             finally
             {
-                if (oRangeTop != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeTop); }
-                if (oRangeStart != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeStart); }
-                if (oRangeEnd != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeEnd); }
+                if (oRangeTop != null && System.Runtime.InteropServices.Marshal.IsComObject(oRangeTop)) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeTop); }
+                if (oRangeStart != null && System.Runtime.InteropServices.Marshal.IsComObject(oRangeStart)) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeStart); }
+                if (oRangeEnd != null && System.Runtime.InteropServices.Marshal.IsComObject(oRangeEnd)) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeEnd); }
             }
         }
 
@@ -266,9 +266,9 @@ namespace ExcelAddIn1
             }
             finally
             {
-                if (oRangeTop != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeTop); }
-                if (oRangeStart != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeStart); }
-                if (oRangeEnd != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeEnd); }
+                if (oRangeTop != null && System.Runtime.InteropServices.Marshal.IsComObject(oRangeTop)) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeTop); }
+                if (oRangeStart != null && System.Runtime.InteropServices.Marshal.IsComObject(oRangeStart)) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeStart); }
+                if (oRangeEnd != null && System.Runtime.InteropServices.Marshal.IsComObject(oRangeEnd)) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeEnd); }
             }
             return filteredValues;
         }

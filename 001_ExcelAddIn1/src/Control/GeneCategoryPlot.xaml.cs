@@ -1,4 +1,3 @@
-using ExcelAddIn1.View;
 using ExcelAddIn1.ViewModel;
 using Syncfusion.UI.Xaml.Charts;
 using System.Diagnostics;

@@ -1,4 +1,3 @@
-using ExcelAddIn1.View;
 using ExcelAddIn1.ViewModel;
 using System.Windows.Controls;
 

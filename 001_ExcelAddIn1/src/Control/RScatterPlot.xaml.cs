@@ -1,5 +1,3 @@
-using ExcelAddIn1.Classes;
-using ExcelAddIn1.SE;
 using Microsoft.Win32;
 using System.IO.Packaging;
 using System.Windows;

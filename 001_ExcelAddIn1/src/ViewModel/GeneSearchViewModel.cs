@@ -88,11 +88,11 @@ namespace ExcelAddIn1.ViewModel
                 // Screen updating is always turned back on, even when the search fails.
                 Globals.ExDEGAAddIn.Application.ScreenUpdating = true;
 
-                if (resultRange != null)
+                if (resultRange != null && Marshal.IsComObject(resultRange))
                 {
                     Marshal.ReleaseComObject(resultRange);
                 }
-                if (LastRange != null)
+                if (LastRange != null && Marshal.IsComObject(LastRange))
                 {
                     Marshal.ReleaseComObject(LastRange);
                 }

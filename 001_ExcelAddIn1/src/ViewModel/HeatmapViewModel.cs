@@ -1,6 +1,3 @@
-using ExDEGA;
-using ExDEGA.Models;
-using ExDEGA.Utils;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;

@@ -2,12 +2,10 @@ using System;
 using System.Windows.Data;
 using System.ComponentModel;
 using System.Collections.Generic;
-using ExDEGA.Models;
 using System.Data;
 using Newtonsoft.Json;
 using Syncfusion.Windows.Shared;
 using System.IO;
-using ExDEGA.Utils;
 
 namespace ExcelAddIn1.ViewModel
 {

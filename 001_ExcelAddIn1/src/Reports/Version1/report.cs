@@ -168,7 +168,7 @@ namespace ExcelAddIn1.Reports.Version1
             {
                 if (!String.IsNullOrEmpty(expression)) expression += " AND ";
                 // Only the first selected sample takes part in filtering.
-                expression += GetSignificantExpression(selectSampleList[0], UPFoldchange, DNFoldchange, NormalizedRC, 0, foldType);
+                expression += GetSignificantExpression(selectSampleList[0], UPFoldchange, DNFoldchange, NormalizedRC, pValue, foldType);
             }
 
             if (!String.IsNullOrEmpty(expression))

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using DGE_v4.Lib;
-using DGE_v4.Lib.GoTerm;
-using DGE_v4.Manager;
 
 namespace ExcelAddIn1.Reports.Version2 {
     /// <summary>

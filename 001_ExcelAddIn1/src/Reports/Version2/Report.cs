@@ -12,7 +12,7 @@ namespace ExcelAddIn1.Reports.Version2
     /// </summary>
     public abstract class Report : BaseReport
     {
-        public List<string> QuickGos { get { return goList; } }
+        public override List<string> QuickGos { get { return goList; } }
         public Report(ReportInfo ri) : base(ri) { }
 
         public override DataTable GenerateReportData()

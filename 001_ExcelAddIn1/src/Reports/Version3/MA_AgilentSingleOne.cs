@@ -1,9 +1,7 @@
-using BaseReport;
 using System;
 using System.Collections.Generic;
 using System.Collections;
 using System.Data;
-using K.Math;
 using System.Linq;
 using System.Windows.Forms;
 

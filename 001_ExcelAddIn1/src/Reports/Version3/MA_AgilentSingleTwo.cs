@@ -1,4 +1,3 @@
-using BaseReport;
 using System;
 using System.Collections.Generic;
 using System.Collections;

@@ -1,6 +1,5 @@
 namespace ExcelAddIn1.Reports.Version3
 {
-    using ExcelAddIn1.Sort;
     using System;
     using System.Collections;
     using System.Collections.Generic;

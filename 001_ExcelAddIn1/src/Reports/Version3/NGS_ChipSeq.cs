@@ -1,4 +1,3 @@
-using ExcelAddIn1.ViewModel.Interface;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,9 +1,7 @@
-using ExcelAddIn1.ViewModel.Interface;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using WpfPageTransitions;
 
 namespace ExcelAddIn1.Reports.Version3
 {

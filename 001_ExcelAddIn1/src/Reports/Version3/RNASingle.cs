@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 
-using ExcelAddIn1.Data;
 
 namespace ExcelAddIn1.Reports.Version3
 {

@@ -117,7 +117,7 @@ namespace ExcelAddIn1.Reports.Version3
             {
                 dict = new Dictionary<string, List<object>>();
 
-                foreach( var header in col )
+                foreach( var header in col.Where( h => h.Key != "TableType" ) )
                 {
                     columnIndex = this.table.Columns.IndexOf( header.Key );
                     // When a header is not a table column, IndexOf returns -1 and Field throws.
@@ -126,9 +126,10 @@ namespace ExcelAddIn1.Reports.Version3
                         .Select( r => r.Field<object>( columnIndex ) )
                         .ToList();
 
-                    // TryAdd ignores a header repeated within one column set, and the first copy
-                    // wins.
-                    addSuccess = dict.TryAdd( header.Key, values );
+                    // A header repeated within one column set is ignored, and the first copy wins.
+                    addSuccess = !dict.ContainsKey( header.Key );
+                    if( addSuccess )
+                        dict.Add( header.Key, values );
                 }
 
                 this.DictionaryToSheet( dict, col["TableType"] );

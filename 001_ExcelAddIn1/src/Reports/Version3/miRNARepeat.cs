@@ -4,8 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 
-using ExcelAddIn1.Data;
-using ExcelAddIn1.GO;
 
 namespace ExcelAddIn1.Reports.Version3
 {

@@ -97,6 +97,21 @@ namespace ExcelAddIn1.Reports.Version3
             return "(" + expression + ")";
         }
 
+        string IReportGOGraph.GetTotalExpression( string go )
+        {
+            throw new NotSupportedException();
+        }
+
+        string IReportGOGraph.GetUpExpression( string sample, float p1, float p2, float p3, string go )
+        {
+            throw new NotSupportedException();
+        }
+
+        string IReportGOGraph.GetDnExpression( string sample, float p1, float p2, float p3, string go )
+        {
+            throw new NotSupportedException();
+        }
+
         /// <summary>
         /// Returns every ID in the named gene group, with no fold or read-count filter.
         /// </summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using ExcelAddIn1.Chart;
 using System.Windows.Forms;
 
 using Newtonsoft.Json;
@@ -44,7 +43,7 @@ namespace ExcelAddIn1.Reports.Version4
             {
                 dic.Add(item, JsonConvert.DeserializeObject<List<object>>(Info.GetProperties(item)));
             }
-            table = DictionaryToDataTable.ConvertTo<object>(dic, "DataTable");
+            table = DictionaryToDataTable.ConvertTo(dic, "DataTable");
             geneGroupList = JsonConvert.DeserializeObject<List<string>>(Info.GeneGroupList);
 
             // A report with no stored group list gets an empty list, so the loop below is skipped.
@@ -71,8 +70,9 @@ namespace ExcelAddIn1.Reports.Version4
         }
 
         /// <summary>
-        /// Writes the group names, each group, and each table column back as JSON. Column names
-        /// become property keys, matching how GenerateReportData reads them.
+        /// Writes the group names, each group, the column names (DataHeaders) and each table column
+        /// back as JSON. Column names become property keys, matching how GenerateReportData reads
+        /// them.
         /// </summary>
         public override void ApplyChangedReportData()
         {
@@ -83,6 +83,7 @@ namespace ExcelAddIn1.Reports.Version4
             }
 
             var columns = table.Columns;
+            ri.SetProperties("DataHeaders", JsonConvert.SerializeObject(columns.Cast<DataColumn>().Select(c => c.ColumnName)));
 
             for (int j = 0; j < table.Columns.Count; j++)
             {
