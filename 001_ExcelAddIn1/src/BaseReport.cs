@@ -359,12 +359,14 @@ namespace ExcelAddIn1
 
         /// <summary>
         /// Filters the report sheet on its key column so that only the given keys stay visible.
+        /// The filter starts at A1, so the key header, on a row below, is kept among the values.
         /// KeepOpened keeps the filter's drop-down buttons shown.
         /// </summary>
         public void FilterWithKey(string[] keys, bool KeepOpened = false)
         {
             Excel.Range keyHeader = Reader.FindPos(PrimaryKey);
-            new DataSheet(Sheet).DataSheetFilter(keyHeader.Column, keys, Excel.XlAutoFilterOperator.xlFilterValues, Type.Missing, KeepOpened);
+            string[] shown = keys.Concat(new[] { PrimaryKey }).ToArray();
+            new DataSheet(Sheet).DataSheetFilter(keyHeader.Column, shown, Excel.XlAutoFilterOperator.xlFilterValues, Type.Missing, KeepOpened);
         }
 
         public void FilterNoData(bool KeepOpened = false)

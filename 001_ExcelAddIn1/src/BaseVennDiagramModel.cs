@@ -172,7 +172,8 @@ namespace ExcelAddIn1
 
         public void SetGeneGroup(string[] groupNames, FilterType filterType = FilterType.OR)
         {
- 
+            GeneGroupList = new List<string>(groupNames);
+            GeneFilterType = filterType;
         }
 
         /// <summary>

@@ -147,7 +147,7 @@ namespace ExcelAddIn1.Control
 
             var upColorOld = up;
             ChartColorModel cm1 = new ChartColorModel();
-            foreach (var item in viewModel.DnPoints)
+            foreach (var item in viewModel.UpPoints)
             {
                 var foldValue = (float)Math.Log(viewModel.FoldValue, 2);  
 
@@ -164,8 +164,8 @@ namespace ExcelAddIn1.Control
 
             var downColorOld = down;
             ChartColorModel cm2 = new ChartColorModel();
-            // Iterates DnPoints, so cm1 and cm2 both get one brush per down point; every brush in
-            // each model is a single flat colour.
+            // cm1 and cm2 get one brush per point of their series; every brush in each model is a
+            // single flat colour.
             foreach (var item in viewModel.DnPoints)
             {
                 var foldValue = (float)Math.Log(viewModel.FoldValue, 2);

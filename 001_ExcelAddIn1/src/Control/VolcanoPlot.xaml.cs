@@ -257,8 +257,6 @@ namespace ExcelAddIn1.Control
         //選択削除
         private void OnDeleteCommand(object sender, RoutedEventArgs e)
         {
-            scatterchart.Annotations.Clear();
-
             Debug.WriteLine("DeleteCommand");
             VolcanoPlotViewModel viewModel = this.DataContext as VolcanoPlotViewModel;
             var str = viewModel.GeneSelectList;

@@ -59,6 +59,10 @@ namespace ExcelAddIn1.Controls
 			AB_UpCount = model.GetUpCount("AB").ToString();
 			AB_DnCount = model.GetDnCount("AB").ToString();
 			AB_ContraCount = model.GetContraCount("AB").ToString();
+
+			// The properties raise no change, so the bindings are made to read them again.
+			this.DataContext = null;
+			this.DataContext = this;
 		}
 
 		/// <summary>

@@ -82,6 +82,10 @@ namespace ExcelAddIn1.Controls
 			ABC_UpCount = model.GetUpCount("ABC").ToString();
 			ABC_DnCount = model.GetDnCount("ABC").ToString();
 			ABC_ContraCount = model.GetContraCount("ABC").ToString();
+
+			// The properties raise no change, so the bindings are made to read them again.
+			this.DataContext = null;
+			this.DataContext = this;
 		}
 
 		/// <summary>

@@ -108,6 +108,10 @@ namespace ExcelAddIn1.Controls
             ABCD_UpCount = model.GetUpCount("ABCD").ToString();
             ABCD_DnCount = model.GetDnCount("ABCD").ToString();
             ABCD_ContraCount = model.GetContraCount("ABCD").ToString();
+
+            // The properties raise no change, so the bindings are made to read them again.
+            this.DataContext = null;
+            this.DataContext = this;
         }
 
         public void FilterAllRegionGenes()

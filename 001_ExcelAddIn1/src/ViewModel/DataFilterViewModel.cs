@@ -286,9 +286,10 @@ namespace ExcelAddIn1.ViewModel
 
         #region 필터링 소스
         /// <summary>
-        /// Builds one expression from every selected comparison and keeps UserInfo.FilterSamples in
-        /// step with the selection. The chart view reads FilterSamples later. With nothing selected
-        /// the expression is empty and is still passed to report.Filter.
+        /// Builds one expression from every selected comparison and keeps UserInfo.FilterSamples and
+        /// the report's sample selection in step with the selection. The chart view reads
+        /// FilterSamples later. With nothing selected the expression is empty and is still passed
+        /// to report.Filter.
         /// </summary>
         public void Filter()
         {
@@ -313,6 +314,7 @@ namespace ExcelAddIn1.ViewModel
                 if (cModel.IsSelected)
                 {
                     if (!report.UserInfo.FilterSamples.Contains(cModel.Name)) report.UserInfo.FilterSamples.Add(cModel.Name);
+                    report.AddSelectSample(cModel.Name);
                     IsUpDnState = cModel.IsUpDn;
                     
                     // The joiner goes in only between terms, so there is no leading AND or OR.
@@ -338,6 +340,7 @@ namespace ExcelAddIn1.ViewModel
                 else
                 {
                     if (report.UserInfo.FilterSamples.Contains(cModel.Name)) report.UserInfo.FilterSamples.Remove(cModel.Name);
+                    report.DelSelectSample(cModel.Name);
                 }
             }
             
@@ -349,7 +352,7 @@ namespace ExcelAddIn1.ViewModel
 
         /// <summary>
         /// Detaches each row from this model while resetting it, so clearing N rows does not run N
-        /// filters. It also does not run a filter at the end.
+        /// filters. It also does not run a filter at the end; it clears the report's sample selection.
         /// </summary>
         public void UnSelectAll()
         {
@@ -361,6 +364,7 @@ namespace ExcelAddIn1.ViewModel
                 if (model.IsUpDn != "Both") model.IsUpDn = "Both";
                 model.model = this;
             }
+            Globals.ExDEGAAddIn.CurrentReport.RemoveSelectAllSample();
         }
 
         private int SelectedElementCount()

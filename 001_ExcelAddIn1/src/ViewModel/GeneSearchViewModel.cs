@@ -19,9 +19,7 @@ namespace ExcelAddIn1.ViewModel
             set
             {
                 search = value;
-                // The notification names "GeneSearch", not "KeySearch", so bindings to KeySearch
-                // are not refreshed by it.
-                this.RaisePropertyChanged("GeneSearch");
+                this.RaisePropertyChanged("KeySearch");
             }
         }
 

@@ -16,7 +16,7 @@ namespace ExcelAddIn1.ViewModel
         /// call.
         /// </summary>
         private static List<string> matchingGenes = null;
-        private string idContent;
+        private string idContent = string.Empty;
         public string IDText
         {
             get

@@ -106,8 +106,8 @@ namespace ExcelAddIn1.ViewModel
         {
             get { return this.colorList2; }
         }
-        public string UpColor { get; set; }
-        public string DownColor { get; set; }
+        public string UpColor { get; set; } = "Red";
+        public string DownColor { get; set; } = "Green";
 
 
         private string title = "Sample / Control";
