@@ -48,15 +48,15 @@ namespace ExcelAddIn1
         }
 
         /// <summary>
-        /// Input is comma-separated; the first item is skipped, and in the rest the text after the
-        /// first space is kept when present.
+        /// Input is comma-separated, as the pathway picker leaves a gene list ("A, B"); in each item
+        /// the text after the first space is kept when present.
         /// </summary>
         public static List<string> PCR_GetSymbolFromQuickGoFile(string geneList)
         {
             List<string> symbolList = new List<string>();
 
             string[] symbollines = geneList.Split(',');
-            for (int i = 1; i < symbollines.Length; i++)
+            for (int i = 0; i < symbollines.Length; i++)
             {
                 if( symbollines[i].Split(' ').Length > 1)
                 {

@@ -97,7 +97,7 @@ namespace ExcelAddIn1.Control
             }
             else {
                 string str = textBox.Text;
-                str.Replace(" ", "_");
+                str = str.Replace(" ", "_");
                 pathWayAndGeneList2(str);
             }
 
@@ -614,7 +614,7 @@ namespace ExcelAddIn1.Control
             }
             else {
                 string str = textBox_Copy.Text;
-                str.Replace(" ", "_");
+                str = str.Replace(" ", "_");
                 pathWayAndGeneList_Mouse2(str);
             }
 
@@ -1002,7 +1002,7 @@ namespace ExcelAddIn1.Control
             }
             else {
                 string str = textBox_Copy1.Text;
-                str.Replace(" ", "_");
+                str = str.Replace(" ", "_");
                 pathWayAndGeneList_Rat2(str);
             }
 

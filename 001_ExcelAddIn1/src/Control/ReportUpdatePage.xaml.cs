@@ -13,7 +13,7 @@ namespace ExcelAddIn1.Control
     public partial class ReportUpdatePage : System.Windows.Controls.UserControl, INotifyPropertyChanged
     {
         /// <summary>
-        /// Must be set to a report that implements IReportUpdater before ReportUpdate runs.
+        /// A report without IReportUpdater is left as it is by ReportUpdate.
         /// </summary>
         public BaseReport Report { get; set; }
 
@@ -41,11 +41,9 @@ namespace ExcelAddIn1.Control
         /// </summary>
         public void ReportUpdate()
         {
-            // The cast yields null for a report without IReportUpdater, so the call below needs
-            // one that has it.
             var updater = Report as IReportUpdater;
 
-            updater.UpdateReport();
+            updater?.UpdateReport();
         }
 
         #region INotifyPropertyChanged

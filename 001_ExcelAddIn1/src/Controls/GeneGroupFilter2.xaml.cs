@@ -35,11 +35,13 @@ namespace ExcelAddIn1.Controls
             {
                 this.AllGeneButton.Visibility = System.Windows.Visibility.Hidden;
                 this.GGSettingButton.Visibility = System.Windows.Visibility.Collapsed;
+                this.ReportUpdateButton.Visibility = System.Windows.Visibility.Collapsed;
             }
             else
             {
                 this.AllGeneButton.Visibility = System.Windows.Visibility.Visible;
                 this.GGSettingButton.Visibility = System.Windows.Visibility.Visible;
+                this.ReportUpdateButton.Visibility = System.Windows.Visibility.Visible;
             }
         }
 
@@ -102,8 +104,9 @@ namespace ExcelAddIn1.Controls
 
         void OnAnd_Checked(object sender, System.Windows.RoutedEventArgs e)
         {
-            // Also runs during InitializeComponent, since the XAML starts the OR button checked;
-            // report is still null then, so this returns before OnLoaded sets it.
+            // Also runs during InitializeComponent, since the XAML starts the AND button checked,
+            // as the report starts; report is still null then, so this returns before OnLoaded
+            // sets it.
             if (report == null) return;
 
             report.GeneGroupFilterType = FilterType.AND;

@@ -34,6 +34,10 @@ namespace ExcelAddIn1.TaskPane
  
         private void OnLoad(object sender, System.EventArgs e)
         {
+            // The gene group view model registers itself in the report's UserInfo, where the gene
+            // category graph and the data filter reach it.
+            new ExcelAddIn1.ViewModel.GeneGroupViewModel();
+            geneGroupFilter1.OnLoaded();
         }
         private void OnSelectedGeneGroup(string groupName,bool check)
         {
@@ -82,7 +86,9 @@ namespace ExcelAddIn1.TaskPane
         private void InitializeComponent()
         {
             this.elementHost1 = new ElementHost();
-            this.geneGroupFilter1 = new ExcelAddIn1.Control.GeneGroupFilter();
+            this.geneGroupFilter1 = new ExcelAddIn1.Controls.GeneGroupFilter2();
+            this.geneGroupFilter1.SelectedGeneGroupEvent += this.OnSelectedGeneGroup;
+            this.geneGroupFilter1.SelectRemoveEvent += this.OnRemoveSelectedGeneGroup;
             this.SuspendLayout();
             // 
             // elementHost1
@@ -110,7 +116,7 @@ namespace ExcelAddIn1.TaskPane
 
         #endregion
         private ElementHost elementHost1;
-        private ExcelAddIn1.Control.GeneGroupFilter geneGroupFilter1;
+        private ExcelAddIn1.Controls.GeneGroupFilter2 geneGroupFilter1;
     }
 
 }
