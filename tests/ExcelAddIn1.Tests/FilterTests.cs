@@ -56,5 +56,11 @@ namespace ExcelAddIn1.Tests
             Assert.DoesNotContain("DNA repair", report.QuickGos);
             Assert.False(report.GetDataTable().Columns.Contains("DNA repair"));
         }
+
+        [Fact]
+        public void APathwaysGeneListGivesEveryGene()
+        {
+            Assert.Equal(new[] { "TP53", "MYC", "BRCA1" }, QuickGoManager.PCR_GetSymbolFromQuickGoFile("TP53, MYC, BRCA1"));
+        }
     }
 }
