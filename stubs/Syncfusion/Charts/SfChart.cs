@@ -35,6 +35,9 @@ namespace Syncfusion.UI.Xaml.Charts
             nameof(SecondaryAxis), typeof(ChartAxis), typeof(SfChart),
             new PropertyMetadata(null, OnChildPropertyChanged));
 
+        public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register(
+            nameof(Header), typeof(object), typeof(SfChart), new PropertyMetadata(null));
+
         private readonly List<object> logicalChildren = new List<object>();
         private readonly Dictionary<ChartAxis, AxisRange> ranges = new Dictionary<ChartAxis, AxisRange>();
         private ShapeAnnotation draggedAnnotation;
@@ -71,6 +74,15 @@ namespace Syncfusion.UI.Xaml.Charts
         {
             get { return (ChartAxis)GetValue(SecondaryAxisProperty); }
             set { SetValue(SecondaryAxisProperty, value); }
+        }
+
+        /// <summary>
+        /// The chart's title.
+        /// </summary>
+        public object Header
+        {
+            get { return GetValue(HeaderProperty); }
+            set { SetValue(HeaderProperty, value); }
         }
 
         public ChartSeriesCollection Series { get; }
@@ -390,7 +402,8 @@ namespace Syncfusion.UI.Xaml.Charts
 
         /// <summary>
         /// The axis range: the category slots for a category axis, otherwise the smallest and largest value the
-        /// series hold along that axis (0 to 1 when there is none). Kept until the series or their data change.
+        /// series hold along that axis (0 to 1 when there is none). Kept until the series or their data change. A
+        /// numerical axis' Minimum and Maximum, where set, take the place of the computed ends.
         /// </summary>
         private void GetRange(ChartAxis axis, out double minimum, out double maximum, out bool vertical)
         {
@@ -401,8 +414,8 @@ namespace Syncfusion.UI.Xaml.Charts
                 ranges[axis] = range;
             }
 
-            minimum = range.Minimum;
-            maximum = range.Maximum;
+            minimum = (axis as NumericalAxis)?.Minimum ?? range.Minimum;
+            maximum = (axis as NumericalAxis)?.Maximum ?? range.Maximum;
         }
 
         private AxisRange ComputeRange(ChartAxis axis, bool vertical)
