@@ -53,7 +53,7 @@ namespace Example
             {
                 app.Workbooks.Open(path);
             }
-            catch (Exception e) when (e is System.IO.FileNotFoundException || e is TypeLoadException)
+            catch (Exception e) when (System.IO.File.Exists(path) && (e is System.IO.FileNotFoundException || e is TypeLoadException))
             {
                 Console.WriteLine("  the start dialog cannot show here (" + e.GetType().Name + "): Start is pressed for it");
                 Globals.ExDEGAAddIn.OnExDEGAStart();

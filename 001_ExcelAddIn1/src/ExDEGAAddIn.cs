@@ -57,9 +57,10 @@ namespace ExcelAddIn1
         {
             activeWorkbook = wb;
             ReportInfo info = new ReportInfo(wb);
-            if (info.IsLORDALOR())
+            CurrentReport = null;
+            OpenReportInfo = info.IsLORDALOR() ? info : null;
+            if (OpenReportInfo != null)
             {
-                OpenReportInfo = info;
                 ShowStartDialog(wb);
             }
         }
@@ -73,7 +74,6 @@ namespace ExcelAddIn1
             Control.ExDEGADlg dlg = new Control.ExDEGADlg();
             if (dlg.ShowDialog() == true && CurrentReport != null)
             {
-                reports[wb] = CurrentReport;
                 OpenTaskPanes(wb);
             }
         }
@@ -82,11 +82,9 @@ namespace ExcelAddIn1
         {
             activeWorkbook = wb;
             BaseReport report;
-            if (reports.TryGetValue(wb, out report))
-            {
-                CurrentReport = report;
-                OpenReportInfo = report.Info;
-            }
+            reports.TryGetValue(wb, out report);
+            CurrentReport = report;
+            OpenReportInfo = report?.Info;
             foreach (var panes in taskPanes)
             {
                 foreach (CustomTaskPane pane in panes.Value)
@@ -113,6 +111,10 @@ namespace ExcelAddIn1
 
             CurrentReport = ReportFactory.Create(OpenReportInfo);
             CurrentReport?.GenerateReportData();
+            if (CurrentReport != null)
+            {
+                reports[OpenReportInfo.Workbook] = CurrentReport;
+            }
         }
 
         private void OpenTaskPanes(Excel.Workbook wb)

@@ -57,12 +57,18 @@ namespace ExcelAddIn1.Tests
         }
 
         [Fact]
-        public void AWorkbookThatIsNoCompanyReportIsLeftAlone()
+        public void AWorkbookThatIsNoCompanyReportIsLeftAloneAndTheReportBeforeItComesBackOnActivation()
         {
-            ExDEGAAddIn addIn = TestReports.Open(TestReports.Write("[sheet] Report\n@SheetID=Report\n@Company=other\nGene Symbol\tB/A\n"));
+            Microsoft.Office.Interop.Excel.Application app = new Microsoft.Office.Interop.Excel.Application();
+            ExDEGAAddIn addIn = Example.Program.Start(app);
+            Example.Program.Open(app, Report("3.0", "Single"));
+            BaseReport report = addIn.CurrentReport;
+            Example.Program.Open(app, TestReports.Write("[sheet] Report\n@SheetID=Report\n@Company=other\nGene Symbol\tB/A\n"));
 
             Assert.Null(addIn.OpenReportInfo);
             Assert.Null(addIn.CurrentReport);
+            report.Info.Workbook.Activate();
+            Assert.Same(report, addIn.CurrentReport);
         }
 
         [Fact]
@@ -120,6 +126,18 @@ namespace ExcelAddIn1.Tests
             fourth.ApplyChangedReportData();
             BaseReport fourthAgain = ReportFactory.Create(new ReportInfo(fourth.Sheet));
             Assert.Equal("kept", fourthAgain.GenerateReportData().Rows[1]["Note"]);
+        }
+
+        [Theory]
+        [InlineData("Array_Agilent", "Repeat_One", "Systematic", "A_Avg_Raw_Log2")]
+        [InlineData("Array_Affymetrix", "Single", "Probe Set ID", "A_NData_Log2")]
+        public void A2Point0MicroarrayReportNamesItsOwnExpressionColumns(string type, string analysis, string key, string column)
+        {
+            string table = "[{\"" + key + "\":\"p1\",\"Gene Symbol\":\"TP53\",\"B/A_FC\":2.5,\"" + column + "\":5.1}]";
+            BaseReport report = TestReports.OpenReport(TestReports.Write(TestReports.Header("2.0", type, analysis)
+                + "@SampleList=[\"B/A\"]\n@GoList=[]\n@DataTable=" + table + "\n"));
+
+            Assert.Equal(column, report.GetHeaderName("A", BaseReport.HEADERTYPE.NormalizedRC_Log2));
         }
 
         [Fact]
