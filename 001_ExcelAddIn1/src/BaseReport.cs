@@ -269,7 +269,7 @@ namespace ExcelAddIn1
         /// <summary>
         /// IDs of one gene group; an unknown group has none.
         /// </summary>
-        public List<string> GetGeneListWithGeneGroup(string name)
+        public virtual List<string> GetGeneListWithGeneGroup(string name)
         {
             GeneGroupInfo group;
             if (name != null && geneGroupDict.TryGetValue(name, out group) && group.GroupIDs != null)

@@ -32,7 +32,10 @@ namespace ExcelAddIn1
                 model = new Models.Version1.VennDiagramModel();
 
             model.SetGeneGroup(geneGroups, report.GeneGroupFilterType);
-            model.Make(report, samples, (float)Math.Log(report.UPFoldchange, 2), (float)Math.Log(report.DNFoldchange, 2), report.NormalizedRC, report.pValue);
+            // The Affymetrix Extra report's cut-offs are RHO values, compared as they are; fold
+            // changes go as log2.
+            bool rho = report is Reports.Version3.MA_AffymetrixExtra;
+            model.Make(report, samples, rho ? report.UPFoldchange : (float)Math.Log(report.UPFoldchange, 2), rho ? report.DNFoldchange : (float)Math.Log(report.DNFoldchange, 2), report.NormalizedRC, report.pValue);
             return model;
         }
 

@@ -135,6 +135,8 @@ namespace ExcelAddIn1.Control
 
             for (int i = 0; i < pathWay.Count; i++)
             {
+                // Each row reads only its own box.
+                cb = cb2 = cb3 = cb4 = null;
                 if (i < 30)
                 {
                     // GetCellContent returns null for rows whose containers WPF has not generated,
@@ -704,6 +706,8 @@ namespace ExcelAddIn1.Control
             CheckBox cb5 = null;
             for (int i = 0; i < pathWay_Mouse.Count; i++)
             {
+                // Each row reads only its own box.
+                cb = cb2 = cb3 = cb4 = cb5 = null;
                 if (i < 30)
                 {
                     cb = dataGrid1.Columns[0].GetCellContent(dataGrid1.Items[i]) as CheckBox;
@@ -1102,6 +1106,8 @@ namespace ExcelAddIn1.Control
             CheckBox cb6 = null;
             for (int i = 0; i < pathWay_Rat.Count; i++)
             {
+                // Each row reads only its own box.
+                cb = cb2 = cb3 = cb4 = cb5 = cb6 = null;
                 if (i < 30)
                 {
                     cb = dataGrid2.Columns[0].GetCellContent(dataGrid2.Items[i]) as CheckBox;

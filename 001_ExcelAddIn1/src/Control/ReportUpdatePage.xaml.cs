@@ -13,7 +13,8 @@ namespace ExcelAddIn1.Control
     public partial class ReportUpdatePage : System.Windows.Controls.UserControl, INotifyPropertyChanged
     {
         /// <summary>
-        /// A report without IReportUpdater is left as it is by ReportUpdate.
+        /// A report without IReportUpdater, or one that is not updateable, is left as it is by
+        /// ReportUpdate.
         /// </summary>
         public BaseReport Report { get; set; }
 
@@ -43,7 +44,10 @@ namespace ExcelAddIn1.Control
         {
             var updater = Report as IReportUpdater;
 
-            updater?.UpdateReport();
+            if (updater != null && updater.IsUpdateable())
+            {
+                updater.UpdateReport();
+            }
         }
 
         #region INotifyPropertyChanged

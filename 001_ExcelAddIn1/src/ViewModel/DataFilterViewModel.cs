@@ -296,16 +296,17 @@ namespace ExcelAddIn1.ViewModel
             BaseReport report = Globals.ExDEGAAddIn.CurrentReport;
 
             // Behavior: set foldvalue
-            float FV = FoldValue; // Fold Value
-            // A gene counts as down-regulated below the reciprocal of the fold threshold, e.g.
-            // fold 2 gives 0.5.
-            float FVL = 1.0f / FoldValue; // Fold Value Low
+            // The report's own cut-offs, read from FoldValue: the reciprocal for fold changes
+            // (fold 2 gives 0.5), -RHO for the Affymetrix Extra report.
+            float FV = report.UPFoldchange; // Fold Value
+            float FVL = report.DNFoldchange; // Fold Value Low
 
             // Behavior: set readvalue
             float RV = IsReadValue ? ReadValue : 0.0f; // Read Value
 
             // Behavior: set pvalue
-            float PV = IsPValue ? pValue : 1.0f; // P Value
+            // NaN leaves the p-value term out.
+            float PV = IsPValue ? pValue : float.NaN; // P Value
 
             string IsUpDnState = string.Empty;
             string filterStr = string.Empty;

@@ -83,14 +83,14 @@ namespace ExcelAddIn1.ViewModel
             {
                 if (i != (totalCnt - 1))
                 {
-                    filterString = filterString + "[" + Conditions[i].SampleName + "_Avg_NRC_Log2]" + Conditions[i].Pattern;
-                    filterString = filterString + "[" + Conditions[i + 1].SampleName + "_Avg_NRC_Log2]";
+                    filterString = filterString + "[" + report.GetHeaderName(Conditions[i].SampleName, BaseReport.HEADERTYPE.NormalizedRC_Log2) + "]" + Conditions[i].Pattern;
+                    filterString = filterString + "[" + report.GetHeaderName(Conditions[i + 1].SampleName, BaseReport.HEADERTYPE.NormalizedRC_Log2) + "]";
                     filterString = filterString + " AND ";
                 }                
                 else
                 {
-                    filterString = filterString + "[" + Conditions[i].SampleName + "_Avg_NRC_Log2]" + Conditions[i].Pattern;
-                    filterString = filterString + "[" + Conditions[i + 1].SampleName + "_Avg_NRC_Log2]";
+                    filterString = filterString + "[" + report.GetHeaderName(Conditions[i].SampleName, BaseReport.HEADERTYPE.NormalizedRC_Log2) + "]" + Conditions[i].Pattern;
+                    filterString = filterString + "[" + report.GetHeaderName(Conditions[i + 1].SampleName, BaseReport.HEADERTYPE.NormalizedRC_Log2) + "]";
                 }                    
             }
             // Sample names are placed inside brackets unescaped, so a name containing ']' breaks

@@ -97,6 +97,13 @@ namespace ExcelAddIn1.ViewModel
                 selected.Columns[i].ColumnName = selected_column[i];
             }
 
+            // The colours are strings, so they go into a copy whose columns take any value (a 2.0
+            // report's columns are typed Double).
+            DataTable colours = selected.Clone();
+            foreach (DataColumn column in colours.Columns) column.DataType = typeof(object);
+            foreach (DataRow row in selected.Rows) colours.ImportRow(row);
+            selected = colours;
+
             // This must run before AddGeneSymbolColumn, because it casts every column to double
             // and a string symbol column would make the cast throw.
             CalculateFoldchange2(selected);

@@ -197,6 +197,7 @@ namespace ExcelAddIn1.ViewModel
                 list2.Add("Red");
                 list2.Add("Blue");
                 this.compareEntries = new CollectionView(compareEntries);
+                SelectedValue = report.Compares.FirstOrDefault();
                 this.colorList = new CollectionView(list);
                 this.colorList2 = new CollectionView(list2);
             }

@@ -208,6 +208,7 @@ namespace ExcelAddIn1.ViewModel
                 }
 
                 this.compareEntries = new CollectionView(compareEntryList);
+                SelectedValue = report.Compares.FirstOrDefault();
                 IList<string> colorLists = new List<string>();
                 IList<string> colorLists2 = new List<string>();
 

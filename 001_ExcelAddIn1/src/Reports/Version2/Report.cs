@@ -78,6 +78,30 @@ namespace ExcelAddIn1.Reports.Version2
         }
 
 
+        /// <summary>
+        /// The microarray reports keep their expression as "_Raw" (Agilent) or "_NData"
+        /// (Affymetrix) columns, averaged ("_Avg") in the repeat analyses; RNA keeps the base names.
+        /// </summary>
+        public override string GetHeaderName(string name, HEADERTYPE type)
+        {
+            string data = ri.ReportType == ReportType.Array_Agilent ? "_Raw" : ri.ReportType == ReportType.Array_Affymetrix ? "_NData" : null;
+            if (data == null || (type != HEADERTYPE.NormalizedRC && type != HEADERTYPE.NormalizedRC_Log2))
+            {
+                return base.GetHeaderName(name, type);
+            }
+            bool repeat = ri.AnalysisType == AnalysisType.Repeat || ri.AnalysisType == AnalysisType.Repeat_One || ri.AnalysisType == AnalysisType.Repeat_Two;
+            return name + (repeat ? "_Avg" : "") + data + (type == HEADERTYPE.NormalizedRC_Log2 ? "_Log2" : "");
+        }
+
+        /// <summary>
+        /// A group is a column of the table: its genes are the keys of the rows marked "O".
+        /// </summary>
+        public override List<string> GetGeneListWithGeneGroup(string name)
+        {
+            if (name == null || !table.Columns.Contains(name)) return new List<string>();
+            return table.AsEnumerable().Where(r => "O".Equals(r[name])).Select(r => Convert.ToString(r[PrimaryKey])).ToList();
+        }
+
         public override void DelGeneGroupWithQuickGo(string name)
         {
         if (table.Columns.Contains(name))
