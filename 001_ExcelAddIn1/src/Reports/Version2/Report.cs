@@ -94,12 +94,13 @@ namespace ExcelAddIn1.Reports.Version2
         }
 
         /// <summary>
-        /// A group is a column of the table: its genes are the keys of the rows marked "O".
+        /// A group is a column of the table: its genes are the keys of the rows the group's GO
+        /// filter selects (marked "O").
         /// </summary>
         public override List<string> GetGeneListWithGeneGroup(string name)
         {
             if (name == null || !table.Columns.Contains(name)) return new List<string>();
-            return table.AsEnumerable().Where(r => "O".Equals(r[name])).Select(r => Convert.ToString(r[PrimaryKey])).ToList();
+            return table.Select(GetGOFilterExpression(new List<string> { name }, FilterType.AND)).Select(r => Convert.ToString(r[PrimaryKey])).ToList();
         }
 
         public override void DelGeneGroupWithQuickGo(string name)
