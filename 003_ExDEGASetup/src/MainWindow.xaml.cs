@@ -19,8 +19,8 @@ namespace ExDEGASetup
     {
         static string directoryPath;
 
-        const string urlInfo = @"http://www.setup-vendor.example/files/ExDEGA/version.info";
-        const string urlExDEGA = @"http://www.setup-vendor.example/files/ExDEGA/ExDEGA%20";
+        const string urlInfo = @"https://www.setup-vendor.example/files/ExDEGA/version.info";
+        const string urlExDEGA = @"https://www.setup-vendor.example/files/ExDEGA/ExDEGA%20";
 
         public MainWindow()
         {
@@ -126,8 +126,12 @@ namespace ExDEGASetup
                 RemoveApplicationFiles();
                 RemoveSetupFile();
 
-                var key = Registry.CurrentUser.CreateSubKey("Software\\\\Microsoft\\\\Windows\\\\CurrentVersion\\\\Internet Settings\\\\ZoneMap\\\\Domains").CreateSubKey("setup-vendor.example").CreateSubKey("www");
-                key.SetValue("http", 0x2, RegistryValueKind.DWord);
+                using (var domains = Registry.CurrentUser.CreateSubKey("Software\\\\Microsoft\\\\Windows\\\\CurrentVersion\\\\Internet Settings\\\\ZoneMap\\\\Domains"))
+                using (var domain = domains.CreateSubKey("setup-vendor.example"))
+                using (var key = domain.CreateSubKey("www"))
+                {
+                    key.SetValue("https", 0x2, RegistryValueKind.DWord);
+                }
 
                 string fileName = "data.zip";
 
@@ -162,7 +166,7 @@ namespace ExDEGASetup
         {
             string dataPath = AppDomain.CurrentDomain.BaseDirectory + "Data\\";
             string version = File.ReadAllText(dataPath + "version.info");
-            File.Copy(dataPath + "ExDEGA " + version + ".zip", setupPath + "data.zip");
+            File.Copy(dataPath + "ExDEGA " + version + ".zip", setupPath + "data.zip", true);
         }
         private bool FindSetupFile()
         {
@@ -175,7 +179,7 @@ namespace ExDEGASetup
 
             if(!File.Exists(dataPath + "version.info"))
             {
-                MessageBox.Show(dataPath);
+                return false;
             }
 
             string version = File.ReadAllText(dataPath + "version.info");

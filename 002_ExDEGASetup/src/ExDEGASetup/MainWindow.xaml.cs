@@ -16,8 +16,8 @@ namespace ExDEGASetup {
 
     public partial class MainWindow : System.Windows.Window {
         private static string directoryPath;
-        private const string urlInfo = "http://www.contoso.example/downloads/ExDEGA/version.info";
-        private const string urlExDEGA = "http://www.contoso.example/downloads/ExDEGA/ExDEGA%20";
+        private const string urlInfo = "https://www.contoso.example/downloads/ExDEGA/version.info";
+        private const string urlExDEGA = "https://www.contoso.example/downloads/ExDEGA/ExDEGA%20";
         
         public MainWindow() {
             Create_Shortcut();
@@ -114,11 +114,11 @@ namespace ExDEGASetup {
                 RemoveSetupFile();
 
                 //Registry Setting. 
-                var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\\\Microsoft\\\\Windows\\\\CurrentVersion\\\\Internet Settings\\\\ZoneMap\\\\Domains")
-                    .CreateSubKey("contoso.example")
-                    .CreateSubKey("www");
-
-                key.SetValue("http", 2);
+                using (var domains = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\\\Microsoft\\\\Windows\\\\CurrentVersion\\\\Internet Settings\\\\ZoneMap\\\\Domains"))
+                using (var domain = domains.CreateSubKey("contoso.example"))
+                using (var key = domain.CreateSubKey("www")) {
+                    key.SetValue("https", 2);
+                }
 
                 string zipPath = "data.zip";
                 if (FindSetupFile()) {
@@ -156,7 +156,7 @@ namespace ExDEGASetup {
             string path = AppDomain.CurrentDomain.BaseDirectory + "Data\\";
 
             string version = File.ReadAllText(path + "version.info");
-            File.Copy(path + "ExDEGA " + version + ".zip", setupPath + "data.zip");
+            File.Copy(path + "ExDEGA " + version + ".zip", setupPath + "data.zip", true);
         }
 
         private bool FindSetupFile() {
@@ -165,7 +165,7 @@ namespace ExDEGASetup {
             if (!Directory.Exists(path)) return false;
 
             //Data안에 데이터 없으면
-            if (!File.Exists(path + "version.info")) MessageBox.Show(path);
+            if (!File.Exists(path + "version.info")) return false;
             string version = File.ReadAllText(path + "version.info");
 
             if (!File.Exists(path + "ExDEGA " + version + ".zip")) return false;
