@@ -225,8 +225,8 @@ namespace ExDEGASetup
                 wsShortcut.WorkingDirectory = fullWorkingDirectory;
                 wsShortcut.Save();
 
-                Directory.Move(secondGraph, firstGraph);
-                Directory.Move(firstManual, secondManual);
+                if (Directory.Exists(secondGraph)) Directory.Move(secondGraph, firstGraph);
+                if (Directory.Exists(firstManual)) Directory.Move(firstManual, secondManual);
             }
             catch (Exception ex)
             {

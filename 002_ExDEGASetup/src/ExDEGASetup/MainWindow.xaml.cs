@@ -214,13 +214,17 @@ namespace ExDEGASetup {
             }
 
             string[] files = Directory.GetFiles(source);
-            string[] dirs = Directory.GetFiles(source);
+            string[] dirs = Directory.GetDirectories(source);
 
             foreach (string file in files)
             {
                 string name = System.IO.Path.GetFileName(file);
                 string dest1 = System.IO.Path.Combine(dest, name);
                 File.Copy(file, dest1, true);
+            }
+            foreach (string dir in dirs)
+            {
+                CopyFolde(dir, System.IO.Path.Combine(dest, System.IO.Path.GetFileName(dir)));
             }
         }
     }
