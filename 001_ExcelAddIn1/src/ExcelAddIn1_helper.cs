@@ -39,8 +39,8 @@ namespace ExcelAddIn1
     public class ExDEGAUpdater
     {
         public static string New { get { return newVersion; } set { newVersion = value; } }
-        public const string urlInfo = "http://updates.example/ExDEGA/version.info";
-        public const string urlExDEGA = "http://updates.example/ExDEGA/ExDEGA%20";
+        public const string urlInfo = "https://updates.example/ExDEGA/version.info";
+        public const string urlExDEGA = "https://updates.example/ExDEGA/ExDEGA%20";
         private static string directoryPath;
         private static string newVersion;
 
@@ -61,7 +61,7 @@ namespace ExcelAddIn1
                     newVersion = File.ReadAllText(directoryPath + "version.info");
 
                     // true when a newer version is available
-                    return newVersion.CompareTo(current) > 0;
+                    return new Version(newVersion.Trim()).CompareTo(new Version(current)) > 0;
                 }
             }
             catch (Exception)

@@ -41,7 +41,7 @@ namespace ExcelAddIn1
             }
             catch (ArgumentException e)
             {
-                System.Windows.Forms.MessageBox.Show("Dot Net Perls is awesome.", "Important Message");
+                System.Windows.Forms.MessageBox.Show(e.Message, "GO");
             }
 
             return symbolList;

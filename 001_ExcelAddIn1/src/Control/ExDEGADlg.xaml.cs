@@ -129,6 +129,14 @@ namespace ExcelAddIn1.Control
             IsUpdateEnabled = false;
             BackgroundWorker backgroundWorker = new BackgroundWorker();
             backgroundWorker.DoWork += OnExDEGAStart;
+            backgroundWorker.RunWorkerCompleted += (s, args) =>
+            {
+                if (args.Error != null)
+                {
+                    MessageBox.Show(this, args.Error.ToString(), "ExDEGA");
+                    this.DialogResult = false;
+                }
+            };
             backgroundWorker.RunWorkerAsync();
         }
 
@@ -158,6 +166,7 @@ namespace ExcelAddIn1.Control
             MessageBoxResult result = MessageBox.Show(this, "새 버전(" + ExDEGAUpdater.New + ")이 있습니다. 업데이트 하세요.", "ExDEGA", MessageBoxButton.YesNo);
             if (result == MessageBoxResult.Yes)
             {
+                testVersionUpdate = false;
                 BackgroundWorker backgroundWorker = new BackgroundWorker();
                 backgroundWorker.DoWork += OnExDEGAUpdate;
                 backgroundWorker.RunWorkerAsync();
@@ -177,9 +186,12 @@ namespace ExcelAddIn1.Control
                 RemoveApplicationFiles();
                 RemoveSetupFile();
 
-                RegistryKey regkey;
-                regkey = Registry.CurrentUser.CreateSubKey(@"Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings\\ZoneMap\\Domains");
-                regkey.CreateSubKey("updates.example").CreateSubKey("www").SetValue("http", 2);
+                using (RegistryKey regkey = Registry.CurrentUser.CreateSubKey(@"Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings\\ZoneMap\\Domains"))
+                using (RegistryKey domain = regkey.CreateSubKey("updates.example"))
+                using (RegistryKey www = domain.CreateSubKey("www"))
+                {
+                    www.SetValue("https", 2);
+                }
                 SetupFileDownload(directoryPath, testVersionUpdate);
                 string targetZipFile = "data.zip";
                 ZipFile.ExtractToDirectory(directoryPath + targetZipFile, directoryPath);
@@ -214,15 +226,15 @@ namespace ExcelAddIn1.Control
         {
             using (var client = new WebClient())
             {
-                client.DownloadFile("http://www.updates.example/ExDEGA/version.info", path + "version.info");
+                client.DownloadFile("https://www.updates.example/ExDEGA/version.info", path + "version.info");
                 string version = File.ReadAllText(path + "version.info");
                 if (test_version)
                 {
-                    client.DownloadFile("http://www.updates.example/ExDEGA/ExDEGA%20" + version + "-T.zip", path + "data.zip");
+                    client.DownloadFile("https://www.updates.example/ExDEGA/ExDEGA%20" + version + "-T.zip", path + "data.zip");
                 }
                 else
                 {
-                    client.DownloadFile("http://www.updates.example/ExDEGA/ExDEGA%20" + version + ".zip", path + "data.zip");
+                    client.DownloadFile("https://www.updates.example/ExDEGA/ExDEGA%20" + version + ".zip", path + "data.zip");
                 }
             }
         }

@@ -152,7 +152,7 @@ namespace ExcelAddIn1.Control
                 {
                     cb3 = dataGrid_Copy1.Columns[0].GetCellContent(dataGrid_Copy1.Items[i - 60]) as CheckBox;
                 }
-                if (i >= 90 && i < 120)
+                if (i >= 90 && i <= 120)
                 {
                     cb4 = dataGrid_Copy2.Columns[0].GetCellContent(dataGrid_Copy2.Items[i - 90]) as CheckBox;
                 }
@@ -650,7 +650,9 @@ namespace ExcelAddIn1.Control
                 CheckBox cb2 = dataGrid_Copy3.Columns[0].GetCellContent(dataGrid_Copy3.Items[i]) as CheckBox;
                 CheckBox cb3 = dataGrid_Copy4.Columns[0].GetCellContent(dataGrid_Copy4.Items[i]) as CheckBox;
                 CheckBox cb4 = dataGrid_Copy5.Columns[0].GetCellContent(dataGrid_Copy5.Items[i]) as CheckBox;
-                if (i < 9)
+                // Each row reads only its own box, and only rows the fifth page holds.
+                cb5 = null;
+                if (i < dataGrid_Copy12.Items.Count)
                     cb5 = dataGrid_Copy12.Columns[0].GetCellContent(dataGrid_Copy12.Items[i]) as CheckBox;
                 if (cb != null)
                 {
@@ -724,7 +726,7 @@ namespace ExcelAddIn1.Control
                 {
                     cb4 = dataGrid_Copy5.Columns[0].GetCellContent(dataGrid_Copy5.Items[i - 90]) as CheckBox;
                 }
-                if (i >= 120 && i < 150)
+                if (i >= 120 && i <= 150)
                 {
                     cb4 = dataGrid_Copy12.Columns[0].GetCellContent(dataGrid_Copy12.Items[i - 120]) as CheckBox;
                 }
@@ -1042,7 +1044,9 @@ namespace ExcelAddIn1.Control
                 CheckBox cb3 = dataGrid_Copy7.Columns[0].GetCellContent(dataGrid_Copy7.Items[i]) as CheckBox;
                 CheckBox cb4 = dataGrid_Copy8.Columns[0].GetCellContent(dataGrid_Copy8.Items[i]) as CheckBox;
                 CheckBox cb5 = dataGrid_Copy13.Columns[0].GetCellContent(dataGrid_Copy13.Items[i]) as CheckBox;
-                if (i < 1)
+                // Each row reads only its own box, and only rows the sixth page holds.
+                cb6 = null;
+                if (i < dataGrid_Copy14.Items.Count)
                     cb6 = dataGrid_Copy14.Columns[0].GetCellContent(dataGrid_Copy14.Items[i]) as CheckBox;
                 if (cb != null)
                 {
@@ -1083,7 +1087,7 @@ namespace ExcelAddIn1.Control
                 {
                     if (cb6.IsChecked == true)
                     {
-                        data.Add(pathWay_Rat[i + 120] + "+" + genes_Rat[i + 120]);
+                        data.Add(pathWay_Rat[i + 150] + "+" + genes_Rat[i + 150]);
                     }
                 }
             }
