@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -263,9 +264,9 @@ namespace ExcelAddIn1.ViewModel
             DataLine3.Add(new LineModel() { X = XMinimum, Y = YMinimum + foldChangeDn });
             DataLine3.Add(new LineModel() { X = XMaximum, Y = YMaximum + foldChangeDn });
 
-            // The threshold is formatted with the current culture, so a locale using a decimal
-            // comma changes the filter text DataTable.Select parses.
-            selector = "([" + compare + "_FC_Log2] > " + foldChangeUp + ")";
+            // The threshold is formatted in the invariant culture, the number form DataTable.Select
+            // parses, whatever the user's locale.
+            selector = "([" + compare + "_FC_Log2] > " + foldChangeUp.ToString(CultureInfo.InvariantCulture) + ")";
             DataRow[] FilteredDataRow = dataTable.Select(selector);
             list1 = (List<double>)FilteredDataRow.AsEnumerable().Select(r => r.Field<double>(controlheader)).ToList();
             list2 = (List<double>)FilteredDataRow.AsEnumerable().Select(r => r.Field<double>(sampleheader)).ToList();
@@ -278,7 +279,7 @@ namespace ExcelAddIn1.ViewModel
             // The three filters split rows by the FC column: above the up threshold, below the
             // down threshold, and the closed band between; rows with a null FC value fall into
             // none.
-            selector = "([" + compare + "_FC_Log2] < " + foldChangeDn + ")";
+            selector = "([" + compare + "_FC_Log2] < " + foldChangeDn.ToString(CultureInfo.InvariantCulture) + ")";
             FilteredDataRow = dataTable.Select(selector);
             list1 = (List<double>)FilteredDataRow.AsEnumerable().Select(r => r.Field<double>(controlheader)).ToList();
             list2 = (List<double>)FilteredDataRow.AsEnumerable().Select(r => r.Field<double>(sampleheader)).ToList();
@@ -290,7 +291,7 @@ namespace ExcelAddIn1.ViewModel
 
             // The bounds are inclusive here, so a value exactly on a threshold is drawn as
             // unchanged, not as up or down.
-            selector = "([" + compare + "_FC_Log2] <= " + foldChangeUp + ")" + "AND" + "([" + compare + "_FC_Log2] >= " + foldChangeDn + ")";
+            selector = "([" + compare + "_FC_Log2] <= " + foldChangeUp.ToString(CultureInfo.InvariantCulture) + ")" + "AND" + "([" + compare + "_FC_Log2] >= " + foldChangeDn.ToString(CultureInfo.InvariantCulture) + ")";
             FilteredDataRow = dataTable.Select(selector);
             list1 = (List<double>)FilteredDataRow.AsEnumerable().Select(r => r.Field<double>(controlheader)).ToList();
             list2 = (List<double>)FilteredDataRow.AsEnumerable().Select(r => r.Field<double>(sampleheader)).ToList();
@@ -333,10 +334,11 @@ namespace ExcelAddIn1.ViewModel
             string selector = "";
             string controlheader = report.GetHeaderName(controlName, BaseReport.HEADERTYPE.NormalizedRC_Log2);
             string sampleheader = report.GetHeaderName(sampleName, BaseReport.HEADERTYPE.NormalizedRC_Log2);
-            // Equality on doubles written out as text; a value whose text form does not round-trip
-            // finds no row and FilteredDataRow[0] below throws.
-            selector = "(" + "[" + controlheader + "]" + " = " + scatter.XValue + ")" + "AND" + "(" + "[" + sampleheader + "]" + " = " + scatter.YValue + ")";
-            DataRow[] FilteredDataRow = dataTable.Select(selector);
+            // The row is found by the same doubles Update plotted, compared as numbers, not as
+            // text; when none matches (the comparison was changed without Update), nothing is added.
+            DataRow[] FilteredDataRow = dataTable.AsEnumerable().Where(r => r.Field<double>(controlheader) == scatter.XValue
+                && r.Field<double>(sampleheader) == scatter.YValue).ToArray();
+            if (FilteredDataRow.Length == 0) return;
 
             LineRectangleAnnotation annotation = new LineRectangleAnnotation()
         {
@@ -362,7 +364,7 @@ namespace ExcelAddIn1.ViewModel
             var dragZ = chart.PointToValue(chart.SecondaryAxis, new Point(0, fromValue3));
 
             // The gene symbol is preferred; when it is empty the primary key is shown instead.
-            string annotationGene = (string)FilteredDataRow[0][report.GetGeneSymbol()];
+            string annotationGene = FilteredDataRow[0][report.GetGeneSymbol()] as string;
 
             if (string.IsNullOrEmpty(annotationGene))
             {
@@ -429,7 +431,7 @@ namespace ExcelAddIn1.ViewModel
                 var fromValue3 = sfChart.ValueToPoint(sfChart.SecondaryAxis, 0) + 20;
                 var dragZ = sfChart.PointToValue(sfChart.SecondaryAxis, new Point(0, fromValue3));
 
-                matchingGene = (string)FilteredDataRow[0][report.GetGeneSymbol()];
+                matchingGene = FilteredDataRow[0][report.GetGeneSymbol()] as string;
                 if (string.IsNullOrEmpty(matchingGene))
                 {
                     matchingGene = (string)FilteredDataRow[0][report.PrimaryKey];

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using Syncfusion.UI.Xaml.Charts;
 using System.Windows;
@@ -270,9 +271,9 @@ namespace ExcelAddIn1.ViewModel
             string filter = "";
 
             // Up-regulated means log2 fold change at or above foldUp and p strictly below pValue.
-            filter = "([" + compare + "_FC_Log2] >= " + foldUp + ")";
+            filter = "([" + compare + "_FC_Log2] >= " + foldUp.ToString(CultureInfo.InvariantCulture) + ")";
             filter += " AND ";
-            filter += "([" + compare + "_PV] < " + pValue + ")";
+            filter += "([" + compare + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture) + ")";
 
 
             var funded = table.Select(filter);
@@ -298,9 +299,9 @@ namespace ExcelAddIn1.ViewModel
 
             // Down-regulated is the mirror case: log2 fold change at or below foldDn and p below
             // pValue.
-            filter = "([" + compare + "_FC_Log2] <= " + foldDn + ")";
+            filter = "([" + compare + "_FC_Log2] <= " + foldDn.ToString(CultureInfo.InvariantCulture) + ")";
             filter += " AND ";
-            filter += "([" + compare + "_PV] < " + pValue + ")";
+            filter += "([" + compare + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture) + ")";
 
 
             funded = table.Select(filter);
@@ -323,10 +324,10 @@ namespace ExcelAddIn1.ViewModel
 
             // Genes past either fold threshold but not significant go to OtherPoints, both here
             // and in the block after.
-            filter = "([" + compare + "_FC_Log2] >= " + foldUp + ")";
+            filter = "([" + compare + "_FC_Log2] >= " + foldUp.ToString(CultureInfo.InvariantCulture) + ")";
 
             filter += " AND ";
-            filter += "([" + compare + "_PV] > " + pValue + ")";
+            filter += "([" + compare + "_PV] >= " + pValue.ToString(CultureInfo.InvariantCulture) + ")";
 
             funded = table.Select(filter);
 
@@ -346,9 +347,9 @@ namespace ExcelAddIn1.ViewModel
                     );
             }
 
-            filter = "([" + compare + "_FC_Log2] <= " + foldDn + ")";
+            filter = "([" + compare + "_FC_Log2] <= " + foldDn.ToString(CultureInfo.InvariantCulture) + ")";
             filter += " AND ";
-            filter += "([" + compare + "_PV] > " + pValue + ")";
+            filter += "([" + compare + "_PV] >= " + pValue.ToString(CultureInfo.InvariantCulture) + ")";
 
             funded = table.Select(filter);
 
@@ -367,9 +368,9 @@ namespace ExcelAddIn1.ViewModel
             }
 
             // Genes between the two fold thresholds go to OtherPoints whatever their p value.
-            filter = "([" + compare + "_FC_Log2] < " + foldUp + ")";
+            filter = "([" + compare + "_FC_Log2] < " + foldUp.ToString(CultureInfo.InvariantCulture) + ")";
             filter += " AND ";
-            filter += "([" + compare + "_FC_Log2] > " + foldDn + ")";
+            filter += "([" + compare + "_FC_Log2] > " + foldDn.ToString(CultureInfo.InvariantCulture) + ")";
 
             funded = table.Select(filter);
 
@@ -460,7 +461,7 @@ namespace ExcelAddIn1.ViewModel
             var bottomWidth2 = sfChart.ValueToPoint(sfChart.SecondaryAxis, 0) + 20;
             var y2_2 = sfChart.PointToValue(sfChart.SecondaryAxis, new Point(0, bottomWidth2));
             string name = "";
-            name = (string)rows[0][report.GetGeneSymbol()];
+            name = rows[0][report.GetGeneSymbol()] as string;
             // Falls back to the primary key when the gene symbol is empty.
             if (String.IsNullOrEmpty(name))
             {
@@ -501,15 +502,11 @@ namespace ExcelAddIn1.ViewModel
             var foldKey = report.GetHeaderName(compare, BaseReport.HEADERTYPE.Foldchange_Log2);
             var pKey = report.GetHeaderName(compare, BaseReport.HEADERTYPE.pValue);
 
-            // Recovers p from the plotted Y: a Y of 2 gives p = 0.01.
-            double p = Math.Pow(10, -model.YValue);
-
-            // The row is found by exact equality on both stored values. If nothing matches, no
-            // label is added.
-            var filter = $"([{foldKey}] = {model.XValue})" +
-                         $"AND([{pKey}] = {p})";
-
-            var rows = table.Select(filter);
+            // The row is found by the values the point was plotted from (log2 fold change and
+            // -log10 p, computed as Update does), so no text round trip is needed. If nothing
+            // matches, no label is added.
+            var rows = table.AsEnumerable().Where(r => r.Field<double>(foldKey) == model.XValue
+                && -Math.Log10(r.Field<double>(pKey)) == model.YValue).ToArray();
             if (rows.Length == 0) return;
             double y1_Value = model.XValue;
             double x1_Value = model.YValue;
@@ -534,7 +531,7 @@ namespace ExcelAddIn1.ViewModel
             var bottomWidth2 = areaSeries.ValueToPoint(areaSeries.SecondaryAxis, 0) + 20;
             var y2_2 = areaSeries.PointToValue(areaSeries.SecondaryAxis, new Point(0, bottomWidth2));
             string name = "";
-            name = (string)rows[0][report.GetGeneSymbol()];
+            name = rows[0][report.GetGeneSymbol()] as string;
             if (String.IsNullOrEmpty(name))
             {
                 name = (string)rows[0][report.PrimaryKey];
