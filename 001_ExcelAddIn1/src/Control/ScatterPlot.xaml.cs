@@ -65,7 +65,15 @@ namespace ExcelAddIn1.Control
 
             if (saveFileDialog.ShowDialog() == true)
             {
-                Save(this.grid, saveFileDialog.FileName);
+                // A file that cannot be written is reported, and the view is still restored below.
+                try
+                {
+                    Save(this.grid, saveFileDialog.FileName);
+                }
+                catch (Exception excep)
+                {
+                    MessageBox.Show(excep.Message, "ExDEGA");
+                }
             }
 
             viewModel.ScaleValue = scaleValue;

@@ -52,7 +52,15 @@ namespace ExcelAddIn1.Control
             sfd.Filter = "PNG(*.png)|*.png|JPEG(*.jpg,*.jpeg)|*.jpg;*.jpeg|Gif (*.gif)|*.gif|Bitmap(*.bmp)|*.bmp|All files (*.*)|*.*";
             if (sfd.ShowDialog() == true)
             {
-                Save(grid, sfd.FileName);
+                // A file that cannot be written is reported, and the view is still restored below.
+                try
+                {
+                    Save(grid, sfd.FileName);
+                }
+                catch (Exception excep)
+                {
+                    MessageBox.Show(excep.Message, "ExDEGA");
+                }
             }
             viewmodel.ScaleValue = oldScaleValue;
             scrollviewer.ScrollToHorizontalOffset(oldhoffset);

@@ -230,24 +230,32 @@ namespace ExcelAddIn1.Controls
 			};
 			if (System.Windows.Forms.DialogResult.OK == d.ShowDialog())
 			{
-				using (var s = d.OpenFile())
+				// A file that cannot be written (locked or read-only) is reported instead of escaping.
+				try
 				{
-					if (s != null)
+					using (var s = d.OpenFile())
 					{
-						// At 96 DPI one device-independent unit is one pixel, so the 460x320
-						// control gives a 460x320 bitmap. The casts truncate fractional sizes.
-						var width = (int)this.ActualWidth;
-						var height = (int)this.ActualHeight;
+						if (s != null)
+						{
+							// At 96 DPI one device-independent unit is one pixel, so the 460x320
+							// control gives a 460x320 bitmap. The casts truncate fractional sizes.
+							var width = (int)this.ActualWidth;
+							var height = (int)this.ActualHeight;
 
-						var bmp = new System.Windows.Media.Imaging.RenderTargetBitmap(width, height, 96, 96, System.Windows.Media.PixelFormats.Pbgra32);
-						bmp.Render(this);
-						bmp.Freeze();
+							var bmp = new System.Windows.Media.Imaging.RenderTargetBitmap(width, height, 96, 96, System.Windows.Media.PixelFormats.Pbgra32);
+							bmp.Render(this);
+							bmp.Freeze();
 
-						var pngEncoder = new System.Windows.Media.Imaging.PngBitmapEncoder();
-						pngEncoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(bmp));
-						pngEncoder.Save(s);
-						s.Close();
+							var jpegEncoder = new System.Windows.Media.Imaging.JpegBitmapEncoder();
+							jpegEncoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(bmp));
+							jpegEncoder.Save(s);
+							s.Close();
+						}
 					}
+				}
+				catch (System.Exception excep)
+				{
+					MessageBox.Show(excep.Message, "ExDEGA");
 				}
 			}
 		}

@@ -279,35 +279,43 @@ namespace ExcelAddIn1.Controls
 
             // ダイアログを表示する
             if (sfd.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
-                // The stream comes from the dialog's OpenFile, which creates or overwrites the
-                // chosen file.
-                Stream stream;
-                if ((stream = sfd.OpenFile()) != null) {
+                // A file that cannot be written (locked or read-only) is reported instead of escaping.
+                try
+                {
+                    // The stream comes from the dialog's OpenFile, which creates or overwrites the
+                    // chosen file.
+                    Stream stream;
+                    if ((stream = sfd.OpenFile()) != null) {
 
-                    //描画先とするBitmapSourceを作成
-                    var width = (int)this.ActualWidth;
-                    // The casts drop fractions, so a 500.6-wide control gives a 500-pixel-wide
-                    // image.
-                    var height = (int)this.ActualHeight;
-                    // At 96 dpi one device-independent unit is one pixel, so the 500 by 420
-                    // control becomes a 500 by 420 bitmap.
-                    var rtb = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Pbgra32);
+                        //描画先とするBitmapSourceを作成
+                        var width = (int)this.ActualWidth;
+                        // The casts drop fractions, so a 500.6-wide control gives a 500-pixel-wide
+                        // image.
+                        var height = (int)this.ActualHeight;
+                        // At 96 dpi one device-independent unit is one pixel, so the 500 by 420
+                        // control becomes a 500 by 420 bitmap.
+                        var rtb = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Pbgra32);
 
-                    //描画
-                    rtb.Render(this);
-                    // Freezing makes the bitmap read-only before it is handed to the encoder.
-                    rtb.Freeze();
+                        //描画
+                        rtb.Render(this);
+                        // Freezing makes the bitmap read-only before it is handed to the encoder.
+                        rtb.Freeze();
 
-                    //エンコーダの取得
-                    PngBitmapEncoder pbe = new PngBitmapEncoder();
+                        //エンコーダの取得
+                        JpegBitmapEncoder pbe = new JpegBitmapEncoder();
 
-                    //作成したBitmapSourceをエンコーダに渡す
-                    pbe.Frames.Add(BitmapFrame.Create(rtb));
+                        //作成したBitmapSourceをエンコーダに渡す
+                        pbe.Frames.Add(BitmapFrame.Create(rtb));
 
-                    //エンコーダに応じた形式で書き出し
-                    pbe.Save(stream);
-                    // The file is only closed here, after Save has written every byte.
-                    stream.Close();
+                        //エンコーダに応じた形式で書き出し
+                        pbe.Save(stream);
+                        // The file is only closed here, after Save has written every byte.
+                        stream.Close();
+                    }
+                }
+                catch (System.Exception excep)
+                {
+                    MessageBox.Show(excep.Message, "ExDEGA");
                 }
             }
         }
