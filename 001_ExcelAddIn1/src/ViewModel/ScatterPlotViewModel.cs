@@ -336,8 +336,8 @@ namespace ExcelAddIn1.ViewModel
             string sampleheader = report.GetHeaderName(sampleName, BaseReport.HEADERTYPE.NormalizedRC_Log2);
             // The row is found by the same doubles Update plotted, compared as numbers, not as
             // text; when none matches (the comparison was changed without Update), nothing is added.
-            DataRow[] FilteredDataRow = dataTable.AsEnumerable().Where(r => r.Field<double>(controlheader) == scatter.XValue
-                && r.Field<double>(sampleheader) == scatter.YValue).ToArray();
+            DataRow[] FilteredDataRow = dataTable.AsEnumerable().Where(r => r[controlheader] is double x && x == scatter.XValue
+                && r[sampleheader] is double y && y == scatter.YValue).ToArray();
             if (FilteredDataRow.Length == 0) return;
 
             LineRectangleAnnotation annotation = new LineRectangleAnnotation()

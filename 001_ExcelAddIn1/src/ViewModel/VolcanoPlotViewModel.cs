@@ -505,8 +505,8 @@ namespace ExcelAddIn1.ViewModel
             // The row is found by the values the point was plotted from (log2 fold change and
             // -log10 p, computed as Update does), so no text round trip is needed. If nothing
             // matches, no label is added.
-            var rows = table.AsEnumerable().Where(r => r.Field<double>(foldKey) == model.XValue
-                && -Math.Log10(r.Field<double>(pKey)) == model.YValue).ToArray();
+            var rows = table.AsEnumerable().Where(r => r[foldKey] is double x && x == model.XValue
+                && r[pKey] is double pv && -Math.Log10(pv) == model.YValue).ToArray();
             if (rows.Length == 0) return;
             double y1_Value = model.XValue;
             double x1_Value = model.YValue;
