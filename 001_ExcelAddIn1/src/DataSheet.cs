@@ -140,11 +140,10 @@ namespace ExcelAddIn1
             List<string> list = new List<string>();
             try
             {
-                // Each GetKeyDataRange call repeats the Find for the key and for "Gene Symbol". A
-                // missing key makes the access throw, and the catch below then returns an empty
-                // list.
-                startCell = Sheet.Cells[GetKeyDataRange(key).Row + 1, GetKeyDataRange(key).Column];
-                endCell = Sheet.Cells[Sheet.UsedRange.Rows.Count, GetKeyDataRange(key).Column];
+                // Each GetKeyRange call repeats the Find for the key. A missing key makes the
+                // access throw, and the catch below then returns an empty list.
+                startCell = Sheet.Cells[GetKeyRange(key).Row + 1, GetKeyRange(key).Column];
+                endCell = Sheet.Cells[Sheet.UsedRange.Rows.Count, GetKeyRange(key).Column];
                 if (filter)
                 {
                     foreach (Excel.Range item in Sheet.Range[startCell, endCell].Cells.SpecialCells(Excel.XlCellType.xlCellTypeVisible))

@@ -172,7 +172,7 @@ namespace ExcelAddIn1
         /// </summary>
         public static void SetExcelData(Worksheet sheet, DataTable table)
         {
-            if (table != null)
+            if (table != null && table.Rows.Count > 0 && table.Columns.Count > 0)
             {
                 object[,] values = new object[table.Rows.Count, table.Columns.Count];
 
@@ -186,7 +186,7 @@ namespace ExcelAddIn1
                 }
 
                 Microsoft.Office.Interop.Excel.Range range1 = sheet.Cells[1, 1];
-                // An empty table gives Cells[0, 0], which Excel rejects.
+                // An empty table is skipped above: it would give Cells[0, 0], which Excel rejects.
                 Microsoft.Office.Interop.Excel.Range range2 = sheet.Cells[table.Rows.Count, table.Columns.Count];
 
                 Microsoft.Office.Interop.Excel._Worksheet workSheet1 = sheet;
@@ -213,12 +213,12 @@ namespace ExcelAddIn1
 
                 convertedDataTable.Columns.Add(dc);
 
-                // Rows are read from row 1 whatever the used range's start, so an offset used
-                // range shifts the data.
-                Microsoft.Office.Interop.Excel.Range range0 = sheet.Range[dc.ColumnName + "1", dc.ColumnName + range.Rows.Count];
-                Array values = range0.Cells.get_Value(Type.Missing);
+                // The i-th column of the used range, wherever the used range starts. One cell reads
+                // as a single value, not an array.
+                Microsoft.Office.Interop.Excel.Range range0 = sheet.Range[range.Cells[1, i], range.Cells[range.Rows.Count, i]];
+                object values = range0.Cells.get_Value(Type.Missing);
 
-                string[] sv = ConvertToStringArray(values, true);
+                string[] sv = values is Array ? ConvertToStringArray((Array)values, true) : new string[] { Convert.ToString(values) };
                 // The first column creates the rows; later columns fill rows that already exist.
                 if (i == 1)
                 {
@@ -390,11 +390,11 @@ namespace ExcelAddIn1
 
         public static void SetDocumentProperties(Workbook wb, string name, string value)
         {
-            Microsoft.Office.Core.DocumentProperties custProps = wb.BuiltinDocumentProperties;
+            Microsoft.Office.Core.DocumentProperties custProps = wb.CustomDocumentProperties;
 
             try
             {
-                // Writes to the built-in document properties collection; when Add fails the
+                // Writes to the custom document properties collection; when Add fails the
                 // existing entry is overwritten.
                 custProps.Add(name, false, Type.Missing, value, Type.Missing);
             }
@@ -409,14 +409,14 @@ namespace ExcelAddIn1
         /// </summary>
         public static object GetDocumentProperties(Workbook wb, string name)
         {
-            Microsoft.Office.Core.DocumentProperties custProps = wb.BuiltinDocumentProperties;
+            Microsoft.Office.Core.DocumentProperties custProps = wb.CustomDocumentProperties;
             Microsoft.Office.Core.DocumentProperty p = custProps[name];
             return p.Value;
         }
 
         public static void DelDocumentProperties(Workbook wb, string name)
         {
-            Microsoft.Office.Core.DocumentProperties custProps = wb.BuiltinDocumentProperties;
+            Microsoft.Office.Core.DocumentProperties custProps = wb.CustomDocumentProperties;
             Microsoft.Office.Core.DocumentProperty p = custProps[name];
             p.Delete();
         }

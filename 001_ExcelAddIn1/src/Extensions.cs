@@ -25,7 +25,8 @@ namespace ExcelAddIn1
 
 
         /// <summary>
-        /// Gets the STDEV value for a set of double precision numbers
+        /// Gets the STDEV value for a set of double precision numbers: the sample standard
+        /// deviation (n - 1), as Excel's STDEV
         /// </summary>
         /// <param name="doubleList">The set of numbers</param>
         /// <returns>A double precision value</returns>
@@ -38,10 +39,9 @@ namespace ExcelAddIn1
             double sumValue = 0;
             foreach (double d in doubleList)
             {
-                sumValue += (d * d);
+                sumValue += (d - average) * (d - average);
             }
-            var average2 = sumValue / doubleList.Count();
-            return Math.Sqrt(average2 - (average * average));
+            return Math.Sqrt(sumValue / (doubleList.Count() - 1));
             //end of math functions
         }
 

@@ -64,6 +64,7 @@ namespace ExcelAddIn1
       // The table must be built before the GO sheet is deleted below, because the GO flags are
       // read from it.
       DataTable dt = GenerateReportData(sampleList);
+      if(dt == null) return false;
 
       ExcelUtils.SetProperties(oReportSheet, "Company", "lordalor");
       ExcelUtils.SetProperties(oReportSheet, "Version", LastUpdateVersion);
@@ -193,8 +194,8 @@ namespace ExcelAddIn1
         }
       }
 
-      // A failure on any row stops filling, shows the exception, and still returns the rows added
-      // so far.
+      // A failure on any row stops filling, shows the exception and returns null, so Make stores
+      // no partial table and reports failure.
       try
       {
         for (int i = 0; i < geneNameList.Count; i++)
@@ -206,9 +207,11 @@ namespace ExcelAddIn1
           {
             DR[sampleName + "_FC"] = foldchangeDict[sampleName + "_FC"][i];
             // Log2 of the fold change, for example 4 gives 2 and 0.5 gives -1; a fold change of 0
-            // gives negative infinity and a negative one gives NaN.
-            DR[sampleName + "_FC_Log2"] = (float)Math.Log(
+            // gives negative infinity and a negative one gives NaN, which no Decimal holds, so the
+            // cell is left empty (DBNull).
+            float log2 = (float)Math.Log(
               foldchangeDict[sampleName + "_FC"][i], 2);
+            DR[sampleName + "_FC_Log2"] = float.IsInfinity(log2) || float.IsNaN(log2) ? (object)DBNull.Value : log2;
             DR[sampleName + "_PV"] = pvalueDict[sampleName + "_PV"][i];
           }
 
@@ -231,6 +234,7 @@ namespace ExcelAddIn1
       catch (Exception e)
       {
         MessageBox.Show(e.ToString());
+        return null;
       }
 
       return dt;

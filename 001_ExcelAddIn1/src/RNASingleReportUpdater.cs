@@ -61,6 +61,7 @@ namespace ExcelAddIn1
       // The table must be built while the GO sheet still exists, because it is deleted a few lines
       // below.
       DataTable dt = GenerateReportData(sampleList);
+      if(dt == null) return false;
 
       ExcelUtils.SetProperties(oReportSheet, "Company", "lordalor");
       ExcelUtils.SetProperties(oReportSheet, "Version", LastUpdateVersion);
@@ -176,8 +177,8 @@ namespace ExcelAddIn1
         }
       }
 
-      // Any error while filling rows is shown to the user and the partly filled table is still
-      // returned and stored.
+      // Any error while filling rows is shown to the user and null is returned, so Make stores no
+      // partial table and reports failure.
       try
       {
         for (int i = 0; i < geneNameList.Count; i++)
@@ -189,9 +190,10 @@ namespace ExcelAddIn1
           {
             DR[sampleName + "_FC"] = foldchangeDict[sampleName + "_FC"][i];
             // For example, a fold change of 8 gives 3; 0 gives negative infinity and negative
-            // values give NaN.
-            DR[sampleName + "_FC_Log2"] = (float)Math.Log(
+            // values give NaN, which no Decimal holds, so the cell is left empty (DBNull).
+            float log2 = (float)Math.Log(
               foldchangeDict[sampleName + "_FC"][i], 2);
+            DR[sampleName + "_FC_Log2"] = float.IsInfinity(log2) || float.IsNaN(log2) ? (object)DBNull.Value : log2;
           }
 
           foreach (string sampleName in anovaSampleList)
@@ -213,6 +215,7 @@ namespace ExcelAddIn1
       catch (Exception e)
       {
         MessageBox.Show(e.ToString());
+        return null;
       }
 
       return dt;

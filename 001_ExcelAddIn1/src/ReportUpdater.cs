@@ -94,11 +94,13 @@ namespace ExcelAddIn1
                 oRange = (Excel.Range)sheet.Cells[oRangeStart.Row + 1, oRangeStart.Column + i];
 
                 name = oRange.Value == null ? "" : oRange.Value.ToString();
+                if (System.Runtime.InteropServices.Marshal.IsComObject(oRange)) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRange); }
                 if (!names.Contains(name))
                 {
                     names.Add(name);
                 }
             }
+            if (System.Runtime.InteropServices.Marshal.IsComObject(oRangeStart)) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRangeStart); }
             return names;
         }
 

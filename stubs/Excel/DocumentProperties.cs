@@ -9,9 +9,11 @@ namespace Microsoft.Office.Core
     public class DocumentProperties : IEnumerable
     {
         private readonly List<DocumentProperty> list = new List<DocumentProperty>();
+        private readonly bool builtIn;
 
-        internal DocumentProperties()
+        internal DocumentProperties(bool builtIn)
         {
+            this.builtIn = builtIn;
         }
 
         public int Count
@@ -46,10 +48,15 @@ namespace Microsoft.Office.Core
         }
 
         /// <summary>
-        /// Throws when a property with this name exists already.
+        /// Throws when a property with this name exists already, and on the built-in collection,
+        /// to which no property can be added.
         /// </summary>
         public DocumentProperty Add(string Name, bool LinkToContent, object Type = null, object Value = null, object LinkSource = null)
         {
+            if (builtIn)
+            {
+                throw Errors.Failed("DocumentProperties.Add", "no property can be added to the built-in properties");
+            }
             if (Get(Name) != null)
             {
                 throw Errors.Failed("DocumentProperties.Add", "a property named " + Name + " exists");

@@ -12,7 +12,8 @@ namespace Microsoft.Office.Interop.Excel
             Name = name;
             FullName = fullName;
             Worksheets = new Sheets(this);
-            BuiltinDocumentProperties = new DocumentProperties();
+            BuiltinDocumentProperties = new DocumentProperties(true);
+            CustomDocumentProperties = new DocumentProperties(false);
         }
 
         public string Name { get; }
@@ -27,6 +28,8 @@ namespace Microsoft.Office.Interop.Excel
         public Worksheet ActiveSheet { get; internal set; }
 
         public DocumentProperties BuiltinDocumentProperties { get; }
+
+        public DocumentProperties CustomDocumentProperties { get; }
 
         /// <summary>
         /// Makes this the active workbook and raises Application.WorkbookActivate (not when it is

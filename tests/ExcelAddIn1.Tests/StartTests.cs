@@ -111,6 +111,69 @@ namespace ExcelAddIn1.Tests
             Assert.Equal(7.2, Convert.ToDouble(egfr["A_NRC_Log2"]), 4);
         }
 
+        [Theory]
+        [InlineData("Single", "\tFold change\tNormalized RC(log2)\t\nGene Symbol\tB/A\tA\tB\nTP53\t2.5\t5.1\t6.4\nNOEXP\t0\t7.2\t0\nEGFR\t0.5\t7.2\t5.5\n")]
+        [InlineData("Repeat", "\tFold change\tp-value\tAverage of Normalized RC(log2)\t\nGene Symbol\tB/A\tB/A\tA\tB\nTP53\t2.5\t0.01\t5.1\t6.4\nNOEXP\t0\t0.02\t7.2\t0\nEGFR\t0.5\t0.03\t7.2\t5.5\n")]
+        public void AnOldReportWithAZeroFoldChangeKeepsEveryGeneAndLeavesItsLog2Empty(string analysis, string sheet)
+        {
+            BaseReport report = TestReports.OpenReport(TestReports.Write(TestReports.Header("1", "RNA", analysis) + sheet));
+
+            Assert.Equal("2.0", report.Info.Version);
+            Assert.Equal(new[] { "TP53", "NOEXP", "EGFR" }, report.GetDataTable().AsEnumerable().Select(r => (string)r["Gene Symbol"]));
+            Assert.Equal(DBNull.Value, report.GetDataTable().Rows[1]["B/A_FC_Log2"]);
+            Assert.Equal(-1, Convert.ToDouble(report.GetDataTable().Rows[2]["B/A_FC_Log2"]), 4);
+        }
+
+        private static Microsoft.Office.Interop.Excel.Workbook Workbook(string text)
+        {
+            return new Microsoft.Office.Interop.Excel.Application().Workbooks.Open(TestReports.Write(text));
+        }
+
+        [Fact]
+        public void ASheetsKeyDataStartsRightBelowTheKeyHeader()
+        {
+            DataSheet sheet = new DataSheet(Workbook("[sheet] GO\n\t\t\nID\tGene Symbol\tNote\ng1\tTP53\tx\ng2\tEGFR\ty\n").Worksheets[1]);
+
+            Assert.Equal(new[] { "TP53", "EGFR" }, sheet.GetKeyData("Gene Symbol", false));
+            Assert.Equal(new[] { "x", "y" }, sheet.GetKeyData("Note", false));
+        }
+
+        [Fact]
+        public void ACustomDocumentPropertyIsStoredReadAndDeleted()
+        {
+            Microsoft.Office.Interop.Excel.Workbook wb = Workbook("[sheet] Report\nGene Symbol\n");
+
+            ExcelUtils.SetDocumentProperties(wb, "ReportNote", "first");
+            ExcelUtils.SetDocumentProperties(wb, "ReportNote", "second");
+            Assert.Equal("second", ExcelUtils.GetDocumentProperties(wb, "ReportNote"));
+            ExcelUtils.DelDocumentProperties(wb, "ReportNote");
+            Assert.Empty(wb.CustomDocumentProperties.Cast<object>());
+        }
+
+        [Fact]
+        public void STDEVIsTheSampleStandardDeviationAsInExcel()
+        {
+            Assert.Equal(Math.Sqrt(32.0 / 7), new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }.STDEV(), 10);
+            Assert.Equal(0, new[] { 0.1, 0.1, 0.1 }.STDEV(), 10);
+        }
+
+        [Fact]
+        public void AnEmptyTableWritesNothing()
+        {
+            Microsoft.Office.Interop.Excel.Worksheet sheet = Workbook("[sheet] Data\nkept\n").Worksheets[1];
+
+            ExcelUtils.SetExcelData(sheet, new DataTable());
+            Assert.Equal("kept", (string)sheet.Cells[1, 1].Value2);
+        }
+
+        [Fact]
+        public void ASheetOfOneRowIsReadAsOneRow()
+        {
+            DataTable table = ExcelUtils.GetExcelData(Workbook("[sheet] Data\nGene Symbol\tB/A\n").Worksheets[1]);
+
+            Assert.Equal(new object[] { "Gene Symbol", "B/A" }, table.Rows.Cast<DataRow>().Single().ItemArray);
+        }
+
         [Fact]
         public void ChangedDataIsSavedAsTheReportReadsItBack()
         {
