@@ -75,5 +75,71 @@ namespace ExcelAddIn1.Tests
             Assert.Equal(new[] { "BRCA1" }, apoptosis.DownGenes);
             Assert.Equal(100.0 / 3, apoptosis.UpPercent, 4);
         }
+
+        [Fact]
+        public void TheGeneCategoryGraphWritesItsThresholdsInTheInvariantCulture()
+        {
+            TestReports.OpenReport(TestReports.Sample("RNARepeat_1.txt"));
+            DataFilterViewModel filter = new DataFilterViewModel();
+            filter.pValue = 0.05f;
+            filter.CompareItems.Single(c => c.Name == "B/A").IsSelected = true;
+
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            GeneCategoryPlotViewModel graph;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                graph = new GeneCategoryPlotViewModel();
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Equal(new[] { "BRCA1" }, graph.SalesCollection.Single().DownGenes);
+        }
+
+        [Fact]
+        public void TheGeneCategoryGraphCountsNoGenesWhenNoneAreFound()
+        {
+            TestReports.OpenReport(TestReports.Sample("RNARepeat_1.txt"));
+            DataFilterViewModel filter = new DataFilterViewModel();
+            filter.FoldValue = 10f;
+            filter.CompareItems.Single(c => c.Name == "B/A").IsSelected = true;
+
+            GeneCategoryPlotViewModel.Sales apoptosis = new GeneCategoryPlotViewModel().SalesCollection.Single();
+
+            Assert.Equal(0.0, apoptosis.Up);
+            Assert.Equal(0.0, apoptosis.Down);
+        }
+
+        [Fact]
+        public void TheGeneCategoryGraphKeepsItsAxisWithAnEmptyGeneGroup()
+        {
+            string text = System.IO.File.ReadAllText(TestReports.Sample("RNARepeat_1.txt"))
+                .Replace("@QuickGos=Apoptosis", "@QuickGos=Apoptosis,Empty")
+                .Replace("Gene Symbol\tApoptosis", "Gene Symbol\tApoptosis\tEmpty");
+            TestReports.OpenReport(TestReports.Write(text));
+            DataFilterViewModel filter = new DataFilterViewModel();
+            filter.pValue = 0.05f;
+            filter.CompareItems.Single(c => c.Name == "B/A").IsSelected = true;
+
+            GeneCategoryPlotViewModel graph = new GeneCategoryPlotViewModel();
+
+            Assert.Equal(34f, graph.YMaximum);
+            Assert.Equal(0.0, graph.SalesCollection.Single(s => s.Category == "Empty").UpPercent);
+        }
+
+        [Fact]
+        public void TheGeneSearchTellsItsViewWhenTheSearchTextChanges()
+        {
+            GeneSearchViewModel search = new GeneSearchViewModel();
+            string changed = null;
+            search.PropertyChanged += (sender, e) => changed = e.PropertyName;
+
+            search.KeySearch = string.Empty;
+
+            Assert.Equal("KeySearch", changed);
+        }
     }
 }

@@ -24,7 +24,9 @@ namespace ExcelAddIn1.Controls
 
             DataContext = this;
 
-            ExDEGAEventManager.UpdateGeneGroupEvent += OnUpdateGeneGroup;
+            // Subscribed only while shown, so a closed control is released and not refreshed.
+            Loaded += (s, e) => ExDEGAEventManager.UpdateGeneGroupEvent += OnUpdateGeneGroup;
+            Unloaded += (s, e) => ExDEGAEventManager.UpdateGeneGroupEvent -= OnUpdateGeneGroup;
         }
 
         public void SetMode(Mode mode)

@@ -62,7 +62,7 @@ namespace ExcelAddIn1.TaskPane
                 report.RemoveAllSelectGeneGroup();
             }
             IReportController controller = this.report as IReportController;
-            controller.Update(FoldType.Both);
+            controller?.Update(FoldType.Both);
         }
         /// <summary> 
         /// 使用中のリソースをすべてクリーンアップします。

@@ -29,7 +29,7 @@ namespace ExcelAddIn1.ViewModel
             }
         }
 
-        public ObservableCollection<ElementModel> CompareItems { get; set; }
+        public ObservableCollection<ElementModel> CompareItems { get; set; } = new ObservableCollection<ElementModel>();
         
         private bool isSelectAll = false;
         public bool IsSelectAll
@@ -201,7 +201,7 @@ namespace ExcelAddIn1.ViewModel
             }
             catch (Exception ex)
             {
-
+                System.Windows.Forms.MessageBox.Show(ex.Message);
             }
         }
 

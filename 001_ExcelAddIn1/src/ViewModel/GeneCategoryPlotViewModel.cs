@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Security.Cryptography;
 using Syncfusion.UI.Xaml.Charts;
@@ -49,7 +50,9 @@ namespace ExcelAddIn1.ViewModel
                 this.Data = new List<Model>();
                 BaseReport report = Globals.ExDEGAAddIn.CurrentReport;
                 // 1. Find from query 
-                DataTable dt = report.GetDataTable().AsEnumerable().Where(r => report.UserInfo.FindIDS.Contains(r[report.PrimaryKey])).CopyToDataTable(); // 1. SubSet
+                // Copied into an empty copy of the table, so no found row gives an empty subset.
+                DataTable dt = report.GetDataTable().Clone();
+                report.GetDataTable().AsEnumerable().Where(r => report.UserInfo.FindIDS.Contains(r[report.PrimaryKey])).CopyToDataTable(dt, LoadOption.OverwriteChanges); // 1. SubSet
 
                 float FV = report.UserInfo.FoldValue;
                 float FVL = 1.0f / report.UserInfo.FoldValue;
@@ -67,7 +70,7 @@ namespace ExcelAddIn1.ViewModel
                     }
                     // An "up" gene must pass the fold threshold in every filtered comparison,
                     // because the terms are joined with AND.
-                    FilterString += "([" + sample + "_FC] > " + FV + ")";
+                    FilterString += "([" + sample + "_FC] > " + FV.ToString(CultureInfo.InvariantCulture) + ")";
                 }
 
                 // With no filter samples the expression is empty, and Select then returns every
@@ -84,7 +87,7 @@ namespace ExcelAddIn1.ViewModel
                     }
                     // A "down" gene must be below 1/FV in every filtered comparison, e.g. below
                     // 0.5 when the fold value is 2.
-                    FilterString += "([" + sample + "_FC] < " + FVL + ")";
+                    FilterString += "([" + sample + "_FC] < " + FVL.ToString(CultureInfo.InvariantCulture) + ")";
                 }
 
                 dr = dt.Select(FilterString);
@@ -103,9 +106,9 @@ namespace ExcelAddIn1.ViewModel
                     result = up.Union(down).ToList();
 
                     // Percentages are taken of the category's gene count, e.g. 3 up out of 60
-                    // gives 5. An empty category divides by zero and gives NaN.
-                    float upPercent = (float)up.Count() / (float)totalSelectedGene.Count() * 100.0f;
-                    float downPercent = (float)down.Count() / (float)totalSelectedGene.Count() * 100.0f;
+                    // gives 5. An empty category has no significant genes, so 0.
+                    float upPercent = totalSelectedGene.Count == 0 ? 0 : (float)up.Count() / (float)totalSelectedGene.Count() * 100.0f;
+                    float downPercent = totalSelectedGene.Count == 0 ? 0 : (float)down.Count() / (float)totalSelectedGene.Count() * 100.0f;
                     mostUp = Math.Max(upPercent, mostUp);
                     mostUp = Math.Max(downPercent, mostUp);
 
@@ -121,7 +124,7 @@ namespace ExcelAddIn1.ViewModel
                     });
 
                     // This is a fraction, not a percent, e.g. (3 + 2) / 60 gives about 0.083.
-                    float percent = (float)((float)up.Count() + (float)down.Count()) / totalSelectedGene.Count();
+                    float percent = totalSelectedGene.Count == 0 ? 0 : (float)((float)up.Count() + (float)down.Count()) / totalSelectedGene.Count();
 
                     this.Data.Add(new Model()
                     {
@@ -141,7 +144,7 @@ namespace ExcelAddIn1.ViewModel
             }
             catch (Exception ex)
             {
-
+                System.Windows.Forms.MessageBox.Show(ex.Message);
             }
         }
 

@@ -25,7 +25,7 @@ namespace ExcelAddIn1.ViewModel
             }
         }
 
-        private ObservableCollection<ElementModel> gridItems;
+        private ObservableCollection<ElementModel> gridItems = new ObservableCollection<ElementModel>();
         public ObservableCollection<ElementModel> GridItems
         {
             get
@@ -79,7 +79,7 @@ namespace ExcelAddIn1.ViewModel
             }
             catch (Exception ex)
             {
-
+                System.Windows.Forms.MessageBox.Show(ex.Message);
             }
 
         }
@@ -241,11 +241,12 @@ namespace ExcelAddIn1.ViewModel
 
         /// <summary>
         /// Leaves only the named category selected. Each matching row's setter runs Filter. A name
-        /// that is not in the grid leaves nothing selected.
+        /// that is not in the grid leaves nothing selected, and the filter is re-applied for that.
         /// </summary>
         public void Select(string name)
         {
             this.UnSelectAll();
+            if (!GridItems.Any(item => item.Name == name)) Filter();
 
             foreach (ElementModel model in GridItems)
             {

@@ -83,18 +83,17 @@ namespace ExcelAddIn1.ViewModel
             {
                 if (i != (totalCnt - 1))
                 {
-                    filterString = filterString + "[" + report.GetHeaderName(Conditions[i].SampleName, BaseReport.HEADERTYPE.NormalizedRC_Log2) + "]" + Conditions[i].Pattern;
-                    filterString = filterString + "[" + report.GetHeaderName(Conditions[i + 1].SampleName, BaseReport.HEADERTYPE.NormalizedRC_Log2) + "]";
+                    filterString = filterString + "[" + report.GetHeaderName(Conditions[i].SampleName, BaseReport.HEADERTYPE.NormalizedRC_Log2).Replace("]", "\\]") + "]" + Conditions[i].Pattern;
+                    filterString = filterString + "[" + report.GetHeaderName(Conditions[i + 1].SampleName, BaseReport.HEADERTYPE.NormalizedRC_Log2).Replace("]", "\\]") + "]";
                     filterString = filterString + " AND ";
                 }                
                 else
                 {
-                    filterString = filterString + "[" + report.GetHeaderName(Conditions[i].SampleName, BaseReport.HEADERTYPE.NormalizedRC_Log2) + "]" + Conditions[i].Pattern;
-                    filterString = filterString + "[" + report.GetHeaderName(Conditions[i + 1].SampleName, BaseReport.HEADERTYPE.NormalizedRC_Log2) + "]";
+                    filterString = filterString + "[" + report.GetHeaderName(Conditions[i].SampleName, BaseReport.HEADERTYPE.NormalizedRC_Log2).Replace("]", "\\]") + "]" + Conditions[i].Pattern;
+                    filterString = filterString + "[" + report.GetHeaderName(Conditions[i + 1].SampleName, BaseReport.HEADERTYPE.NormalizedRC_Log2).Replace("]", "\\]") + "]";
                 }                    
             }
-            // Sample names are placed inside brackets unescaped, so a name containing ']' breaks
-            // the expression.
+            // A ']' in a sample name is escaped, so it stays inside its brackets.
             System.Data.DataRow[] dr = dt.Select(filterString);
             List<string> keyList = dr.AsEnumerable().Select(r => r.Field<string>(report.PrimaryKey)).ToList();
             report.FilterWithKey(keyList.ToArray(), true);

@@ -77,18 +77,17 @@ namespace ExcelAddIn1.ViewModel
             {
                 if (i != (totalCnt - 1))
                 {
-                    filterString = filterString + "[" + Conditions[i].SampleName + "_Avg_NRC_Log2]" + Conditions[i].Pattern;
-                    filterString = filterString + "[" + Conditions[i + 1].SampleName + "_Avg_NRC_Log2]";
+                    filterString = filterString + "[" + Conditions[i].SampleName.Replace("]", "\\]") + "_Avg_NRC_Log2]" + Conditions[i].Pattern;
+                    filterString = filterString + "[" + Conditions[i + 1].SampleName.Replace("]", "\\]") + "_Avg_NRC_Log2]";
                     filterString = filterString + " AND ";
                 }
                 else
                 {
-                    filterString = filterString + "[" + Conditions[i].SampleName + "_Avg_NRC_Log2]" + Conditions[i].Pattern;
-                    filterString = filterString + "[" + Conditions[i + 1].SampleName + "_Avg_NRC_Log2]";
+                    filterString = filterString + "[" + Conditions[i].SampleName.Replace("]", "\\]") + "_Avg_NRC_Log2]" + Conditions[i].Pattern;
+                    filterString = filterString + "[" + Conditions[i + 1].SampleName.Replace("]", "\\]") + "_Avg_NRC_Log2]";
                 }
             }
-            // Sample names are placed inside brackets unescaped, so a name containing ']' breaks
-            // the expression.
+            // A ']' in a sample name is escaped, so it stays inside its brackets.
             System.Data.DataRow[] dr = dt.Select(filterString);
             List<string> keyList = dr.AsEnumerable().Select(r => r.Field<string>(report.PrimaryKey)).ToList();
             report.FilterWithKey(keyList.ToArray(), true);

@@ -43,9 +43,14 @@ namespace ExcelAddIn1.ViewModel
                 Globals.ExDEGAAddIn.Application.ScreenUpdating = false;
                 // All rows are shown first so Find can reach cells hidden by an earlier filter.
                 report.FilterAllData(true);
-                // With no match, Find returns null. The next line then throws, and the catch
-                // reports that nothing matched.
-                resultRange = report.Sheet.UsedRange.Find(KeySearch, Missing.Value, Missing.Value, Excel.XlLookAt.xlPart, Missing.Value, Excel.XlSearchDirection.xlNext, Missing.Value, Missing.Value, Missing.Value);
+                // With no match, Find returns null, and the search reports that nothing matched.
+                LastRange = report.Sheet.UsedRange;
+                resultRange = LastRange.Find(KeySearch, Missing.Value, Missing.Value, Excel.XlLookAt.xlPart, Missing.Value, Excel.XlSearchDirection.xlNext, Missing.Value, Missing.Value, Missing.Value);
+                if (resultRange == null)
+                {
+                    System.Windows.MessageBox.Show("매치되는 데이터가 없습니다.");
+                    return;
+                }
                 List<int> rows = new List<int>();
                 string LastAddress = resultRange.get_Address(Missing.Value, Missing.Value, Excel.XlReferenceStyle.xlA1, Missing.Value, Missing.Value);
                 do
@@ -56,7 +61,12 @@ namespace ExcelAddIn1.ViewModel
                     {
                         rows.Add(resultRange.Row - 2);
                     }
-                    resultRange = report.Sheet.UsedRange.FindNext(resultRange);  
+                    Excel.Range nextRange = LastRange.FindNext(resultRange);
+                    if (Marshal.IsComObject(resultRange))
+                    {
+                        Marshal.ReleaseComObject(resultRange);
+                    }
+                    resultRange = nextRange;
                 }
                 while (resultRange.get_Address(Missing.Value, Missing.Value, Excel.XlReferenceStyle.xlA1, Missing.Value, Missing.Value) != LastAddress);
                 MessageBoxResult decision = System.Windows.MessageBox.Show("Match Count: " + rows.Count, "찾기 결과", MessageBoxButton.YesNo);
@@ -79,7 +89,7 @@ namespace ExcelAddIn1.ViewModel
             }
             catch(Exception e)
             {
-                System.Windows.MessageBox.Show("매치되는 데이터가 없습니다.");
+                System.Windows.MessageBox.Show(e.Message);
             }
             finally
             {
@@ -101,8 +111,8 @@ namespace ExcelAddIn1.ViewModel
         {
             this.KeySearch = string.Empty;
             IReportController controller = Globals.ExDEGAAddIn.CurrentReport as IReportController;
-            // Throws if the current report does not implement IReportController.
-            controller.Update(FoldType.Both);
+            // Does nothing when no report is open.
+            controller?.Update(FoldType.Both);
         }
     }
 }

@@ -349,7 +349,7 @@ namespace ExcelAddIn1.ViewModel
         {
             get;
             set;
-        }
+        } = new ObservableCollection<ElementModel>();
 
         public bool IsSelectAll
         {
@@ -475,8 +475,9 @@ namespace ExcelAddIn1.ViewModel
 
                 PopulateCompares();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                System.Windows.Forms.MessageBox.Show(e.Message);
             }
         }
 
@@ -671,7 +672,8 @@ namespace ExcelAddIn1.ViewModel
                 for (int col = 0; col < colcount; col++)
                 {
                     readcount = Math.Log10(Math.Pow(2, (double)selected.Rows[row][col]));
-                    selected.Rows[row][col] = (readcount - avg) / sd;
+                    // A row with no spread (one sample, or equal values) has a z-score of 0.
+                    selected.Rows[row][col] = sd > 0 ? (readcount - avg) / sd : 0;
                 }
             }
         }
