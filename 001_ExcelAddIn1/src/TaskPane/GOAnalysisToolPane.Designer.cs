@@ -24,7 +24,7 @@ namespace ExcelAddIn1.TaskPane
 
         internal void UnSelectSample()
         {
-            Globals.ExDEGAAddIn.CurrentReport.UserInfo.DataFilterViewModel?.UnSelectAll();
+            Globals.ExDEGAAddIn.CurrentReport?.UserInfo.DataFilterViewModel?.UnSelectAll();
         }
         /// <summary> 
         /// 使用中のリソースをすべてクリーンアップします。
