@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using ExcelAddIn1;
 using Xunit;
 
@@ -21,6 +23,29 @@ namespace ExcelAddIn1.Tests
 
             Assert.Equal(new[] { "g1", "g2", "g4", "g5" }, TestReports.VisibleKeys(report));
             Assert.Equal(new[] { "g1", "g2", "g4", "g5" }, report.UserInfo.FindIDS.OrderBy(id => id));
+        }
+
+        [Fact]
+        public void ASignificanceFilterReadsFractionalThresholdsUnderACommaDecimalCulture()
+        {
+            string[] headers = { "ID", "Gene Symbol", "B/A_FC", "B/A_FC_Log2", "A_Flags", "B_Flags", "A_NData_Log2", "B_NData_Log2" };
+            BaseReport report = TestReports.OpenReport(TestReports.ColumnReport("3.0", "Array_Antibody", "Single", new[] { "B/A" }, headers,
+                new object[] { "p1", "TP53", 2.5, 1.32, 0, 0, 5.1, 6.4 },
+                new object[] { "p2", "EGFR", 1.2, 0.26, 0, 0, 7.2, 5.5 },
+                new object[] { "p3", "MYC", 0.4, -1.32, 0, 0, 0.2, 0.3 },
+                new object[] { "p4", "ACTB", 0.4, -1.32, 0, 0, 3.0, 2.5 }));
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                report.Filter(report.GetSignificantExpression("B/A", 1.5f, 0.6667f, 0.5f, float.NaN, FoldType.Both));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Equal(new[] { "p1", "p4" }, TestReports.VisibleKeys(report));
         }
 
         [Fact]

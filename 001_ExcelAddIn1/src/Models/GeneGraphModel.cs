@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace ExcelAddIn1.Models
 {
@@ -29,7 +30,7 @@ namespace ExcelAddIn1.Models
 
         /// <summary>
         /// "name|value,name|value,…" gives one pair per entry; the empty string of an unknown key
-        /// gives none. The report writes the numbers in the current culture, so they are read so.
+        /// gives none. The report writes the numbers in the invariant culture, so they are read so.
         /// </summary>
         public static List<GeneGraphValue> ParseExpressionValue(string text)
         {
@@ -40,7 +41,7 @@ namespace ExcelAddIn1.Models
             foreach (string item in text.Split(','))
             {
                 string[] pair = item.Split('|');
-                values.Add(new GeneGraphValue(pair[0], double.Parse(pair[1])));
+                values.Add(new GeneGraphValue(pair[0], double.Parse(pair[1], CultureInfo.InvariantCulture)));
             }
             return values;
         }
@@ -57,7 +58,7 @@ namespace ExcelAddIn1.Models
             string[] items = text.Split(',');
             for (int i = 0; i < items.Length; i++)
             {
-                values.Add(new GeneGraphValue(compares[i], double.Parse(items[i])));
+                values.Add(new GeneGraphValue(compares[i], double.Parse(items[i], CultureInfo.InvariantCulture)));
             }
             return values;
         }

@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -74,6 +75,7 @@ namespace ExcelAddIn1.Reports.Version1
             }
             catch (Exception)
             {
+                table.Columns.Remove(name);
                 QuickGos.Remove(name);
                 MessageBox.Show("QuickGO 추가에 실패 했습니다.");
                 return false;
@@ -103,21 +105,21 @@ namespace ExcelAddIn1.Reports.Version1
 
             if (foldType == FoldType.Both)
             {
-                expression += "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                expression += "([" + sample + "_FC] > " + upfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                expression += "([" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
 
             expression += " AND (";
-            expression += "[" + control + "_NRC_Log2] > " + normalizedRC;
+            expression += "[" + control + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + external + "_NRC_Log2] > " + normalizedRC;
+            expression += "[" + external + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             return "(" + expression + ")";

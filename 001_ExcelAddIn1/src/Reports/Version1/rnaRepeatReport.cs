@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -67,7 +68,7 @@ namespace ExcelAddIn1.Reports.Version1
         /// Builds a DataTable.Select filter string. The filter keeps a gene if its fold change
         /// passes, either its control or its external sample averages more than normalizedRC log2
         /// reads, and its p-value passes when one is given. Floats are concatenated with the
-        /// current culture's formatting.
+        /// invariant culture's formatting.
         /// </summary>
         public override string GetSignificantExpression(string sample, float upfold, float dnfold, float normalizedRC, float pValue, FoldType foldType)
         {
@@ -81,29 +82,29 @@ namespace ExcelAddIn1.Reports.Version1
             // " AND".
             if (foldType == FoldType.Both)
             {
-                expression += "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                expression += "([" + sample + "_FC] > " + upfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                expression += "([" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
 
             // The read-count test uses OR. A gene expressed in only one of the two compared
             // samples still passes.
             expression += " AND (";
-            expression += "[" + control + "_Avg_NRC_Log2] > " + normalizedRC;
+            expression += "[" + control + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + external + "_Avg_NRC_Log2] > " + normalizedRC;
+            expression += "[" + external + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             // A NaN pValue drops the p-value clause entirely.
             if (!float.IsNaN(pValue))
             {
-                expression += " AND [" + sample + "_PV" + "] < " + pValue;
+                expression += " AND [" + sample + "_PV" + "] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
 
             return "(" + expression + ")";
@@ -153,18 +154,18 @@ namespace ExcelAddIn1.Reports.Version1
                 condition += " AND ";
             }
 
-            condition += "[" + sample + "_FC] > " + upFoldchange;
+            condition += "[" + sample + "_FC] > " + upFoldchange.ToString(CultureInfo.InvariantCulture);
             condition += " AND (";
-            condition += "[" + control + "_Avg_NRC_Log2] > " + normalizedRC;
+            condition += "[" + control + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             condition += " OR ";
-            condition += "[" + external + "_Avg_NRC_Log2] > " + normalizedRC;
+            condition += "[" + external + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             condition += ")";
 
             // The p-value clause is added only when the resolved pv is not NaN. This holds whether
             // pv came from p3 or from the stored pValue.
             if (false == float.IsNaN(pv))
             {
-                condition += " AND [" + sample + "_PV] < " + pv;
+                condition += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
 
             return "(" + condition + ")";
@@ -191,16 +192,16 @@ namespace ExcelAddIn1.Reports.Version1
                 condition += " AND ";
             }
 
-            condition += "[" + sample + "_FC] < " + dnFoldchange;
+            condition += "[" + sample + "_FC] < " + dnFoldchange.ToString(CultureInfo.InvariantCulture);
             condition += " AND (";
-            condition += "[" + control + "_Avg_NRC_Log2] > " + normalizedRC;
+            condition += "[" + control + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             condition += " OR ";
-            condition += "[" + external + "_Avg_NRC_Log2] > " + normalizedRC;
+            condition += "[" + external + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             condition += ")";
 
             if (false == float.IsNaN(pv))
             {
-                condition += " AND [" + sample + "_PV] < " + pv;
+                condition += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
 
             return "(" + condition + ")";
@@ -217,16 +218,16 @@ namespace ExcelAddIn1.Reports.Version1
             string control = GetControlName(sample);
             string external = GetExternalName(sample);
 
-            condition  = "[" + sample + "_FC_Log2] > " + fvlog2;
+            condition  = "[" + sample + "_FC_Log2] > " + fvlog2.ToString(CultureInfo.InvariantCulture);
             condition += "AND (";
-            condition += "[" + control + "_Avg_NRC_Log2] > " + normalizedRC;
+            condition += "[" + control + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             condition += " OR ";
-            condition += "[" + external + "_Avg_NRC_Log2] > " + normalizedRC;
+            condition += "[" + external + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             condition += ")";
 
             if (false == float.IsNaN(pValue))
             {
-                condition += " AND [" + sample + "_PV" + "] < " + pValue;
+                condition += " AND [" + sample + "_PV" + "] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
 
             return condition;
@@ -243,16 +244,16 @@ namespace ExcelAddIn1.Reports.Version1
             string control = GetControlName(sample);
             string external = GetExternalName(sample);
 
-            condition  = "[" + sample + "_FC_Log2] < " + fvlog2;
+            condition  = "[" + sample + "_FC_Log2] < " + fvlog2.ToString(CultureInfo.InvariantCulture);
             condition += "AND (";
-            condition += "[" + control + "_Avg_NRC_Log2] > " + normalizedRC;
+            condition += "[" + control + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             condition += " OR ";
-            condition += "[" + external + "_Avg_NRC_Log2] > " + normalizedRC;
+            condition += "[" + external + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             condition += ")";
 
             if (false == float.IsNaN(pValue))
             {
-                condition += " AND [" + sample + "_PV" + "] < " + pValue;
+                condition += " AND [" + sample + "_PV" + "] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
 
             return condition;
@@ -305,13 +306,13 @@ namespace ExcelAddIn1.Reports.Version1
                 List<float> list = new List<float>();
                 foreach (var sample in compareList)
                 {
-                    // Unboxing to double requires every _FC cell to hold a double. A DBNull cell
-                    // throws InvalidCastException.
-                    double temp = (double)resultRow[sample + "_FC"];
+                    // Unboxing to double requires every _FC_Log2 cell to hold a double. A DBNull
+                    // cell throws InvalidCastException.
+                    double temp = (double)resultRow[sample + "_FC_Log2"];
                     list.Add((float)temp);
                 }
                 // Values are comma-joined in compareList order, e.g. "1.5,0.4" for two samples.
-                return string.Join(",", list.ToArray());
+                return string.Join(",", list.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
 
             return string.Empty;
@@ -355,7 +356,7 @@ namespace ExcelAddIn1.Reports.Version1
                 foreach (var sampleName in sampleSet)
                 {
                     double temp = (double)resultRow[sampleName + "_Avg_NRC_Log2"];
-                    list.Add(sampleName + "|" + temp);
+                    list.Add(sampleName + "|" + temp.ToString(CultureInfo.InvariantCulture));
                 }
                 return string.Join(",", list.ToArray());
             }

@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 
 namespace ExcelAddIn1.Reports.Version1
@@ -84,22 +85,22 @@ namespace ExcelAddIn1.Reports.Version1
             // starting with " AND".
             if (foldType == FoldType.Both)
             {
-                expression += "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                expression += "([" + sample + "_FC] > " + upfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                expression += "([" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
 
             // A gene passes if either the control or the external sample exceeds normalizedRC.
             expression += " AND (";
-            expression += "[" + control + "_NRC_Log2] > " + normalizedRC;
+            expression += "[" + control + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + external + "_NRC_Log2] > " + normalizedRC;
+            expression += "[" + external + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             return "(" + expression + ")";
@@ -141,11 +142,11 @@ namespace ExcelAddIn1.Reports.Version1
                 condition += " AND ";
             }
 
-            condition += "[" + sample + "_FC] > " + upFoldchange;
+            condition += "[" + sample + "_FC] > " + upFoldchange.ToString(CultureInfo.InvariantCulture);
             condition += " AND (";
-            condition += "[" + control + "_NRC_Log2] > " + normalizedRC;
+            condition += "[" + control + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             condition += " OR ";
-            condition += "[" + external + "_NRC_Log2] > " + normalizedRC;
+            condition += "[" + external + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             condition += ")";
 
             // No outer parentheses are added, so callers must wrap the result before combining it
@@ -172,11 +173,11 @@ namespace ExcelAddIn1.Reports.Version1
                 condition += " AND ";
             }
 
-            condition += "[" + sample + "_FC] < " + dnFoldchange;
+            condition += "[" + sample + "_FC] < " + dnFoldchange.ToString(CultureInfo.InvariantCulture);
             condition += " AND (";
-            condition += "[" + control + "_NRC_Log2] > " + normalizedRC;
+            condition += "[" + control + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             condition += " OR ";
-            condition += "[" + external + "_NRC_Log2] > " + normalizedRC;
+            condition += "[" + external + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             condition += ")";
 
             return condition;
@@ -193,11 +194,11 @@ namespace ExcelAddIn1.Reports.Version1
             string control = GetControlName(sample);
             string external = GetExternalName(sample);
 
-            condition  = "[" + sample + "_FC_Log2] > " + fvlog2;
+            condition  = "[" + sample + "_FC_Log2] > " + fvlog2.ToString(CultureInfo.InvariantCulture);
             condition += "AND (";
-            condition += "[" + control + "_NRC_Log2] > " + normalizedRC;
+            condition += "[" + control + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             condition += " OR ";
-            condition += "[" + external + "_NRC_Log2] > " + normalizedRC;
+            condition += "[" + external + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             condition += ")";
 
             return condition;
@@ -210,11 +211,11 @@ namespace ExcelAddIn1.Reports.Version1
             string control = GetControlName(sample);
             string external = GetExternalName(sample);
 
-            condition  = "[" + sample + "_FC_Log2] < " + fvlog2;
+            condition  = "[" + sample + "_FC_Log2] < " + fvlog2.ToString(CultureInfo.InvariantCulture);
             condition += "AND (";
-            condition += "[" + control + "_NRC_Log2] > " + normalizedRC;
+            condition += "[" + control + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             condition += " OR ";
-            condition += "[" + external + "_NRC_Log2] > " + normalizedRC;
+            condition += "[" + external + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             condition += ")";
 
             return condition;
@@ -232,8 +233,8 @@ namespace ExcelAddIn1.Reports.Version1
         }
 
         /// <summary>
-        /// The first row matching key wins, and an empty string means not found. _FC cells must
-        /// hold doubles, or the unboxing cast throws.
+        /// The first row matching key wins, and an empty string means not found. _FC_Log2 cells
+        /// must hold doubles, or the unboxing cast throws.
         /// </summary>
         string IReportGeneGraph.GetFoldchange(string key)
         {
@@ -255,10 +256,10 @@ namespace ExcelAddIn1.Reports.Version1
                 List<float> list = new List<float>();
                 foreach (var sample in compareList)
                 {
-                    double temp = (double)resultRow[sample + "_FC"];
+                    double temp = (double)resultRow[sample + "_FC_Log2"];
                     list.Add((float)temp);
                 }
-                return string.Join(",", list.ToArray());
+                return string.Join(",", list.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
 
             return string.Empty;
@@ -300,7 +301,7 @@ namespace ExcelAddIn1.Reports.Version1
                 foreach (var sampleName in sampleSet)
                 {
                     double temp = (double)resultRow[sampleName + "_NRC_Log2"];
-                    list.Add(sampleName + "|" + temp);
+                    list.Add(sampleName + "|" + temp.ToString(CultureInfo.InvariantCulture));
                 }
                 return string.Join(",", list.ToArray());
             }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 
@@ -121,23 +122,23 @@ namespace ExcelAddIn1.Reports.Version2 {
 
             //Fold
             if (foldType == FoldType.Both) {
-                viewTableExpression += "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                viewTableExpression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up) {
-                viewTableExpression += "([" + sample + "_FC] > " + upfold + ")";
+                viewTableExpression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn) {
-                viewTableExpression += "([" + sample + "_FC] < " + dnfold + ")";
+                viewTableExpression += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             //Normalized RC
             viewTableExpression += " AND (";
-            viewTableExpression += "[" + control + "_Avg_NData_Log2] > " + normalizedRC;
+            viewTableExpression += "[" + control + "_Avg_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             viewTableExpression += " OR ";
-            viewTableExpression += "[" + external + "_Avg_NData_Log2] > " + normalizedRC;
+            viewTableExpression += "[" + external + "_Avg_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             viewTableExpression += ")";
             //p-Value
             if (!float.IsNaN(pValue)) {
-                viewTableExpression += " AND [" + sample + "_PV] < " + pValue;
+                viewTableExpression += " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
             // The outer parentheses let callers join several sample filters with AND/OR without
             // regrouping.
@@ -164,8 +165,8 @@ namespace ExcelAddIn1.Reports.Version2 {
         /// thresholds before the text is built.
         /// </summary>
         string IReportGOGraph.GetUpExpression(string sample, float p1 = float.MinValue, float p2 = float.MinValue, float p3 = float.NaN, string go = "") {
-            // The local function reads p1 and p2 when it is called, so the defaulting below must
-            // come before the call.
+            // The local function reads p1, p2 and p3 when it is called, so the defaulting below
+            // must come before the call.
             string GetAppendExpressions() {
                 string expression = string.Empty;
                 string control = GetControlName(sample);
@@ -179,16 +180,16 @@ namespace ExcelAddIn1.Reports.Version2 {
                     expression += " AND ";
                 }
                 //Fold
-                expression += "[" + sample + "_FC] > " + p1;
+                expression += "[" + sample + "_FC] > " + p1.ToString(CultureInfo.InvariantCulture);
                 //Raw-Log2
                 expression += " AND (";
-                expression += "[" + control + "_Avg_NData_Log2] > " + p2;
+                expression += "[" + control + "_Avg_NData_Log2] > " + p2.ToString(CultureInfo.InvariantCulture);
                 expression += " OR ";
-                expression += "[" + external + "_Avg_NData_Log2] > " + p2;
+                expression += "[" + external + "_Avg_NData_Log2] > " + p2.ToString(CultureInfo.InvariantCulture);
                 expression += ")";
                 //p-Value
-                if (!float.IsNaN(pValue)) {
-                    expression += " AND [" + sample + "_PV] < " + pValue;
+                if (!float.IsNaN(p3)) {
+                    expression += " AND [" + sample + "_PV] < " + p3.ToString(CultureInfo.InvariantCulture);
                 }
                 return expression;
             }
@@ -197,6 +198,7 @@ namespace ExcelAddIn1.Reports.Version2 {
             // negatives, is used as given.
             p1 = float.MinValue == p1 ? UPFoldchange : p1;
             p2 = float.MinValue == p2 ? NormalizedRC : p2;
+            p3 = float.IsNaN(p3) ? pValue : p3;
             var expression = GetAppendExpressions();
 
             return "(" + expression + ")";
@@ -218,16 +220,16 @@ namespace ExcelAddIn1.Reports.Version2 {
                     expression += " AND ";
                 }
                 //Fold
-                expression += "[" + sample + "_FC] < " + p1;
+                expression += "[" + sample + "_FC] < " + p1.ToString(CultureInfo.InvariantCulture);
                 //Raw-Log2
                 expression += " AND (";
-                expression += "[" + control + "_Avg_NData_Log2] > " + p2;
+                expression += "[" + control + "_Avg_NData_Log2] > " + p2.ToString(CultureInfo.InvariantCulture);
                 expression += " OR ";
-                expression += "[" + external + "_Avg_NData_Log2] > " + p2;
+                expression += "[" + external + "_Avg_NData_Log2] > " + p2.ToString(CultureInfo.InvariantCulture);
                 expression += ")";
                 //p-Value
-                if (!float.IsNaN(pValue)) {
-                    expression += " AND [" + sample + "_PV] < " + pValue;
+                if (!float.IsNaN(p3)) {
+                    expression += " AND [" + sample + "_PV] < " + p3.ToString(CultureInfo.InvariantCulture);
                 }
                 return expression;
             }
@@ -235,6 +237,7 @@ namespace ExcelAddIn1.Reports.Version2 {
             // Set before the local function runs, as in the up filter.
             p1 = float.MinValue == p1 ? DNFoldchange : p1;
             p2 = float.MinValue == p2 ? NormalizedRC : p2;
+            p3 = float.IsNaN(p3) ? pValue : p3;
             var expression = GetAppendExpressions();
 
             return "(" + expression + ")";
@@ -249,16 +252,16 @@ namespace ExcelAddIn1.Reports.Version2 {
             var control = GetControlName(sample);
             var external = GetExternalName(sample);
 
-            expression = "[" + sample + "_FC_Log2] > " + fvlog2;
+            expression = "[" + sample + "_FC_Log2] > " + fvlog2.ToString(CultureInfo.InvariantCulture);
             //Normalized RC Log2
             expression += "AND (";
-            expression += "[" + control + "_Avg_NData_Log2] > " + normalizedRC;
+            expression += "[" + control + "_Avg_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + external + "_Avg_NData_Log2] > " + normalizedRC;
+            expression += "[" + external + "_Avg_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += ")";
             //p-Value
             if (!float.IsNaN(pValue)) {
-                expression += " AND [" + sample + "_PV] < " + pValue;
+                expression += " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
 
             return expression;
@@ -273,16 +276,16 @@ namespace ExcelAddIn1.Reports.Version2 {
             var control = GetControlName(sample);
             var external = GetExternalName(sample);
 
-            expression = "[" + sample + "_FC_Log2] < " + fvlog2;
+            expression = "[" + sample + "_FC_Log2] < " + fvlog2.ToString(CultureInfo.InvariantCulture);
             //Normalized RC Log2
             expression += "AND (";
-            expression += "[" + control + "_Avg_NData_Log2] > " + normalizedRC;
+            expression += "[" + control + "_Avg_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + external + "_Avg_NData_Log2] > " + normalizedRC;
+            expression += "[" + external + "_Avg_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += ")";
             //p-Value
             if (!float.IsNaN(pValue)) {
-                expression += " AND [" + sample + "_PV] < " + pValue;
+                expression += " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
             
             return expression;
@@ -304,7 +307,7 @@ namespace ExcelAddIn1.Reports.Version2 {
         }
 
         /// <summary>
-        /// Returns the linear fold changes of every compared sample, in compareList order, as a
+        /// Returns the log2 fold changes of every compared sample, in compareList order, as a
         /// comma list. It returns an empty string when no row has this key.
         /// </summary>
         string IReportGeneGraph.GetFoldchange(string key) {
@@ -328,10 +331,10 @@ namespace ExcelAddIn1.Reports.Version2 {
             var list = new List<float>();
             foreach (var item in compareList) {
                 // The _FC cell must hold a double. A DBNull or other type throws here.
-                var fold = ((double)row[item + "_FC"]);
+                var fold = ((double)row[item + "_FC_Log2"]);
                 list.Add((float)fold);
             }
-            return string.Join(",", list.ToArray());
+            return string.Join(",", list.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
         }
 
         /// <summary>
@@ -370,9 +373,9 @@ namespace ExcelAddIn1.Reports.Version2 {
             //                                         ||  NK_WT_3
             nameList = nameList.Distinct().ToList();
             foreach (var nameItem in nameList) {
-                // The cell must hold a double. The value is formatted with the current culture.
+                // The cell must hold a double. The value is formatted with the invariant culture.
                 var avgnrc = ((double)row[nameItem + "_Avg_NData_Log2"]);    //float 도 변환할 수 있다.
-                list.Add(nameItem + "|" + avgnrc);
+                list.Add(nameItem + "|" + avgnrc.ToString(CultureInfo.InvariantCulture));
             }
             return string.Join(",", list.ToArray());            
         }

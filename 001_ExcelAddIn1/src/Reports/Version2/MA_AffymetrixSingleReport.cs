@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 
@@ -104,20 +105,20 @@ namespace ExcelAddIn1.Reports.Version2 {
 
             //Fold
             if (foldType == FoldType.Both) {
-                viewTableExpression += "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                viewTableExpression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up) {
-                viewTableExpression += "([" + sample + "_FC] > " + upfold + ")";
+                viewTableExpression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn) {
-                viewTableExpression += "([" + sample + "_FC] < " + dnfold + ")";
+                viewTableExpression += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             //Normalized RC
             viewTableExpression += " AND (";
             // Either the control or the sample value passing the threshold admits the gene.
-            viewTableExpression += "[" + control + "_NData_Log2] > " + normalizedRC;
+            viewTableExpression += "[" + control + "_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             viewTableExpression += " OR ";
-            viewTableExpression += "[" + external + "_NData_Log2] > " + normalizedRC;
+            viewTableExpression += "[" + external + "_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             viewTableExpression += ")";
             // Wrapped in parentheses so callers can combine several sample filters safely.
             return "(" + viewTableExpression + ")";
@@ -155,12 +156,12 @@ namespace ExcelAddIn1.Reports.Version2 {
                     expression += " AND ";
                 }
                 //Fold
-                expression += "[" + sample + "_FC] > " + p1;
+                expression += "[" + sample + "_FC] > " + p1.ToString(CultureInfo.InvariantCulture);
                 //Raw-Log2
                 expression += " AND (";
-                expression += "[" + control + "_NData_Log2] > " + p2;
+                expression += "[" + control + "_NData_Log2] > " + p2.ToString(CultureInfo.InvariantCulture);
                 expression += " OR ";
-                expression += "[" + external + "_NData_Log2] > " + p2;
+                expression += "[" + external + "_NData_Log2] > " + p2.ToString(CultureInfo.InvariantCulture);
                 expression += ")";
 
                 return expression;
@@ -189,12 +190,12 @@ namespace ExcelAddIn1.Reports.Version2 {
                     expression += " AND ";
                 }
                 //Fold
-                expression += "[" + sample + "_FC] < " + p1;
+                expression += "[" + sample + "_FC] < " + p1.ToString(CultureInfo.InvariantCulture);
                 //Raw-Log2
                 expression += " AND (";
-                expression += "[" + control + "_NData_Log2] > " + p2;
+                expression += "[" + control + "_NData_Log2] > " + p2.ToString(CultureInfo.InvariantCulture);
                 expression += " OR ";
-                expression += "[" + external + "_NData_Log2] > " + p2;
+                expression += "[" + external + "_NData_Log2] > " + p2.ToString(CultureInfo.InvariantCulture);
                 expression += ")";
 
                 return expression;
@@ -215,12 +216,12 @@ namespace ExcelAddIn1.Reports.Version2 {
             var control = GetControlName(sample);
             var external = GetExternalName(sample);
 
-            expression = "[" + sample + "_FC_Log2] > " + fvlog2;
+            expression = "[" + sample + "_FC_Log2] > " + fvlog2.ToString(CultureInfo.InvariantCulture);
             //Normalized RC Log2
             expression += "AND (";
-            expression += "[" + control + "_NData_Log2] > " + normalizedRC;
+            expression += "[" + control + "_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + external + "_NData_Log2] > " + normalizedRC;
+            expression += "[" + external + "_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             return expression;
@@ -234,12 +235,12 @@ namespace ExcelAddIn1.Reports.Version2 {
             var control = GetControlName(sample);
             var external = GetExternalName(sample);
 
-            expression = "[" + sample + "_FC_Log2] < " + fvlog2;
+            expression = "[" + sample + "_FC_Log2] < " + fvlog2.ToString(CultureInfo.InvariantCulture);
             //Normalized RC Log2
             expression += "AND (";
-            expression += "[" + control + "_NData_Log2] > " + normalizedRC;
+            expression += "[" + control + "_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + external + "_NData_Log2] > " + normalizedRC;
+            expression += "[" + external + "_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             return expression;
@@ -283,10 +284,10 @@ namespace ExcelAddIn1.Reports.Version2 {
             var list = new List<float>();
             foreach (var item in compareList) {
                 // The _FC cell must hold a double, or the cast throws.
-                var fold = ((double)row[item + "_FC"]);
+                var fold = ((double)row[item + "_FC_Log2"]);
                 list.Add((float)fold);
             }
-            return string.Join(",", list.ToArray());
+            return string.Join(",", list.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
         }
 
         /// <summary>
@@ -326,7 +327,7 @@ namespace ExcelAddIn1.Reports.Version2 {
             foreach (var nameItem in nameList) {
                 // Every distinct group needs its own _NData_Log2 column, or the indexer throws.
                 var nrc_log2 = ((double)row[nameItem + "_NData_Log2"]);    //float 도 변환할 수 있다.
-                list.Add(nameItem + "|" + nrc_log2);
+                list.Add(nameItem + "|" + nrc_log2.ToString(CultureInfo.InvariantCulture));
             }
             return string.Join(",", list.ToArray());
         }

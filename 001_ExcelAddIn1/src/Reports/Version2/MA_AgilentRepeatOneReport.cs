@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 
@@ -104,24 +105,24 @@ namespace ExcelAddIn1.Reports.Version2 {
             //Fold
             if (foldType == FoldType.Both) {
                 // Assignment rather than append is fine here, because expression starts empty.
-                expression = "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                expression = "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up) {
-                expression = "([" + sample + "_FC] > " + upfold + ")";
+                expression = "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn) {
-                expression = "([" + sample + "_FC] < " + dnfold + ")";
+                expression = "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             //Raw-Log2
             expression += " AND ";
             // Either group average above raw_log2 admits the gene.
-            expression += "([" + control + "_Avg_Raw_Log2] > " + raw_log2;
+            expression += "([" + control + "_Avg_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + external + "_Avg_Raw_Log2] > " + raw_log2;
+            expression += "[" + external + "_Avg_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
             expression += ")";
             //p-Value
             if (!float.IsNaN(pValue)) {
-                expression += " AND [" + sample + "_PV] < " + pValue;
+                expression += " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
             return expression;
         }
@@ -144,8 +145,8 @@ namespace ExcelAddIn1.Reports.Version2 {
         /// The raw log2 threshold p2 still defaults to the report's NormalizedRC value.
         /// </summary>
         string IReportGOGraph.GetUpExpression(string sample, float p1 = float.MinValue, float p2 = float.MinValue, float p3 = float.NaN, string go = "") {
-            // The local function reads p1 and p2 when called, so the defaults are applied before
-            // the call.
+            // The local function reads p1, p2 and p3 when called, so the defaults are applied
+            // before the call.
             string GetAppendExpressions() {
                 string expression = string.Empty;
                 string control = GetControlName(sample);
@@ -157,23 +158,24 @@ namespace ExcelAddIn1.Reports.Version2 {
                     expression += " AND ";
                 }
                 //Fold
-                expression += "([" + sample + "_FC] > " + p1 + ")";
+                expression += "([" + sample + "_FC] > " + p1.ToString(CultureInfo.InvariantCulture) + ")";
                 //Raw-Log2
                 expression += " AND ";
-                expression += "([" + control + "_Avg_Raw_Log2] > " + p2;
+                expression += "([" + control + "_Avg_Raw_Log2] > " + p2.ToString(CultureInfo.InvariantCulture);
                 expression += " OR ";
-                expression += "[" + external + "_Avg_Raw_Log2] > " + p2;
+                expression += "[" + external + "_Avg_Raw_Log2] > " + p2.ToString(CultureInfo.InvariantCulture);
                 expression += ")";
                 //p-Value
-                if (!float.IsNaN(pValue)) {
-                    expression += " AND [" + sample + "_PV] < " + pValue;
+                if (!float.IsNaN(p3)) {
+                    expression += " AND [" + sample + "_PV] < " + p3.ToString(CultureInfo.InvariantCulture);
                 }
                 return expression;
             }
 
-            // Only float.MinValue is replaced.
+            // Only float.MinValue is replaced in p1 and p2, and only NaN in p3.
             p1 = float.MinValue == p1 ? UPFoldchange : p1;
             p2 = float.MinValue == p2 ? NormalizedRC : p2;
+            p3 = float.IsNaN(p3) ? pValue : p3;
             var expression = GetAppendExpressions();
 
             return "(" + expression + ")";
@@ -194,22 +196,23 @@ namespace ExcelAddIn1.Reports.Version2 {
                     expression += " AND ";
                 }
                 //Fold
-                expression += "([" + sample + "_FC] < " + p1 + ")";
+                expression += "([" + sample + "_FC] < " + p1.ToString(CultureInfo.InvariantCulture) + ")";
                 //Raw-Log2
                 expression += " AND ";
-                expression += "([" + control + "_Avg_Raw_Log2] > " + p2;
+                expression += "([" + control + "_Avg_Raw_Log2] > " + p2.ToString(CultureInfo.InvariantCulture);
                 expression += " OR ";
-                expression += "[" + external + "_Avg_Raw_Log2] > " + p2;
+                expression += "[" + external + "_Avg_Raw_Log2] > " + p2.ToString(CultureInfo.InvariantCulture);
                 expression += ")";
                 //p-Value
-                if (!float.IsNaN(pValue)) {
-                    expression += " AND [" + sample + "_PV] < " + pValue;
+                if (!float.IsNaN(p3)) {
+                    expression += " AND [" + sample + "_PV] < " + p3.ToString(CultureInfo.InvariantCulture);
                 }
                 return expression;
             }
 
             p1 = float.MinValue == p1 ? DNFoldchange : p1;
             p2 = float.MinValue == p2 ? NormalizedRC : p2;
+            p3 = float.IsNaN(p3) ? pValue : p3;
             var expression = GetAppendExpressions();
 
             return "(" + expression + ")";
@@ -224,16 +227,16 @@ namespace ExcelAddIn1.Reports.Version2 {
             var control = GetControlName(sample);
             var external = GetExternalName(sample);
 
-            expression = "([" + sample + "_FC_Log2] > " + fvlog2 + ")";
+            expression = "([" + sample + "_FC_Log2] > " + fvlog2.ToString(CultureInfo.InvariantCulture) + ")";
             expression += " AND ";
-            expression += "([" + control + "_Avg_Raw_Log2] > " + raw_log2;
+            expression += "([" + control + "_Avg_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + external + "_Avg_Raw_Log2] > " + raw_log2;
+            expression += "[" + external + "_Avg_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             //p-Value
             if (!float.IsNaN(pValue)) {
-                expression += " AND [" + sample + "_PV] < " + pValue;
+                expression += " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
 
             return "(" + expression + ")";
@@ -247,16 +250,16 @@ namespace ExcelAddIn1.Reports.Version2 {
             var control = GetControlName(sample);
             var external = GetExternalName(sample);
 
-            expression = "([" + sample + "_FC_Log2] < " + fvlog2 + ")";
+            expression = "([" + sample + "_FC_Log2] < " + fvlog2.ToString(CultureInfo.InvariantCulture) + ")";
             expression += " AND ";
-            expression += "([" + control + "_Avg_Raw_Log2] > " + raw_log2;
+            expression += "([" + control + "_Avg_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + external + "_Avg_Raw_Log2] > " + raw_log2;
+            expression += "[" + external + "_Avg_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             //p-Value
             if (!float.IsNaN(pValue)) {
-                expression += " AND [" + sample + "_PV] < " + pValue;
+                expression += " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
 
             return "(" + expression + ")";
@@ -274,7 +277,7 @@ namespace ExcelAddIn1.Reports.Version2 {
         }
 
         /// <summary>
-        /// Returns the linear fold changes in compareList order, or an empty string if the key is
+        /// Returns the log2 fold changes in compareList order, or an empty string if the key is
         /// absent.
         /// </summary>
         string IReportGeneGraph.GetFoldchange(string key) {
@@ -297,10 +300,10 @@ namespace ExcelAddIn1.Reports.Version2 {
             var list = new List<float>();
             foreach (var item in compareList) {
                 // The _FC cell must hold a double.
-                var fold = ((double)row[item + "_FC"]);
+                var fold = ((double)row[item + "_FC_Log2"]);
                 list.Add((float)fold);
             }
-            return string.Join(",", list.ToArray());
+            return string.Join(",", list.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
         }
 
         /// <summary>
@@ -340,7 +343,7 @@ namespace ExcelAddIn1.Reports.Version2 {
             foreach (var nameItem in nameList) {
                 // Each distinct group needs an _Avg_Raw_Log2 column holding a double.
                 var nrc_log2 = ((double)row[nameItem + "_Avg_Raw_Log2"]);    //float 도 변환할 수 있다.
-                list.Add(nameItem + "|" + nrc_log2);
+                list.Add(nameItem + "|" + nrc_log2.ToString(CultureInfo.InvariantCulture));
             }
             return string.Join(",", list.ToArray());
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 
 namespace ExcelAddIn1.Reports.Version2
@@ -116,30 +117,30 @@ namespace ExcelAddIn1.Reports.Version2
 
             if (foldType == FoldType.Both)
             {
-                exp = $"([{sample}_FC] > {upfold}OR[{sample}_FC] < {dnfold})";
+                exp = $"([{sample}_FC] > {upfold.ToString(CultureInfo.InvariantCulture)}OR[{sample}_FC] < {dnfold.ToString(CultureInfo.InvariantCulture)})";
             }
             else if (foldType == FoldType.Up)
             {
-                exp = $"([{sample}_FC] > {upfold})";
+                exp = $"([{sample}_FC] > {upfold.ToString(CultureInfo.InvariantCulture)})";
             }
             else if (foldType == FoldType.Dn)
             {
-                exp = $"([{sample}_FC] < {dnfold})";
+                exp = $"([{sample}_FC] < {dnfold.ToString(CultureInfo.InvariantCulture)})";
             }
             exp += " AND ";
             // The opening parenthesis here groups the two signal tests. Without it, the OR would
             // bind looser than the preceding AND.
-            exp += $"([{controlName}_Avg_Raw_Log2] > {raw_log2}";
+            exp += $"([{controlName}_Avg_Raw_Log2] > {raw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += " OR ";
-            exp += "[" + externalName + $"_Avg_Raw_Log2] > {raw_log2}";
+            exp += "[" + externalName + $"_Avg_Raw_Log2] > {raw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += ")";
 
             // NaN means no p-value threshold was chosen, so the p-value clause is left out
             // entirely.
             if (!float.IsNaN(pValue))
-                exp += $" AND [{sample}_PV] < {pValue}";
+                exp += $" AND [{sample}_PV] < {pValue.ToString(CultureInfo.InvariantCulture)}";
 
             return exp;
         }
@@ -174,6 +175,7 @@ namespace ExcelAddIn1.Reports.Version2
             // a log2 value.
             float newFold = float.MinValue == p1 ? UPFoldchange : p1;
             float newRaw_log2 = float.MinValue == p2 ? this.NormalizedRC : p2;
+            float newPValue = float.IsNaN(p3) ? this.pValue : p3;
 
             if (!String.IsNullOrEmpty(go))
             {
@@ -181,18 +183,18 @@ namespace ExcelAddIn1.Reports.Version2
                 exp += " AND ";
             }
 
-            exp += $"([{sample}_FC] > {newFold})";
+            exp += $"([{sample}_FC] > {newFold.ToString(CultureInfo.InvariantCulture)})";
             exp += " AND ";
-            exp += $"([{controlName}_Avg_Raw_Log2] > {newRaw_log2}";
+            exp += $"([{controlName}_Avg_Raw_Log2] > {newRaw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += " OR ";
-            exp += "[" + externalName + $"_Avg_Raw_Log2] > {newRaw_log2}";
+            exp += "[" + externalName + $"_Avg_Raw_Log2] > {newRaw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += ")";
 
-            // pValue is not a parameter of this method. The p3 argument is never read here.
-            if (!float.IsNaN(pValue))
-                exp += $" AND [{sample}_PV] < {pValue}";
+            // A NaN p3 falls back to the report's current pValue.
+            if (!float.IsNaN(newPValue))
+                exp += $" AND [{sample}_PV] < {newPValue.ToString(CultureInfo.InvariantCulture)}";
 
             // The outer parentheses let callers join this result with other expressions using AND
             // or OR.
@@ -209,6 +211,7 @@ namespace ExcelAddIn1.Reports.Version2
             // below 1 means lower expression.
             float newFold = float.MinValue == p1 ? DNFoldchange : p1;
             float newRaw_log2 = float.MinValue == p2 ? this.NormalizedRC : p2;
+            float newPValue = float.IsNaN(p3) ? this.pValue : p3;
 
             if (!String.IsNullOrEmpty(go))
             {
@@ -216,17 +219,17 @@ namespace ExcelAddIn1.Reports.Version2
                 exp += " AND ";
             }
 
-            exp += $"([{sample}_FC] < {newFold})";
+            exp += $"([{sample}_FC] < {newFold.ToString(CultureInfo.InvariantCulture)})";
 
             exp += " AND ";
-            exp += $"([{controlName}_Avg_Raw_Log2] > {newRaw_log2}";
+            exp += $"([{controlName}_Avg_Raw_Log2] > {newRaw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += " OR ";
-            exp += "[" + externalName + $"_Avg_Raw_Log2] > {newRaw_log2}";
+            exp += "[" + externalName + $"_Avg_Raw_Log2] > {newRaw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += ")";
-            if (!float.IsNaN(pValue))
-                exp += $" AND [{sample}_PV] < {pValue}";
+            if (!float.IsNaN(newPValue))
+                exp += $" AND [{sample}_PV] < {newPValue.ToString(CultureInfo.InvariantCulture)}";
 
             return $"({exp})";
         }
@@ -241,17 +244,17 @@ namespace ExcelAddIn1.Reports.Version2
             string controlName = this.GetControlName(sample);
             string externalName = this.GetExternalName(sample);
 
-            exp = $"([{sample}_FC_Log2] > {fvlog2})";
+            exp = $"([{sample}_FC_Log2] > {fvlog2.ToString(CultureInfo.InvariantCulture)})";
             exp += " AND ";
-            exp += $"([{controlName}_Avg_Raw_Log2] > {raw_log2}";
+            exp += $"([{controlName}_Avg_Raw_Log2] > {raw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += " OR ";
-            exp += "[" + externalName + $"_Avg_Raw_Log2] > {raw_log2}";
+            exp += "[" + externalName + $"_Avg_Raw_Log2] > {raw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += ")";
 
             if (!float.IsNaN(pValue))
-                exp += $" AND [{sample}_PV] < {pValue}";
+                exp += $" AND [{sample}_PV] < {pValue.ToString(CultureInfo.InvariantCulture)}";
 
             return exp;
         }
@@ -262,16 +265,16 @@ namespace ExcelAddIn1.Reports.Version2
             string controlName = this.GetControlName(sample);
             string externalName = this.GetExternalName(sample);
 
-            exp = $"([{sample}_FC_Log2] < {fvlog2})";
+            exp = $"([{sample}_FC_Log2] < {fvlog2.ToString(CultureInfo.InvariantCulture)})";
             exp += " AND ";
-            exp += $"([{controlName}_Avg_Raw_Log2] > {raw_log2}";
+            exp += $"([{controlName}_Avg_Raw_Log2] > {raw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += " OR ";
-            exp += "[" + externalName + $"_Avg_Raw_Log2] > {raw_log2}";
+            exp += "[" + externalName + $"_Avg_Raw_Log2] > {raw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += ")";
             if (!float.IsNaN(pValue))
-                exp += $" AND [{sample}_PV] < {pValue}";
+                exp += $" AND [{sample}_PV] < {pValue.ToString(CultureInfo.InvariantCulture)}";
             return exp;
         }
 
@@ -291,7 +294,7 @@ namespace ExcelAddIn1.Reports.Version2
 
 
         /// <summary>
-        /// Returns the linear FC of the row whose Systematic value equals key, one value per
+        /// Returns the log2 FC of the row whose Systematic value equals key, one value per
         /// compared sample in compareList order, joined by commas (for example "2.5,0.4"). An empty
         /// string means no row matched.
         /// </summary>
@@ -325,12 +328,12 @@ namespace ExcelAddIn1.Reports.Version2
                 {
                     // The unboxing cast requires the column to hold double values. DBNull or
                     // another numeric type throws here.
-                    double fold = (double)dr[sample + "_FC"];
+                    double fold = (double)dr[sample + "_FC_Log2"];
 
                     foldList.Add((float)fold);
                 }
 
-                return string.Join(",", foldList.ToArray());
+                return string.Join(",", foldList.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
 
             return string.Empty;
@@ -381,7 +384,7 @@ namespace ExcelAddIn1.Reports.Version2
                 foreach (string sample in colPrefixs)
                 {
                     double norms = (double)dr[sample + "_Avg_Raw_Log2"];
-                    expList.Add(sample + "|" + norms);
+                    expList.Add(sample + "|" + norms.ToString(CultureInfo.InvariantCulture));
                 }
 
                 return string.Join(",", expList.ToArray());

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 
 namespace ExcelAddIn1.Reports.Version2
@@ -113,15 +114,15 @@ namespace ExcelAddIn1.Reports.Version2
 
             if (foldType == FoldType.Both)
             {
-                exp = $"([{sample}_FC] > {upfold}OR[{sample}_FC] < {dnfold})";
+                exp = $"([{sample}_FC] > {upfold.ToString(CultureInfo.InvariantCulture)}OR[{sample}_FC] < {dnfold.ToString(CultureInfo.InvariantCulture)})";
             }
             else if (foldType == FoldType.Up)
             {
-                exp = $"([{sample}_FC] > {upfold})";
+                exp = $"([{sample}_FC] > {upfold.ToString(CultureInfo.InvariantCulture)})";
             }
             else if (foldType == FoldType.Dn)
             {
-                exp = $"([{sample}_FC] < {dnfold})";
+                exp = $"([{sample}_FC] < {dnfold.ToString(CultureInfo.InvariantCulture)})";
             }
 
             // The detection flag is required only on the array whose signal rose. Up-regulated
@@ -137,10 +138,10 @@ namespace ExcelAddIn1.Reports.Version2
             // This passes when either array's raw log2 signal is above the cut-off. With raw_log2
             // 1, control 0.5 and external 4.0 passes.
             exp += " AND (";
-            exp += $"[{controlName}_Raw_Log2] > {raw_log2}";
+            exp += $"[{controlName}_Raw_Log2] > {raw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += " OR ";
-            exp += $"[{externalName}_Raw_Log2] > {raw_log2}";
+            exp += $"[{externalName}_Raw_Log2] > {raw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += ")";
 
@@ -182,7 +183,7 @@ namespace ExcelAddIn1.Reports.Version2
                 exp += " AND ";
             }
 
-            exp += $"([{sample}_FC] > {newFold})";
+            exp += $"([{sample}_FC] > {newFold.ToString(CultureInfo.InvariantCulture)})";
 
             // Applies the same direction-dependent detection rule as GetSignificantExpression.
             exp += " AND (";
@@ -192,10 +193,10 @@ namespace ExcelAddIn1.Reports.Version2
             exp += ")";
 
             exp += " AND (";
-            exp += $"[{controlName}_Raw_Log2] > {newRaw_log2}";
+            exp += $"[{controlName}_Raw_Log2] > {newRaw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += " OR ";
-            exp += $"[{externalName}_Raw_Log2] > {newRaw_log2}";
+            exp += $"[{externalName}_Raw_Log2] > {newRaw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += ")";
 
@@ -219,7 +220,7 @@ namespace ExcelAddIn1.Reports.Version2
                 exp += " AND ";
             }
 
-            exp += $"([{sample}_FC] < {newFold})";
+            exp += $"([{sample}_FC] < {newFold.ToString(CultureInfo.InvariantCulture)})";
 
             exp += " AND (";
             exp += $"([{sample}_FC] > 1 AND [{externalName}_Flags] = 'P')";
@@ -228,10 +229,10 @@ namespace ExcelAddIn1.Reports.Version2
             exp += ")";
 
             exp += " AND (";
-            exp += $"[{controlName}_Raw_Log2] > {newRaw_log2}";
+            exp += $"[{controlName}_Raw_Log2] > {newRaw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += " OR ";
-            exp += $"[{externalName}_Raw_Log2] > {newRaw_log2}";
+            exp += $"[{externalName}_Raw_Log2] > {newRaw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += ")";
 
@@ -248,7 +249,7 @@ namespace ExcelAddIn1.Reports.Version2
             string controlName = this.GetControlName(sample);
             string externalName = this.GetExternalName(sample);
 
-            exp = $"([{sample}_FC_Log2] > {fvlog2})";
+            exp = $"([{sample}_FC_Log2] > {fvlog2.ToString(CultureInfo.InvariantCulture)})";
             exp += " AND (";
             exp += $"([{sample}_FC] > 1 AND [{externalName}_Flags] = 'P')";
             exp += " OR ";
@@ -256,10 +257,10 @@ namespace ExcelAddIn1.Reports.Version2
             exp += ")";
 
             exp += " AND (";
-            exp += $"[{controlName}_Raw_Log2] > {raw_log2}";
+            exp += $"[{controlName}_Raw_Log2] > {raw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += " OR ";
-            exp += $"[{externalName}_Raw_Log2] > {raw_log2}";
+            exp += $"[{externalName}_Raw_Log2] > {raw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += ")";
 
@@ -276,7 +277,7 @@ namespace ExcelAddIn1.Reports.Version2
             string controlName = this.GetControlName(sample);
             string externalName = this.GetExternalName(sample);
 
-            exp = $"([{sample}_FC_Log2] < {fvlog2})";
+            exp = $"([{sample}_FC_Log2] < {fvlog2.ToString(CultureInfo.InvariantCulture)})";
             exp += " AND (";
             exp += $"([{sample}_FC] > 1 AND [{externalName}_Flags] = 'P')";
             exp += " OR ";
@@ -284,10 +285,10 @@ namespace ExcelAddIn1.Reports.Version2
             exp += ")";
 
             exp += " AND (";
-            exp += $"[{controlName}_Raw_Log2] > {raw_log2}";
+            exp += $"[{controlName}_Raw_Log2] > {raw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += " OR ";
-            exp += $"[{externalName}_Raw_Log2] > {raw_log2}";
+            exp += $"[{externalName}_Raw_Log2] > {raw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += ")";
             return exp;
@@ -309,7 +310,7 @@ namespace ExcelAddIn1.Reports.Version2
 
 
         /// <summary>
-        /// Returns the linear FC of the first row whose Systematic value equals key, one per
+        /// Returns the log2 FC of the first row whose Systematic value equals key, one per
         /// compared sample, joined by commas. An empty string means no match.
         /// </summary>
         string IReportGeneGraph.GetFoldchange(string key)
@@ -339,12 +340,12 @@ namespace ExcelAddIn1.Reports.Version2
                 foreach (string sample in this.compareList)
                 {
                     // The cast requires a double column. DBNull throws.
-                    double fold = (double)dr[sample + "_FC"];
+                    double fold = (double)dr[sample + "_FC_Log2"];
 
                     foldList.Add((float)fold);
                 }
 
-                return string.Join(",", foldList.ToArray());
+                return string.Join(",", foldList.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
 
             return string.Empty;
@@ -394,7 +395,7 @@ namespace ExcelAddIn1.Reports.Version2
                 {
                     // The cast requires a double column. DBNull throws.
                     double norms = (double)dr[sample + "_Raw_Log2"];
-                    expList.Add(sample + "|" + norms);
+                    expList.Add(sample + "|" + norms.ToString(CultureInfo.InvariantCulture));
                 }
 
                 return string.Join(",", expList.ToArray());

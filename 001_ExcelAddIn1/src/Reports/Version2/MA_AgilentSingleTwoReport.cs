@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 
 namespace ExcelAddIn1.Reports.Version2
@@ -115,24 +116,24 @@ namespace ExcelAddIn1.Reports.Version2
             {
                 // The inner parentheses keep the OR between the two fold tests from escaping the
                 // AND with the flag.
-                exp = $"(([{sample}_FC] > {upfold} OR [{sample}_FC] < {dnfold}) AND [{sample}_Flags] = 'P')";
+                exp = $"(([{sample}_FC] > {upfold.ToString(CultureInfo.InvariantCulture)} OR [{sample}_FC] < {dnfold.ToString(CultureInfo.InvariantCulture)}) AND [{sample}_Flags] = 'P')";
             }
             else if (foldType == FoldType.Up)
             {
-                exp = $"([{sample}_FC] > {upfold} AND [{sample}_Flags] = 'P')";
+                exp = $"([{sample}_FC] > {upfold.ToString(CultureInfo.InvariantCulture)} AND [{sample}_Flags] = 'P')";
             }
             else if (foldType == FoldType.Dn)
             {
-                exp = $"([{sample}_FC] < {dnfold} AND [{sample}_Flags] = 'P')";
+                exp = $"([{sample}_FC] < {dnfold.ToString(CultureInfo.InvariantCulture)} AND [{sample}_Flags] = 'P')";
             }
 
             // This passes when either the control or the external raw log2 signal is above
             // raw_log2.
             exp += " AND (";
-            exp += $"[{controlName}_Raw_Log2] > {raw_log2}";
+            exp += $"[{controlName}_Raw_Log2] > {raw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += " OR ";
-            exp += $"[{externalName}_Raw_Log2] > {raw_log2}";
+            exp += $"[{externalName}_Raw_Log2] > {raw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += ")";  
 
@@ -175,13 +176,13 @@ namespace ExcelAddIn1.Reports.Version2
             }
 
 
-            exp += $"([{sample}_FC] > {newFold} AND [{sample}_Flags] = 'P')";
+            exp += $"([{sample}_FC] > {newFold.ToString(CultureInfo.InvariantCulture)} AND [{sample}_Flags] = 'P')";
 
             exp += " AND (";
-            exp += $"[{controlName}_Raw_Log2] > {newRaw_log2}";
+            exp += $"[{controlName}_Raw_Log2] > {newRaw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += " OR ";
-            exp += $"[{externalName}_Raw_Log2] > {newRaw_log2}";
+            exp += $"[{externalName}_Raw_Log2] > {newRaw_log2.ToString(CultureInfo.InvariantCulture)}";
             exp += ")";
 
             // The outer parentheses let callers join this result with other clauses.
@@ -204,13 +205,13 @@ namespace ExcelAddIn1.Reports.Version2
                 exp += " AND ";
             }
 
-            exp += $"([{sample}_FC] < {newFold} AND [{sample}_Flags] = 'P')";
+            exp += $"([{sample}_FC] < {newFold.ToString(CultureInfo.InvariantCulture)} AND [{sample}_Flags] = 'P')";
 
             exp += " AND (";
-            exp += $"[{controlName}_Raw_Log2] > {newRaw_log2}";
+            exp += $"[{controlName}_Raw_Log2] > {newRaw_log2.ToString(CultureInfo.InvariantCulture)}";
 
             exp += " OR ";
-            exp += $"[{externalName}_Raw_Log2] > {newRaw_log2}";
+            exp += $"[{externalName}_Raw_Log2] > {newRaw_log2.ToString(CultureInfo.InvariantCulture)}";
             exp += ")";
 
             return $"({exp})";
@@ -226,12 +227,12 @@ namespace ExcelAddIn1.Reports.Version2
             string controlName = this.GetControlName(sample);
             string externalName = this.GetExternalName(sample);
 
-            exp = $"([{sample}_FC_Log2] > {fvlog2} AND [{sample}_Flags] = 'P')";
+            exp = $"([{sample}_FC_Log2] > {fvlog2.ToString(CultureInfo.InvariantCulture)} AND [{sample}_Flags] = 'P')";
             exp += "AND (";
-            exp += $"[{controlName}_Raw_Log2] > {normalizedRC}";
+            exp += $"[{controlName}_Raw_Log2] > {normalizedRC.ToString(CultureInfo.InvariantCulture)}";
 
             exp += " OR ";
-            exp += $"[{externalName}_Raw_Log2] > {normalizedRC}";
+            exp += $"[{externalName}_Raw_Log2] > {normalizedRC.ToString(CultureInfo.InvariantCulture)}";
            exp += ")";
 
             return exp;
@@ -246,12 +247,12 @@ namespace ExcelAddIn1.Reports.Version2
             string controlName = this.GetControlName(sample);
             string externalName = this.GetExternalName(sample);
 
-            exp += $"([{sample}_FC_Log2] < {fvlog2} AND [{sample}_Flags] = 'P')";
+            exp += $"([{sample}_FC_Log2] < {fvlog2.ToString(CultureInfo.InvariantCulture)} AND [{sample}_Flags] = 'P')";
             exp += "AND (";
-            exp += $"[{controlName}_Raw_Log2] > {normalizedRC}";
+            exp += $"[{controlName}_Raw_Log2] > {normalizedRC.ToString(CultureInfo.InvariantCulture)}";
 
             exp += " OR ";
-            exp += $"[{externalName}_Raw_Log2] > {normalizedRC}";
+            exp += $"[{externalName}_Raw_Log2] > {normalizedRC.ToString(CultureInfo.InvariantCulture)}";
             exp += ")";
             return exp;
         }
@@ -272,7 +273,7 @@ namespace ExcelAddIn1.Reports.Version2
 
 
         /// <summary>
-        /// Returns the linear FC of the first row whose Systematic value equals key, one per
+        /// Returns the log2 FC of the first row whose Systematic value equals key, one per
         /// compared sample, joined by commas. An empty string means no match.
         /// </summary>
         string IReportGeneGraph.GetFoldchange(string key)
@@ -302,12 +303,12 @@ namespace ExcelAddIn1.Reports.Version2
                 foreach (string sample in this.compareList)
                 {
                     // The cast requires a double column. DBNull throws.
-                    double fold = (double)dr[sample + "_FC"];
+                    double fold = (double)dr[sample + "_FC_Log2"];
 
                     foldList.Add((float)fold);
                 }
 
-                return string.Join(",", foldList.ToArray());
+                return string.Join(",", foldList.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
 
             return string.Empty;
@@ -357,7 +358,7 @@ namespace ExcelAddIn1.Reports.Version2
                 {
                     // The cast requires a double column. DBNull throws.
                     double norms = (double)dr[sample + "_Raw_Log2"];
-                    expList.Add(sample + "|" + norms);
+                    expList.Add(sample + "|" + norms.ToString(CultureInfo.InvariantCulture));
                 }
 
                 return string.Join(",", expList.ToArray());

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 
 namespace ExcelAddIn1.Reports.Version2
@@ -57,26 +58,26 @@ namespace ExcelAddIn1.Reports.Version2
             // with " AND (".
             if (foldType == FoldType.Both)
             {
-                expression += "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                expression += "([" + sample + "_FC] > " + upfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                expression += "([" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             expression += " AND (";
             // A gene passes when either group in the comparison is above the read count threshold.
-            expression += "[" + cName + "_Avg_NRC_Log2] > " + value3;
+            expression += "[" + cName + "_Avg_NRC_Log2] > " + value3.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + eName + "_Avg_NRC_Log2] > " + value3;
+            expression += "[" + eName + "_Avg_NRC_Log2] > " + value3.ToString(CultureInfo.InvariantCulture);
             expression += ")";
             // NaN means no p-value cut, so no _PV term is added.
             if (!float.IsNaN(pValue))
             {
-                expression += " AND [" + sample + "_PV] < " + pValue;
+                expression += " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
 
             // The outer parentheses let callers join this with other terms using AND.
@@ -124,15 +125,15 @@ namespace ExcelAddIn1.Reports.Version2
                 expression += " AND ";
             }
 
-            expression += "[" + sample + "_FC] > " + upfoldValue;
+            expression += "[" + sample + "_FC] > " + upfoldValue.ToString(CultureInfo.InvariantCulture);
             expression += " AND (";
-            expression += "[" + cName + "_Avg_NRC_Log2] > " + normalizedRCValue;
+            expression += "[" + cName + "_Avg_NRC_Log2] > " + normalizedRCValue.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + eName + "_Avg_NRC_Log2] > " + normalizedRCValue;
+            expression += "[" + eName + "_Avg_NRC_Log2] > " + normalizedRCValue.ToString(CultureInfo.InvariantCulture);
             expression += ")";
             if (!float.IsNaN(pValueValue))
             {
-                expression += " AND [" + sample + "_PV] < " + pValueValue;
+                expression += " AND [" + sample + "_PV] < " + pValueValue.ToString(CultureInfo.InvariantCulture);
             }
 
             return "(" + expression + ")";
@@ -157,15 +158,15 @@ namespace ExcelAddIn1.Reports.Version2
                 expression += " AND ";
             }
 
-            expression += "[" + sample + "_FC] < " + dnfoldValue;
+            expression += "[" + sample + "_FC] < " + dnfoldValue.ToString(CultureInfo.InvariantCulture);
             expression += " AND (";
-            expression += "[" + cName + "_Avg_NRC_Log2] > " + normalizedRCValue;
+            expression += "[" + cName + "_Avg_NRC_Log2] > " + normalizedRCValue.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + eName + "_Avg_NRC_Log2] > " + normalizedRCValue;
+            expression += "[" + eName + "_Avg_NRC_Log2] > " + normalizedRCValue.ToString(CultureInfo.InvariantCulture);
             expression += ")";
             if (!float.IsNaN(pValueValue))
             {
-                expression += " AND [" + sample + "_PV] < " + pValueValue;
+                expression += " AND [" + sample + "_PV] < " + pValueValue.ToString(CultureInfo.InvariantCulture);
             }
 
             return "(" + expression + ")";
@@ -204,15 +205,15 @@ namespace ExcelAddIn1.Reports.Version2
 
             // No space goes before "AND", so the text reads "...> 1AND (". The number ends the
             // token, so the parser still splits the two.
-            expression += "[" + sample + "_FC_Log2] > " + (float)fvlog2;
+            expression += "[" + sample + "_FC_Log2] > " + ((float)fvlog2).ToString(CultureInfo.InvariantCulture);
             expression += "AND (";
-            expression += "[" + cName + "_Avg_NRC_Log2] > " + normalizedRC;
+            expression += "[" + cName + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + eName + "_Avg_NRC_Log2] > " + normalizedRC;
+            expression += "[" + eName + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += ")";
             if (!float.IsNaN(pValue))
             {
-                expression += " AND [" + sample + "_PV] < " + pValue;
+                expression += " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
             return expression;
         }
@@ -226,15 +227,15 @@ namespace ExcelAddIn1.Reports.Version2
             string cName = GetControlName(sample);
             string eName = GetExternalName(sample);
 
-            expression += "[" + sample + "_FC_Log2] < " + (float)fvlog2;
+            expression += "[" + sample + "_FC_Log2] < " + ((float)fvlog2).ToString(CultureInfo.InvariantCulture);
             expression += "AND (";
-            expression += "[" + cName + "_Avg_NRC_Log2] > " + normalizedRC;
+            expression += "[" + cName + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + eName + "_Avg_NRC_Log2] > " + normalizedRC;
+            expression += "[" + eName + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += ")";
             if (!float.IsNaN(pValue))
             {
-                expression += " AND [" + sample + "_PV] < " + pValue;
+                expression += " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
             return expression;
         }
@@ -286,15 +287,15 @@ namespace ExcelAddIn1.Reports.Version2
                 string fKey;
                 foreach (string s in compareList)
                 {
-                    fKey = s + "_FC";
+                    fKey = s + "_FC_Log2";
 
-                    // An unboxing cast: the _FC cell must hold a double. A DBNull or any other
+                    // An unboxing cast: the _FC_Log2 cell must hold a double. A DBNull or any other
                     // type throws.
                     double doubleValue = (double)dr[fKey];
                     values.Add((float)doubleValue);
                 }
 
-                return string.Join<float>(",", values.ToArray<float>());
+                return string.Join(",", values.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
             else
             {
@@ -340,7 +341,7 @@ namespace ExcelAddIn1.Reports.Version2
                 foreach (string s in headerList)
                 {
                     double doubleValue = (double)dr[s + "_Avg_NRC_Log2"];
-                    values.Add(s + "|" + doubleValue);
+                    values.Add(s + "|" + doubleValue.ToString(CultureInfo.InvariantCulture));
                 }
 
                 return string.Join(",", values.ToArray());

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json;
 
@@ -49,20 +50,20 @@ namespace ExcelAddIn1.Reports.Version2
 
             if (foldType == FoldType.Both)
             {
-                expression += "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                expression += "([" + sample + "_FC] > " + upfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                expression += "([" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             expression += " AND (";
-            expression += "[" + cName + "_NRC_Log2] > " + normalizedRC;
+            expression += "[" + cName + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + eName + "_NRC_Log2] > " + normalizedRC;
+            expression += "[" + eName + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             return "(" + expression + ")";
@@ -102,11 +103,11 @@ namespace ExcelAddIn1.Reports.Version2
                 expression += " AND ";
             }
 
-            expression += "[" + sample + "_FC] > " + upfoldValue;
+            expression += "[" + sample + "_FC] > " + upfoldValue.ToString(CultureInfo.InvariantCulture);
             expression += " AND (";
-            expression += "[" + cName + "_NRC_Log2] > " + normalizedRCValue;
+            expression += "[" + cName + "_NRC_Log2] > " + normalizedRCValue.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + eName + "_NRC_Log2] > " + normalizedRCValue;
+            expression += "[" + eName + "_NRC_Log2] > " + normalizedRCValue.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             return expression;
@@ -126,11 +127,11 @@ namespace ExcelAddIn1.Reports.Version2
                 expression += " AND ";
             }
 
-            expression += "[" + sample + "_FC] < " + dnfoldValue;
+            expression += "[" + sample + "_FC] < " + dnfoldValue.ToString(CultureInfo.InvariantCulture);
             expression += " AND (";
-            expression += "[" + cName + "_NRC_Log2] > " + normalizedRCValue;
+            expression += "[" + cName + "_NRC_Log2] > " + normalizedRCValue.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + eName + "_NRC_Log2] > " + normalizedRCValue;
+            expression += "[" + eName + "_NRC_Log2] > " + normalizedRCValue.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             return expression;
@@ -163,11 +164,11 @@ namespace ExcelAddIn1.Reports.Version2
             string cName = GetControlName(sample);
             string eName = GetExternalName(sample);
 
-            expression += "[" + sample + "_FC_Log2] > " + (float)fvlog2;
+            expression += "[" + sample + "_FC_Log2] > " + ((float)fvlog2).ToString(CultureInfo.InvariantCulture);
             expression += "AND (";
-            expression += "[" + cName + "_NRC_Log2] > " + normalizedRC;
+            expression += "[" + cName + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + eName + "_NRC_Log2] > " + normalizedRC;
+            expression += "[" + eName + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += ")";
             return expression;
         }
@@ -178,11 +179,11 @@ namespace ExcelAddIn1.Reports.Version2
             string cName = GetControlName(sample);
             string eName = GetExternalName(sample);
 
-            expression += "[" + sample + "_FC_Log2] < " + (float)fvlog2;
+            expression += "[" + sample + "_FC_Log2] < " + ((float)fvlog2).ToString(CultureInfo.InvariantCulture);
             expression += "AND (";
-            expression += "[" + cName + "_NRC_Log2] > " + normalizedRC;
+            expression += "[" + cName + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + eName + "_NRC_Log2] > " + normalizedRC;
+            expression += "[" + eName + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += ")";
             return expression;
         }
@@ -202,7 +203,7 @@ namespace ExcelAddIn1.Reports.Version2
         }
 
         /// <summary>
-        /// The _FC cells must be boxed doubles, or the cast throws.
+        /// The _FC_Log2 cells must be boxed doubles, or the cast throws.
         /// </summary>
         string IReportGeneGraph.GetFoldchange(string key)
         {
@@ -226,13 +227,13 @@ namespace ExcelAddIn1.Reports.Version2
                 string fKey;
                 foreach (string s in compareList)
                 {
-                    fKey = s + "_FC";
+                    fKey = s + "_FC_Log2";
 
                     double doubleValue = (double)dr[fKey];
                     values.Add((float)doubleValue);
                 }
 
-                return string.Join<float>(",", values.ToArray<float>());
+                return string.Join(",", values.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
             else
             {
@@ -276,7 +277,7 @@ namespace ExcelAddIn1.Reports.Version2
                 foreach (string s in headerList)
                 {
                     double doubleValue = (double)dr[s + "_NRC_Log2"];
-                    values.Add(s + "|" + doubleValue);
+                    values.Add(s + "|" + doubleValue.ToString(CultureInfo.InvariantCulture));
                 }
 
                 return string.Join(",", values.ToArray());

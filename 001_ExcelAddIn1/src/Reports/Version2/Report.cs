@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json;
 
@@ -68,8 +69,9 @@ namespace ExcelAddIn1.Reports.Version2
             }
             catch(Exception)
             {
-                // When reading the file fails, the name is removed from QuickGos, but the column
-                // added above stays in the table.
+                // When reading the file fails, the column added above and the name are removed,
+                // so the same name can be added again.
+                table.Columns.Remove(name);
                 QuickGos.Remove(name);
                 System.Windows.Forms.MessageBox.Show("QuickGO 추가에 실패 했습니다.");
                 return false;
@@ -122,20 +124,20 @@ namespace ExcelAddIn1.Reports.Version2
 
 	if (foldType == FoldType.Both)
     {
-    expression += "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+    expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
     }
     else if (foldType == FoldType.Up)
     {
-    expression += "([" + sample + "_FC] > " + upfold + ")";
+    expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
     }
     else if (foldType == FoldType.Dn)
     {
-    expression += "([" + sample + "_FC] < " + dnfold + ")";
+    expression += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
     }
     expression += " AND (";
-    expression += "[" + cName + "_NRC_Log2] > " + normalizedRC;
+    expression += "[" + cName + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
     expression += " OR ";
-    expression += "[" + eName + "_NRC_Log2] > " + normalizedRC;
+    expression += "[" + eName + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
     expression += ")";
 
     return "(" + expression + ")";

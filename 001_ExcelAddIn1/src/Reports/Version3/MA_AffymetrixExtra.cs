@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Data;
 
@@ -117,26 +118,26 @@ namespace ExcelAddIn1.Reports.Version3
             string expression = string.Empty;
             if (foldType == FoldType.Both)
             {
-                expression += "([" + sample + "_RHO] > " + upfold + "OR[" + sample + "_RHO] < " + dnfold + ")";
+                expression += "([" + sample + "_RHO] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_RHO] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                expression += "([" + sample + "_RHO] > " + upfold + ")";
+                expression += "([" + sample + "_RHO] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                expression += "([" + sample + "_RHO] < " + dnfold + ")";
+                expression += "([" + sample + "_RHO] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
 
             // Both p-value tests use a strict less-than, so a value equal to the cutoff fails.
             if (!float.IsNaN(normalizedRC))
             {
-                expression += " AND [" + sample + "_PV] < " + normalizedRC;
+                expression += " AND [" + sample + "_PV] < " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             }
 
             if (!float.IsNaN(pValue))
             {
-                expression += " AND [" + sample + "_AdjPV] < " + pValue;
+                expression += " AND [" + sample + "_AdjPV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
             return "(" + expression + ")";
         }
@@ -173,16 +174,16 @@ namespace ExcelAddIn1.Reports.Version3
             var nrc = NormalizedRC;
             var pv = pValue;
 
-            expression += "[" + sample + "_RHO] > " + up;
+            expression += "[" + sample + "_RHO] > " + up.ToString(CultureInfo.InvariantCulture);
 
             if (!float.IsNaN(nrc))
             {
-                expression += " AND [" + sample + "_PV] < " + nrc;
+                expression += " AND [" + sample + "_PV] < " + nrc.ToString(CultureInfo.InvariantCulture);
             }
 
             if (!float.IsNaN(pv))
             {
-                expression += " AND [" + sample + "_AdjPV] < " + pv;
+                expression += " AND [" + sample + "_AdjPV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
 
             List<string> list = new List<string>();
@@ -209,16 +210,16 @@ namespace ExcelAddIn1.Reports.Version3
             var nrc = NormalizedRC;
             var pv = pValue;
 
-            expression += "[" + sample + "_RHO] < " + up;
+            expression += "[" + sample + "_RHO] < " + up.ToString(CultureInfo.InvariantCulture);
 
             if (!float.IsNaN(nrc))
             {
-                expression += " AND [" + sample + "_PV] < " + nrc;
+                expression += " AND [" + sample + "_PV] < " + nrc.ToString(CultureInfo.InvariantCulture);
             }
 
             if (!float.IsNaN(pv))
             {
-                expression += " AND [" + sample + "_AdjPV] < " + pv;
+                expression += " AND [" + sample + "_AdjPV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
 
             List<string> list = new List<string>();
@@ -248,16 +249,16 @@ namespace ExcelAddIn1.Reports.Version3
             var nrc = (float)options["ReadCount(Log2)"];
             var pValue = (float)options["pValue"];
 
-            expression += "[" + sample + "_RHO] > " + up;
+            expression += "[" + sample + "_RHO] > " + up.ToString(CultureInfo.InvariantCulture);
 
             if (!float.IsNaN(nrc))
             {
-                expression += " AND [" + sample + "_PV] < " + nrc;
+                expression += " AND [" + sample + "_PV] < " + nrc.ToString(CultureInfo.InvariantCulture);
             }
 
             if (!float.IsNaN(pValue))
             {
-                expression += " AND [" + sample + "_AdjPV] < " + pValue;
+                expression += " AND [" + sample + "_AdjPV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
 
             List<string> list = new List<string>();
@@ -288,16 +289,16 @@ namespace ExcelAddIn1.Reports.Version3
             var nrc = (float)options["ReadCount(Log2)"];
             var pValue = (float)options["pValue"];
 
-            expression += "[" + sample + "_RHO] < " + up;
+            expression += "[" + sample + "_RHO] < " + up.ToString(CultureInfo.InvariantCulture);
 
             if (!float.IsNaN(nrc))
             {
-                expression += " AND [" + sample + "_PV] < " + nrc;
+                expression += " AND [" + sample + "_PV] < " + nrc.ToString(CultureInfo.InvariantCulture);
             }
 
             if (!float.IsNaN(pValue))
             {
-                expression += " AND [" + sample + "_AdjPV] < " + pValue;
+                expression += " AND [" + sample + "_AdjPV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
 
             List<string> list = new List<string>();
@@ -354,7 +355,7 @@ namespace ExcelAddIn1.Reports.Version3
                     var fc = (double)row[s + "_RHO"];
                     dataList.Add((float)fc);
                 }
-                return string.Join(",", dataList.ToArray());
+                return string.Join(",", dataList.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
             else
                 return string.Empty;
@@ -388,7 +389,7 @@ namespace ExcelAddIn1.Reports.Version3
                 foreach (var h in header)
                 {
                     var nrc = (double)row[h + "_PV"];
-                    dataList.Add(h + "|" + nrc);
+                    dataList.Add(h + "|" + nrc.ToString(CultureInfo.InvariantCulture));
                 }
                 return string.Join(",", dataList.ToArray());
             }

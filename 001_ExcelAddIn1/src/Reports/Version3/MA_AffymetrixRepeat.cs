@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -105,29 +106,29 @@ namespace ExcelAddIn1.Reports.Version3
                 // Both tests sit inside one pair of parentheses so the OR does not bind to the AND
                 // clauses that follow. With upfold 2 and dnfold 0.5 this gives "([S1_FC] >
                 // 2OR[S1_FC] < 0.5)".
-                expression += "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                expression += "([" + sample + "_FC] > " + upfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                expression += "([" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
 
             // The floor passes when either group is expressed, so a gene that is silent in one
             // group and present in the other is still kept.
             expression += " AND (";
-            expression += "[" + controlName + "_Avg_NData_Log2] > " + normalizedRC;
+            expression += "[" + controlName + "_Avg_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalName + "_Avg_NData_Log2] > " + normalizedRC;
+            expression += "[" + externalName + "_Avg_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             // NaN means no p-value cutoff was chosen, so the clause is left out.
             if (!float.IsNaN(pValue))
             {
-                expression += " AND [" + sample + "_PV] < " + pValue;
+                expression += " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
 
             // If foldType matches none of the branches, the expression starts with " AND" and will
@@ -173,18 +174,18 @@ namespace ExcelAddIn1.Reports.Version3
             float nr = NormalizedRC;
             float pv = pValue;
 
-            exStr += "[" + sample + "_FC] > " + fc;
+            exStr += "[" + sample + "_FC] > " + fc.ToString(CultureInfo.InvariantCulture);
             exStr += " AND (";
-            exStr += "[" + controlName + "_Avg_NData_Log2] > " + nr;
+            exStr += "[" + controlName + "_Avg_NData_Log2] > " + nr.ToString(CultureInfo.InvariantCulture);
             exStr += " OR ";
-            exStr += "[" + externalName + "_Avg_NData_Log2] > " + nr;
+            exStr += "[" + externalName + "_Avg_NData_Log2] > " + nr.ToString(CultureInfo.InvariantCulture);
             // Zero fold change is excluded here as well, so a row counts the same way in this list
             // and in the significance view.
             exStr += ") AND [" + sample + "_FC] <> 0";
 
             if (!float.IsNaN(pv))
             {
-                exStr += " AND [" + sample + "_PV] < " + pv;
+                exStr += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
 
             List<string> returnList = new List<string>();
@@ -213,16 +214,16 @@ namespace ExcelAddIn1.Reports.Version3
             float nr = NormalizedRC;
             float pv = pValue;
 
-            exStr += "[" + sample + "_FC] < " + fc;
+            exStr += "[" + sample + "_FC] < " + fc.ToString(CultureInfo.InvariantCulture);
             exStr += " AND (";
-            exStr += "[" + controlName + "_Avg_NData_Log2] > " + nr;
+            exStr += "[" + controlName + "_Avg_NData_Log2] > " + nr.ToString(CultureInfo.InvariantCulture);
             exStr += " OR ";
-            exStr += "[" + externalName + "_Avg_NData_Log2] > " + nr;
+            exStr += "[" + externalName + "_Avg_NData_Log2] > " + nr.ToString(CultureInfo.InvariantCulture);
             exStr += ") AND [" + sample + "_FC] <> 0";
 
             if (!float.IsNaN(pv))
             {
-                exStr += " AND [" + sample + "_PV] < " + pv;
+                exStr += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
 
             List<string> returnList = new List<string>();
@@ -256,16 +257,16 @@ namespace ExcelAddIn1.Reports.Version3
             float pv = (float)options["pValue"];
 
             // A log2 cutoff of 1 here matches a linear fold change of 2 in the other filters.
-            expression += "[" + sample + "_FC_Log2] > " + upfc;
+            expression += "[" + sample + "_FC_Log2] > " + upfc.ToString(CultureInfo.InvariantCulture);
             expression += " AND (";
-            expression += "[" + controlName + "_Avg_NData_Log2] > " + nr;
+            expression += "[" + controlName + "_Avg_NData_Log2] > " + nr.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalName + "_Avg_NData_Log2] > " + nr;
+            expression += "[" + externalName + "_Avg_NData_Log2] > " + nr.ToString(CultureInfo.InvariantCulture);
             expression += ") AND [" + sample + "_FC] <> 0";
 
             if (!float.IsNaN(pv))
             {
-                expression += " AND [" + sample + "_PV] < " + pv;
+                expression += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
 
             List<string> geneList = new List<string>();
@@ -298,16 +299,16 @@ namespace ExcelAddIn1.Reports.Version3
             float nr = (float)options["ReadCount(Log2)"];
             float pv = (float)options["pValue"];
 
-            expression += "[" + sample + "_FC_Log2] < " + dnfc;
+            expression += "[" + sample + "_FC_Log2] < " + dnfc.ToString(CultureInfo.InvariantCulture);
             expression += "AND (";
-            expression += "[" + controlName + "_Avg_NData_Log2] > " + nr;
+            expression += "[" + controlName + "_Avg_NData_Log2] > " + nr.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalName + "_Avg_NData_Log2] > " + nr;
+            expression += "[" + externalName + "_Avg_NData_Log2] > " + nr.ToString(CultureInfo.InvariantCulture);
             expression += ") AND [" + sample + "_FC] <> 0";
 
             if (!float.IsNaN(pv))
             {
-                expression += " AND [" + sample + "_PV] < " + pv;
+                expression += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
 
             List<string> geneList = new List<string>();
@@ -343,7 +344,7 @@ namespace ExcelAddIn1.Reports.Version3
         }
 
         /// <summary>
-        /// Finds the first row whose primary key equals key and returns its linear fold changes for
+        /// Finds the first row whose primary key equals key and returns its log2 fold changes for
         /// each compared sample, joined with commas. Returns an empty string when no row matches.
         /// </summary>
         string IReportGeneGraph.GetFoldchange(string key)
@@ -369,11 +370,11 @@ namespace ExcelAddIn1.Reports.Version3
                 {
                     // The unboxing cast requires the column to be stored as double; any other type
                     // or DBNull throws.
-                    double temp = (double)row[item + "_FC"];
+                    double temp = (double)row[item + "_FC_Log2"];
                     tempList.Add((float)temp);
                 }
 
-                return string.Join(",", tempList.ToArray());
+                return string.Join(",", tempList.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
             else
                 return string.Empty;
@@ -419,7 +420,7 @@ namespace ExcelAddIn1.Reports.Version3
                 foreach (string item in tempList)
                 {
                     double temp = (double)row[item + "_Avg_NData_Log2"];
-                    tempList2.Add(item + "|" + temp);
+                    tempList2.Add(item + "|" + temp.ToString(CultureInfo.InvariantCulture));
                 }
 
                 return string.Join(",", tempList2.ToArray());

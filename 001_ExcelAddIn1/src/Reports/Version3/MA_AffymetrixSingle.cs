@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -96,25 +97,25 @@ namespace ExcelAddIn1.Reports.Version3
             {
                 // Both tests share one pair of parentheses so the OR does not bind to the AND
                 // clauses that follow.
-                expression += "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
 
             }
             else if (foldType == FoldType.Up)
             {
-                expression += "([" + sample + "_FC] > " + upfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                expression += "([" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
 
             expression += " AND (";
             // The floor passes when either group is expressed, so a gene present in only one group
             // is still kept.
-            expression += "[" + controlName + "_NData_Log2] > " + normalizedRC;
+            expression += "[" + controlName + "_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
 
-            expression += "[" + externalName + "_NData_Log2] > " + normalizedRC;
+            expression += "[" + externalName + "_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
 
             expression += ")";
 
@@ -161,11 +162,11 @@ namespace ExcelAddIn1.Reports.Version3
             float nr = NormalizedRC;
             float pv = pValue;
 
-            exStr += "[" + sample + "_FC] > " + fc;
+            exStr += "[" + sample + "_FC] > " + fc.ToString(CultureInfo.InvariantCulture);
             exStr += " AND (";
-            exStr += "[" + controlName + "_NData_Log2] > " + nr;
+            exStr += "[" + controlName + "_NData_Log2] > " + nr.ToString(CultureInfo.InvariantCulture);
             exStr += " OR ";
-            exStr += "[" + externalName + "_NData_Log2] > " + nr;
+            exStr += "[" + externalName + "_NData_Log2] > " + nr.ToString(CultureInfo.InvariantCulture);
             exStr += ") AND [" + sample + "_FC] <> 0";
 
             List<string> returnList = new List<string>();
@@ -194,11 +195,11 @@ namespace ExcelAddIn1.Reports.Version3
             float nr = NormalizedRC;
             float pv = pValue;
 
-            exStr += "[" + sample + "_FC] < " + fc;
+            exStr += "[" + sample + "_FC] < " + fc.ToString(CultureInfo.InvariantCulture);
             exStr += " AND (";
-            exStr += "[" + controlName + "_NData_Log2] > " + nr;
+            exStr += "[" + controlName + "_NData_Log2] > " + nr.ToString(CultureInfo.InvariantCulture);
             exStr += " OR ";
-            exStr += "[" + externalName + "_NData_Log2] > " + nr;
+            exStr += "[" + externalName + "_NData_Log2] > " + nr.ToString(CultureInfo.InvariantCulture);
             exStr += ") AND [" + sample + "_FC] <> 0";
 
 
@@ -230,11 +231,11 @@ namespace ExcelAddIn1.Reports.Version3
             float upfc = (float)options["FoldChange(Log2)"];
             float nr = (float)options["ReadCount(Log2)"];
 
-            expression += "[" + sample + "_FC_Log2] > " + upfc;
+            expression += "[" + sample + "_FC_Log2] > " + upfc.ToString(CultureInfo.InvariantCulture);
             expression += "AND (";
-            expression += "[" + controlName + "_NData_Log2] > " + nr;
+            expression += "[" + controlName + "_NData_Log2] > " + nr.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalName + "_NData_Log2] > " + nr;
+            expression += "[" + externalName + "_NData_Log2] > " + nr.ToString(CultureInfo.InvariantCulture);
             expression += ") AND [" + sample + "_FC] <> 0";
 
 
@@ -267,11 +268,11 @@ namespace ExcelAddIn1.Reports.Version3
             float dnfc = (float)options["FoldChange(Log2)"];
             float nr = (float)options["ReadCount(Log2)"]; 
 
-            expression += "[" + sample + "_FC_Log2] < " + dnfc;
+            expression += "[" + sample + "_FC_Log2] < " + dnfc.ToString(CultureInfo.InvariantCulture);
             expression += "AND (";
-            expression += "[" + controlName + "_NData_Log2] > " + nr;
+            expression += "[" + controlName + "_NData_Log2] > " + nr.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalName + "_NData_Log2] > " + nr;
+            expression += "[" + externalName + "_NData_Log2] > " + nr.ToString(CultureInfo.InvariantCulture);
             expression += ") AND [" + sample + "_FC] <> 0";
 
             List<string> geneList = new List<string>();
@@ -304,7 +305,7 @@ namespace ExcelAddIn1.Reports.Version3
         }
 
         /// <summary>
-        /// Returns the linear fold changes, joined with commas, for the first row whose key
+        /// Returns the log2 fold changes, joined with commas, for the first row whose key
         /// matches. Returns an empty string when no row matches.
         /// </summary>
         string IReportGeneGraph.GetFoldchange(string key)
@@ -330,11 +331,11 @@ namespace ExcelAddIn1.Reports.Version3
                 {
                     // The unboxing cast requires the column to be stored as double; any other type
                     // or DBNull throws.
-                    double temp = (double)row[item + "_FC"];
+                    double temp = (double)row[item + "_FC_Log2"];
                     tempList.Add((float)temp);
                 }
 
-                return string.Join(",", tempList.ToArray());
+                return string.Join(",", tempList.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
             else
                 return string.Empty;
@@ -380,7 +381,7 @@ namespace ExcelAddIn1.Reports.Version3
                 foreach (string item in tempList)
                 {
                     double temp = (double)row[item + "_NData_Log2"];
-                    tempList2.Add(item + "|" + temp);
+                    tempList2.Add(item + "|" + temp.ToString(CultureInfo.InvariantCulture));
                 }
 
                 return string.Join(",", tempList2.ToArray());

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -151,17 +152,17 @@ namespace ExcelAddIn1.Reports.Version3
             // starts with " AND (", which Select cannot parse.
             if (foldType == FoldType.Both)
             {
-                // Floats are concatenated with the current culture's format. A culture that writes
-                // a decimal comma would give "1,5", which breaks the expression.
-                upExpression = "([" + fcHeader + "] > " + upfold + "" + " OR [" + fcHeader + "] < " + dnfold + ")";
+                // Floats are concatenated in the invariant culture's format, so a decimal comma
+                // culture still gives "1.5".
+                upExpression = "([" + fcHeader + "] > " + upfold.ToString(CultureInfo.InvariantCulture) + "" + " OR [" + fcHeader + "] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                upExpression = "([" + fcHeader + "] > " + upfold + ")";
+                upExpression = "([" + fcHeader + "] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                upExpression = "([" + fcHeader + "] < " + dnfold + ")";
+                upExpression = "([" + fcHeader + "] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             upExpression += " AND (";
 
@@ -176,11 +177,11 @@ namespace ExcelAddIn1.Reports.Version3
             upExpression += ")";
 
             upExpression += " AND " + "(";
-            upExpression += "[" + subheader1 + "_Raw_Log2] > " + raw_log2;
+            upExpression += "[" + subheader1 + "_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
 
             upExpression += " OR ";
 
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + raw_log2;
+            upExpression += "[" + subheader2 + "_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
             upExpression += ")";
 
             // The final "<> 0" drops rows whose fold change was stored as 0.
@@ -235,7 +236,7 @@ namespace ExcelAddIn1.Reports.Version3
             float nrc = this.NormalizedRC;
             float pvalue = this.pValue;
 
-            upExpression = "([" + fcHeader + "] > " + fc + ")";
+            upExpression = "([" + fcHeader + "] > " + fc.ToString(CultureInfo.InvariantCulture) + ")";
             upExpression += " AND (";
 
             upExpression += "(" + "[" + fcHeader + "] > 1 AND [" + subheader2 + "_Flags] = 'P')";
@@ -246,11 +247,11 @@ namespace ExcelAddIn1.Reports.Version3
             upExpression += ")";
 
             upExpression += " AND " + "(";
-            upExpression += "[" + subheader1 + "_Raw_Log2] > " + nrc;
+            upExpression += "[" + subheader1 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
 
             upExpression += " OR ";
 
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc;
+            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             upExpression += ")" + " AND " + "[" + fcHeader + "] <> 0";
 
             List<string> exists = new List<string>();
@@ -287,7 +288,7 @@ namespace ExcelAddIn1.Reports.Version3
             float nrc = this.NormalizedRC;
             float pvalue = this.pValue;
 
-            upExpression = "([" + fcHeader + "] < " + fc + ")";
+            upExpression = "([" + fcHeader + "] < " + fc.ToString(CultureInfo.InvariantCulture) + ")";
             upExpression += " AND (";
 
             upExpression += "(" + "[" + fcHeader + "] > 1 AND [" + subheader2 + "_Flags] = 'P')";
@@ -298,11 +299,11 @@ namespace ExcelAddIn1.Reports.Version3
             upExpression += ")";
 
             upExpression += " AND " + "(";
-            upExpression += "[" + subheader1 + "_Raw_Log2] > " + nrc;
+            upExpression += "[" + subheader1 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
 
             upExpression += " OR ";
 
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc;
+            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             upExpression += ")" + " AND " + "[" + fcHeader + "] <> 0";
 
             List<string> exists = new List<string>();
@@ -347,7 +348,7 @@ namespace ExcelAddIn1.Reports.Version3
             float nrc = (float)options["ReadCount(Log2)"];
             float pvalue = (float)options["pValue"];
             
-            upExpression = "([" + fcLog2Header + "] > " + fc + ")";
+            upExpression = "([" + fcLog2Header + "] > " + fc.ToString(CultureInfo.InvariantCulture) + ")";
             upExpression += " AND ";
 
             upExpression += "(" + "(" + "[" + fcHeader + "] > 1 AND [" + subheader2 + "_Flags] = 'P')";
@@ -356,10 +357,10 @@ namespace ExcelAddIn1.Reports.Version3
             upExpression += "(" + "[" + fcHeader + "] < 1 AND [" + subheader1 + "_Flags] = 'P')" + ")";
             upExpression += " AND ";
 
-            upExpression += "(" + "[" + subheader1 + "_Raw_Log2] > " + nrc;
+            upExpression += "(" + "[" + subheader1 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             upExpression += " OR ";
 
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc;
+            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             upExpression += ")" + " AND " + "[" + fcHeader + "] <> 0";
 
             List<string> exists = new List<string>();
@@ -395,7 +396,7 @@ namespace ExcelAddIn1.Reports.Version3
 
             // For down-regulation on the log2 scale, the caller must pass a negative value such as
             // -1. Passing +1 would admit any probe with log2 FC below 1.
-            upExpression = "([" + fcLog2Header + "] < " + fc + ")";
+            upExpression = "([" + fcLog2Header + "] < " + fc.ToString(CultureInfo.InvariantCulture) + ")";
 
             upExpression += " AND ";
 
@@ -405,11 +406,11 @@ namespace ExcelAddIn1.Reports.Version3
             upExpression += "(" + "[" + fcHeader + "] < 1 AND [" + subheader1 + "_Flags] = 'P')" + ")";
             upExpression += " AND ";
 
-            upExpression += "(" + "[" + subheader1 + "_Raw_Log2] > " + nrc;
+            upExpression += "(" + "[" + subheader1 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
 
             upExpression += " OR ";
 
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc;
+            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             upExpression += ")" + " AND " + "[" + fcHeader + "] <> 0";
            
             List<string> exists = new List<string>();
@@ -445,7 +446,7 @@ namespace ExcelAddIn1.Reports.Version3
         }
 
         /// <summary>
-        /// Returns the linear fold changes of the first row with this key, one per compared sample
+        /// Returns the log2 fold changes of the first row with this key, one per compared sample
         /// in compareList order and comma-joined. Returns an empty string if the key is absent.
         /// int.MinValue marks "not found".
         /// </summary>
@@ -472,11 +473,11 @@ namespace ExcelAddIn1.Reports.Version3
                 {
                     // The column is read as a double boxed value. A DBNull or float cell throws
                     // InvalidCastException here.
-                    float fc = (float)(double)dr[sample + "_FC"];
+                    float fc = (float)(double)dr[sample + "_FC_Log2"];
                     valueList.Add(fc);
                 }
 
-                return string.Join(",", valueList.ToArray());
+                return string.Join(",", valueList.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
             else
             {
@@ -528,7 +529,7 @@ namespace ExcelAddIn1.Reports.Version3
                     // The column name here is always "_Raw_Log2", never the "_Avg_" form that
                     // GetHeaderName gives for repeat analyses.
                     double value = (double)dr[sample + "_Raw_Log2"];
-                    listvalue.Add(sample + "|" + value);
+                    listvalue.Add(sample + "|" + value.ToString(CultureInfo.InvariantCulture));
 
                 }
 

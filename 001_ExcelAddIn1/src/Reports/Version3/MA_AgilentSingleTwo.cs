@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 
 namespace ExcelAddIn1.Reports.Version3
@@ -144,22 +145,22 @@ namespace ExcelAddIn1.Reports.Version3
             {
                 // Unlike the other report, a row with FC exactly 1 can pass if the flag is 'P', as
                 // long as it clears the thresholds.
-                upExpression = "(([" + fcHeader + "] > " + upfold + " OR [" + fcHeader + "] < " + dnfold + ") AND [" + sample + "_Flags] = 'P')";
+                upExpression = "(([" + fcHeader + "] > " + upfold.ToString(CultureInfo.InvariantCulture) + " OR [" + fcHeader + "] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ") AND [" + sample + "_Flags] = 'P')";
             }
             else if (foldType == FoldType.Up)
             {
-                upExpression = "([" + fcHeader + "] > " + upfold + " AND [" + sample + "_Flags] = 'P')";
+                upExpression = "([" + fcHeader + "] > " + upfold.ToString(CultureInfo.InvariantCulture) + " AND [" + sample + "_Flags] = 'P')";
             }
             else if (foldType == FoldType.Dn)
             {
-                upExpression = "([" + fcHeader + "] < " + dnfold + " AND [" + sample + "_Flags] = 'P')";
+                upExpression = "([" + fcHeader + "] < " + dnfold.ToString(CultureInfo.InvariantCulture) + " AND [" + sample + "_Flags] = 'P')";
             }
             upExpression += " AND (";
-            upExpression += "[" + subheader1 + "_Raw_Log2] > " + raw_log2;
+            upExpression += "[" + subheader1 + "_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
 
             upExpression += " OR ";
 
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + raw_log2;
+            upExpression += "[" + subheader2 + "_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
             upExpression += ")";
 
             // Rows with a stored fold change of 0 are always excluded.
@@ -211,13 +212,12 @@ namespace ExcelAddIn1.Reports.Version3
             float pvalue = this.pValue;
             
 
-            // Filter numbers are concatenated with the current culture's formatting. A decimal
-            // comma would break Select.
-            upExpression = "([" + fcHeader + "] > " + fc + " AND [" + sample + "_Flags] = 'P')";
+            // Filter numbers are written in the invariant culture, the format Select reads.
+            upExpression = "([" + fcHeader + "] > " + fc.ToString(CultureInfo.InvariantCulture) + " AND [" + sample + "_Flags] = 'P')";
             upExpression += " AND (";
-            upExpression += "[" + subheader1 + "_Raw_Log2] > " + nrc;
+            upExpression += "[" + subheader1 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             upExpression += " OR ";
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc;
+            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             upExpression += ")" + " AND " + "[" + fcHeader + "] <> 0";
 
             List<string> exists = new List<string>();
@@ -247,11 +247,11 @@ namespace ExcelAddIn1.Reports.Version3
             float pvalue = this.pValue;
 
 
-            upExpression = "([" + fcHeader + "] < " + fc + " AND [" + sample + "_Flags] = 'P')";
+            upExpression = "([" + fcHeader + "] < " + fc.ToString(CultureInfo.InvariantCulture) + " AND [" + sample + "_Flags] = 'P')";
             upExpression += " AND (";
-            upExpression += "[" + subheader1 + "_Raw_Log2] > " + nrc;
+            upExpression += "[" + subheader1 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             upExpression += " OR ";
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc;
+            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             upExpression += ")" + " AND " + "[" + fcHeader + "] <> 0";
 
             List<string> exists = new List<string>();
@@ -293,16 +293,16 @@ namespace ExcelAddIn1.Reports.Version3
             float nrc = (float)options["ReadCount(Log2)"];
             float pvalue = (float)options["pValue"];
 
-            upExpression = "([" + fcLog2Header + "] > " + fc + " AND [" + sample + "_Flags] = 'P')";
+            upExpression = "([" + fcLog2Header + "] > " + fc.ToString(CultureInfo.InvariantCulture) + " AND [" + sample + "_Flags] = 'P')";
             // No space is needed before "AND" because the preceding text ends in ')', which the
             // expression parser accepts as a token boundary.
             upExpression += "AND (";
 
-            upExpression += "[" + subheader1 + "_Raw_Log2] > " + nrc;
+            upExpression += "[" + subheader1 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
 
             upExpression += " OR ";
 
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc;
+            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             upExpression += ")" + " AND " + "[" + fcHeader + "] <> 0";
 
             List<string> exists = new List<string>();
@@ -340,13 +340,13 @@ namespace ExcelAddIn1.Reports.Version3
 
             // The down threshold is compared directly on the log2 scale, so a decrease needs a
             // negative value such as -1.
-            upExpression = "([" + fcLog2Header + "] < " + fc + " AND [" + sample + "_Flags] = 'P')";
+            upExpression = "([" + fcLog2Header + "] < " + fc.ToString(CultureInfo.InvariantCulture) + " AND [" + sample + "_Flags] = 'P')";
             upExpression += "AND (";
-            upExpression += "[" + subheader1 + "_Raw_Log2] > " + nrc;
+            upExpression += "[" + subheader1 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
 
             upExpression += " OR ";
 
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc;
+            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             upExpression += ")" + " AND " + "[" + fcHeader + "] <> 0";
 
             List<string> exists = new List<string>();
@@ -383,7 +383,7 @@ namespace ExcelAddIn1.Reports.Version3
         }
 
         /// <summary>
-        /// Linear fold changes for the first row matching the key, in compareList order. Cells must
+        /// Log2 fold changes for the first row matching the key, in compareList order. Cells must
         /// be boxed doubles. An absent key gives an empty string.
         /// </summary>
         string IReportGeneGraph.GetFoldchange(string key)
@@ -407,11 +407,11 @@ namespace ExcelAddIn1.Reports.Version3
 
                 foreach (string sample in this.compareList)
                 {
-                    float fc = (float)(double)dr[sample + "_FC"];
+                    float fc = (float)(double)dr[sample + "_FC_Log2"];
                     valueList.Add(fc);
                 }
 
-                return string.Join(",", valueList.ToArray());
+                return string.Join(",", valueList.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
             else
             {
@@ -460,7 +460,7 @@ namespace ExcelAddIn1.Reports.Version3
                 {
 
                     double value = (double)dr[sample + "_Raw_Log2"];
-                    listvalue.Add(sample + "|" + value);
+                    listvalue.Add(sample + "|" + value.ToString(CultureInfo.InvariantCulture));
 
                 }
 

@@ -4,6 +4,7 @@ namespace ExcelAddIn1.Reports.Version3
     using System.Collections;
     using System.Collections.Generic;
     using System.Data;
+    using System.Globalization;
     using System.Linq;
 
     /// <summary>
@@ -115,26 +116,26 @@ namespace ExcelAddIn1.Reports.Version3
             // starts with " AND ", which leaves the expression malformed.
             if (foldType == FoldType.Both)
             {
-                str = str + "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                str = str + "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                str = str + "([" + sample + "_FC] > " + upfold + ")";
+                str = str + "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                str = str + "([" + sample + "_FC] < " + dnfold + ")";
+                str = str + "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             str = str + " AND ";
-            str = str + "([" + controlName + "_Avg_Raw_Log2] > " + raw_log2;
+            str = str + "([" + controlName + "_Avg_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
             str = str + " OR ";
-            str = str + "[" + externalName + "_Avg_Raw_Log2] > " + raw_log2;
+            str = str + "[" + externalName + "_Avg_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
             str = str + ")";
             // NaN is the marker for "no p-value cutoff". Any other value, including 0, adds a
             // strict "<" test.
             if (!float.IsNaN(pValue))
             {
-                str = str + " AND [" + sample + "_PV] < " + pValue;
+                str = str + " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
             // The outer parentheses keep the OR inside the fold clause from binding to the
             // trailing _FC <> 0 test.
@@ -159,15 +160,15 @@ namespace ExcelAddIn1.Reports.Version3
             float dNFoldchange = this.DNFoldchange;
             float normalizedRC = this.NormalizedRC;
             float pValueLimit = this.pValue;
-            filter = filter + "[" + sample + "_FC] " + $"< {dNFoldchange}";
+            filter = filter + "[" + sample + "_FC] " + $"< {dNFoldchange.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + " AND (";
-            filter = filter + "[" + controlName + "_Avg_Raw_Log2] " + $"> {normalizedRC}";
+            filter = filter + "[" + controlName + "_Avg_Raw_Log2] " + $"> {normalizedRC.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + " OR ";
-            filter = filter + "[" + externalName + "_Avg_Raw_Log2] " + $"> {normalizedRC}";
+            filter = filter + "[" + externalName + "_Avg_Raw_Log2] " + $"> {normalizedRC.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pValueLimit))
             {
-                filter = filter + " AND [" + sample + "_PV] " + $"< {pValueLimit}";
+                filter = filter + " AND [" + sample + "_PV] " + $"< {pValueLimit.ToString(CultureInfo.InvariantCulture)}";
             }
             List<string> list = new List<string>();
             foreach (DataRow row in this.table.Select(filter))
@@ -207,15 +208,15 @@ namespace ExcelAddIn1.Reports.Version3
             float upfoldchange = base.UPFoldchange;
             float normalizedRC = this.NormalizedRC;
             float pValueLimit = this.pValue;
-            filter = filter + "[" + sample + "_FC] " + $"> {upfoldchange}";
+            filter = filter + "[" + sample + "_FC] " + $"> {upfoldchange.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + " AND (";
-            filter = filter + "[" + controlName + "_Avg_Raw_Log2] " + $"> {normalizedRC}";
+            filter = filter + "[" + controlName + "_Avg_Raw_Log2] " + $"> {normalizedRC.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + " OR ";
-            filter = filter + "[" + externalName + "_Avg_Raw_Log2] " + $"> {normalizedRC}";
+            filter = filter + "[" + externalName + "_Avg_Raw_Log2] " + $"> {normalizedRC.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pValueLimit))
             {
-                filter = filter + " AND [" + sample + "_PV] " + $"< {pValueLimit}";
+                filter = filter + " AND [" + sample + "_PV] " + $"< {pValueLimit.ToString(CultureInfo.InvariantCulture)}";
             }
             List<string> list = new List<string>();
             foreach (DataRow row in this.table.Select(filter))
@@ -241,15 +242,15 @@ namespace ExcelAddIn1.Reports.Version3
             float foldChange = (float) options["FoldChange(Log2)"];
             float readCount = (float) options["ReadCount(Log2)"];
             float pValueLimit = (float) options["pValue"];
-            filter = filter + "[" + sample + "_FC_Log2] " + $"< {foldChange}";
+            filter = filter + "[" + sample + "_FC_Log2] " + $"< {foldChange.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + "AND (";
-            filter = filter + "[" + controlName + "_Avg_Raw_Log2] " + $"> {readCount}";
+            filter = filter + "[" + controlName + "_Avg_Raw_Log2] " + $"> {readCount.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + " OR ";
-            filter = filter + "[" + externalName + "_Avg_Raw_Log2] " + $"> {readCount}";
+            filter = filter + "[" + externalName + "_Avg_Raw_Log2] " + $"> {readCount.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pValueLimit))
             {
-                filter = filter + " AND [" + sample + "_PV] " + $"< {pValueLimit}";
+                filter = filter + " AND [" + sample + "_PV] " + $"< {pValueLimit.ToString(CultureInfo.InvariantCulture)}";
             }
             List<string> list = new List<string>();
             foreach (DataRow row in this.table.Select(filter))
@@ -279,15 +280,15 @@ namespace ExcelAddIn1.Reports.Version3
             float foldChange = (float) options["FoldChange(Log2)"];
             float readCount = (float) options["ReadCount(Log2)"];
             float pValueLimit = (float) options["pValue"];
-            filter = filter + "[" + sample + "_FC_Log2] " + $"> {foldChange}";
+            filter = filter + "[" + sample + "_FC_Log2] " + $"> {foldChange.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + " AND (";
-            filter = filter + "[" + controlName + "_Avg_Raw_Log2] " + $"> {readCount}";
+            filter = filter + "[" + controlName + "_Avg_Raw_Log2] " + $"> {readCount.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + " OR ";
-            filter = filter + "[" + externalName + "_Avg_Raw_Log2] " + $"> {readCount}";
+            filter = filter + "[" + externalName + "_Avg_Raw_Log2] " + $"> {readCount.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pValueLimit))
             {
-                filter = filter + " AND [" + sample + "_PV] " + $"< {pValueLimit}";
+                filter = filter + " AND [" + sample + "_PV] " + $"< {pValueLimit.ToString(CultureInfo.InvariantCulture)}";
             }
             List<string> list = new List<string>();
             foreach (DataRow row in this.table.Select(filter))
@@ -338,10 +339,10 @@ namespace ExcelAddIn1.Reports.Version3
             {
                 // Unboxing requires the cell to hold a double. A DBNull or a float value would
                 // throw InvalidCastException.
-                double foldchange = (double) row[str + "_FC"];
+                double foldchange = (double) row[str + "_FC_Log2"];
                 list.Add((float) foldchange);
             }
-            return string.Join<float>(",", list.ToArray());
+            return string.Join(",", list.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
         }
 
         string IReportGeneGraph.ErrorMassage =>
@@ -382,7 +383,7 @@ namespace ExcelAddIn1.Reports.Version3
             foreach (string groupName in list)
             {
                 double value = (double) row[groupName + "_Avg_Raw_Log2"];
-                values.Add(groupName + "|" + value);
+                values.Add(groupName + "|" + value.ToString(CultureInfo.InvariantCulture));
             }
             return string.Join(",", values.ToArray());
         }
@@ -491,25 +492,25 @@ namespace ExcelAddIn1.Reports.Version3
             string externalName = this.GetExternalName(sample);
             if (foldType == FoldType.Both)
             {
-                str = str + "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                str = str + "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                str = str + "([" + sample + "_FC] > " + upfold + ")";
+                str = str + "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                str = str + "([" + sample + "_FC] < " + dnfold + ")";
+                str = str + "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             str = str + " AND ";
-            str = str + "([" + controlName + "_Avg_Raw_Log2] > " + raw_log2;
+            str = str + "([" + controlName + "_Avg_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
             str = str + " OR ";
-            str = str + "[" + externalName + "_Avg_Raw_Log2] > " + raw_log2;
+            str = str + "[" + externalName + "_Avg_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
             str = str + ")";
             // NaN turns the p-value test off. Any other value adds a strict "<" comparison.
             if (!float.IsNaN(pValue))
             {
-                str = str + " AND [" + sample + "_PV] < " + pValue;
+                str = str + " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
             return ("(" + str + ") AND [" + sample + "_FC] <> 0");
         }
@@ -531,15 +532,15 @@ namespace ExcelAddIn1.Reports.Version3
             float dNFoldchange = this.DNFoldchange;
             float normalizedRC = this.NormalizedRC;
             float pValueLimit = this.pValue;
-            filter = filter + "[" + sample + "_FC] " + $"< {dNFoldchange}";
+            filter = filter + "[" + sample + "_FC] " + $"< {dNFoldchange.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + " AND (";
-            filter = filter + "[" + controlName + "_Avg_Raw_Log2] " + $"> {normalizedRC}";
+            filter = filter + "[" + controlName + "_Avg_Raw_Log2] " + $"> {normalizedRC.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + " OR ";
-            filter = filter + "[" + externalName + "_Avg_Raw_Log2] " + $"> {normalizedRC}";
+            filter = filter + "[" + externalName + "_Avg_Raw_Log2] " + $"> {normalizedRC.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pValueLimit))
             {
-                filter = filter + " AND [" + sample + "_PV] " + $"< {pValueLimit}";
+                filter = filter + " AND [" + sample + "_PV] " + $"< {pValueLimit.ToString(CultureInfo.InvariantCulture)}";
             }
             List<string> list = new List<string>();
             foreach (DataRow row in this.table.Select(filter))
@@ -577,15 +578,15 @@ namespace ExcelAddIn1.Reports.Version3
             float upfoldchange = base.UPFoldchange;
             float normalizedRC = this.NormalizedRC;
             float pValueLimit = this.pValue;
-            filter = filter + "[" + sample + "_FC] " + $"> {upfoldchange}";
+            filter = filter + "[" + sample + "_FC] " + $"> {upfoldchange.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + " AND (";
-            filter = filter + "[" + controlName + "_Avg_Raw_Log2] " + $"> {normalizedRC}";
+            filter = filter + "[" + controlName + "_Avg_Raw_Log2] " + $"> {normalizedRC.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + " OR ";
-            filter = filter + "[" + externalName + "_Avg_Raw_Log2] " + $"> {normalizedRC}";
+            filter = filter + "[" + externalName + "_Avg_Raw_Log2] " + $"> {normalizedRC.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pValueLimit))
             {
-                filter = filter + " AND [" + sample + "_PV] " + $"< {pValueLimit}";
+                filter = filter + " AND [" + sample + "_PV] " + $"< {pValueLimit.ToString(CultureInfo.InvariantCulture)}";
             }
             List<string> list = new List<string>();
             foreach (DataRow row in this.table.Select(filter))
@@ -608,15 +609,15 @@ namespace ExcelAddIn1.Reports.Version3
             float foldChange = (float) options["FoldChange(Log2)"];
             float readCount = (float) options["ReadCount(Log2)"];
             float pValueLimit = (float) options["pValue"];
-            filter = filter + "[" + sample + "_FC_Log2] " + $"< {foldChange}";
+            filter = filter + "[" + sample + "_FC_Log2] " + $"< {foldChange.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + "AND (";
-            filter = filter + "[" + controlName + "_Avg_Raw_Log2] " + $"> {readCount}";
+            filter = filter + "[" + controlName + "_Avg_Raw_Log2] " + $"> {readCount.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + " OR ";
-            filter = filter + "[" + externalName + "_Avg_Raw_Log2] " + $"> {readCount}";
+            filter = filter + "[" + externalName + "_Avg_Raw_Log2] " + $"> {readCount.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pValueLimit))
             {
-                filter = filter + " AND [" + sample + "_PV] " + $"< {pValueLimit}";
+                filter = filter + " AND [" + sample + "_PV] " + $"< {pValueLimit.ToString(CultureInfo.InvariantCulture)}";
             }
             List<string> list = new List<string>();
             foreach (DataRow row in this.table.Select(filter))
@@ -644,15 +645,15 @@ namespace ExcelAddIn1.Reports.Version3
             float foldChange = (float) options["FoldChange(Log2)"];
             float readCount = (float) options["ReadCount(Log2)"];
             float pValueLimit = (float) options["pValue"];
-            filter = filter + "[" + sample + "_FC_Log2] " + $"> {foldChange}";
+            filter = filter + "[" + sample + "_FC_Log2] " + $"> {foldChange.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + " AND (";
-            filter = filter + "[" + controlName + "_Avg_Raw_Log2] " + $"> {readCount}";
+            filter = filter + "[" + controlName + "_Avg_Raw_Log2] " + $"> {readCount.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + " OR ";
-            filter = filter + "[" + externalName + "_Avg_Raw_Log2] " + $"> {readCount}";
+            filter = filter + "[" + externalName + "_Avg_Raw_Log2] " + $"> {readCount.ToString(CultureInfo.InvariantCulture)}";
             filter = filter + ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pValueLimit))
             {
-                filter = filter + " AND [" + sample + "_PV] " + $"< {pValueLimit}";
+                filter = filter + " AND [" + sample + "_PV] " + $"< {pValueLimit.ToString(CultureInfo.InvariantCulture)}";
             }
             List<string> list = new List<string>();
             foreach (DataRow row in this.table.Select(filter))
@@ -678,7 +679,7 @@ namespace ExcelAddIn1.Reports.Version3
 
         /// <summary>
         /// Looks the gene up linearly by its first matching key. It returns an empty string when
-        /// the key is absent, and otherwise one _FC value per compared sample.
+        /// the key is absent, and otherwise one _FC_Log2 value per compared sample.
         /// </summary>
         string IReportGeneGraph.GetFoldchange(string key)
         {
@@ -700,10 +701,10 @@ namespace ExcelAddIn1.Reports.Version3
             foreach (string str in compareList)
             {
                 // The cell must be a boxed double, or the unboxing cast throws.
-                double foldchange = (double) row[str + "_FC"];
+                double foldchange = (double) row[str + "_FC_Log2"];
                 list.Add((float) foldchange);
             }
-            return string.Join<float>(",", list.ToArray());
+            return string.Join(",", list.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
         }
 
         string IReportGeneGraph.ErrorMassage =>
@@ -742,7 +743,7 @@ namespace ExcelAddIn1.Reports.Version3
             foreach (string groupName in list)
             {
                 double value = (double) row[groupName + "_Avg_Raw_Log2"];
-                values.Add(groupName + "|" + value);
+                values.Add(groupName + "|" + value.ToString(CultureInfo.InvariantCulture));
             }
             return string.Join(",", values.ToArray());
         }

@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 
 namespace ExcelAddIn1.Reports.Version3
@@ -101,27 +102,27 @@ namespace ExcelAddIn1.Reports.Version3
             //기준값계산
             if (foldType == FoldType.Both)
             {
-                exp += "([" + sample + "_FC] > " + upfold + "OR" + "[" + sample + "_FC] < " + dnfold + ")";
+                exp += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR" + "[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                exp += "([" + sample + "_FC] > " + upfold + ")";
+                exp += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                exp += "([" + sample + "_FC] < " + dnfold + ")";
+                exp += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
 
             exp += " AND (";
-            exp += "[" + controlName + "_Avg_NData_Log2] > " + normalizedRC;
+            exp += "[" + controlName + "_Avg_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             exp += " OR ";
-            exp += "[" + externalName + "_Avg_NData_Log2] > " + normalizedRC;
+            exp += "[" + externalName + "_Avg_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             exp += ")";
 
             // NaN means no p-value limit, so the clause is left out.
             if (!float.IsNaN(pValue))
             {
-                exp += " AND [" + sample + "_PV] < " + pValue;
+                exp += " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
 
             // Rows whose fold change is exactly 0 are always excluded, whatever foldType is.
@@ -171,15 +172,15 @@ namespace ExcelAddIn1.Reports.Version3
             float p = pValue;
 
             //대조군
-            exp += "[" + sample + "_FC] > " + u;
+            exp += "[" + sample + "_FC] > " + u.ToString(CultureInfo.InvariantCulture);
             exp += " AND (";
-            exp += "[" + controlName + "_Avg_NData_Log2] > " + c;
+            exp += "[" + controlName + "_Avg_NData_Log2] > " + c.ToString(CultureInfo.InvariantCulture);
             exp += " OR ";
-            exp += "[" + externalName + "_Avg_NData_Log2] > " + c;
+            exp += "[" + externalName + "_Avg_NData_Log2] > " + c.ToString(CultureInfo.InvariantCulture);
             exp += ") AND [" + sample + "_FC] <> 0";
 
             //PV 추가
-            if (!float.IsNaN(p)) exp += " AND [" + sample + "_PV] < " + p;
+            if (!float.IsNaN(p)) exp += " AND [" + sample + "_PV] < " + p.ToString(CultureInfo.InvariantCulture);
 
             List<string> list = new List<string>();
             // The filter compares the linear "_FC" column here, unlike the Venn methods, which
@@ -215,15 +216,15 @@ namespace ExcelAddIn1.Reports.Version3
             float p = pValue;
 
             //대조군
-            exp += "[" + sample + "_FC] < " + d;
+            exp += "[" + sample + "_FC] < " + d.ToString(CultureInfo.InvariantCulture);
             exp += " AND (";
-            exp += "[" + controlName + "_Avg_NData_Log2] > " + c;
+            exp += "[" + controlName + "_Avg_NData_Log2] > " + c.ToString(CultureInfo.InvariantCulture);
             exp += " OR ";
-            exp += "[" + externalName + "_Avg_NData_Log2] > " + c;
+            exp += "[" + externalName + "_Avg_NData_Log2] > " + c.ToString(CultureInfo.InvariantCulture);
             exp += ") AND [" + sample + "_FC] <> 0";
 
             //PV 추가
-            if (!float.IsNaN(p)) exp += " AND [" + sample + "_PV] < " + p;
+            if (!float.IsNaN(p)) exp += " AND [" + sample + "_PV] < " + p.ToString(CultureInfo.InvariantCulture);
 
             List<string> list = new List<string>();
             DataRow[] rows = this.table.Select(exp);
@@ -262,15 +263,15 @@ namespace ExcelAddIn1.Reports.Version3
             float p = (float)options["pValue"];
 
             //대조군
-            exp += "[" + sample + "_FC_Log2] > " + f;
+            exp += "[" + sample + "_FC_Log2] > " + f.ToString(CultureInfo.InvariantCulture);
             exp += " AND (";
-            exp += "[" + controlName + "_Avg_NData_Log2] > " + r;
+            exp += "[" + controlName + "_Avg_NData_Log2] > " + r.ToString(CultureInfo.InvariantCulture);
             exp += " OR ";
-            exp += "[" + externalName + "_Avg_NData_Log2] > " + r;
+            exp += "[" + externalName + "_Avg_NData_Log2] > " + r.ToString(CultureInfo.InvariantCulture);
             exp += ") AND [" + sample + "_FC] <> 0";
 
             //PV 추가
-            if (!float.IsNaN(p)) exp += " AND [" + sample + "_PV] < " + p;
+            if (!float.IsNaN(p)) exp += " AND [" + sample + "_PV] < " + p.ToString(CultureInfo.InvariantCulture);
 
             List<string> list = new List<string>();
             DataRow[] rows = this.table.Select(exp);
@@ -308,15 +309,15 @@ namespace ExcelAddIn1.Reports.Version3
             float p = (float)options["pValue"];
 
             //대조군
-            exp += "[" + sample + "_FC_Log2] < " + f;
+            exp += "[" + sample + "_FC_Log2] < " + f.ToString(CultureInfo.InvariantCulture);
             exp += " AND (";
-            exp += "[" + controlName + "_Avg_NData_Log2] > " + r;
+            exp += "[" + controlName + "_Avg_NData_Log2] > " + r.ToString(CultureInfo.InvariantCulture);
             exp += " OR ";
-            exp += "[" + externalName + "_Avg_NData_Log2] > " + r;
+            exp += "[" + externalName + "_Avg_NData_Log2] > " + r.ToString(CultureInfo.InvariantCulture);
             exp += ") AND [" + sample + "_FC] <> 0";
 
             //PV 추가
-            if (!float.IsNaN(p)) exp += " AND [" + sample + "_PV] < " + p;
+            if (!float.IsNaN(p)) exp += " AND [" + sample + "_PV] < " + p.ToString(CultureInfo.InvariantCulture);
 
             List<string> list = new List<string>();
             DataRow[] rows = this.table.Select(exp);
@@ -353,7 +354,7 @@ namespace ExcelAddIn1.Reports.Version3
         } // 차트 Y축 제목 지정
 
         /// <summary>
-        /// Returns the linear fold changes of one probe across compareList, joined by commas in
+        /// Returns the log2 fold changes of one probe across compareList, joined by commas in
         /// compareList order, for example "2.5,0.4". Returns an empty string when no row has that
         /// ID.
         /// </summary>
@@ -387,13 +388,13 @@ namespace ExcelAddIn1.Reports.Version3
                 List<float> list = new List<float>();
                 foreach (string item in this.compareList)
                 {
-                    // The unboxing cast requires each "_FC" cell to hold a double. A DBNull or any
-                    // other type throws here.
-                    double c = (double)row[item + "_FC"];
+                    // The unboxing cast requires each "_FC_Log2" cell to hold a double. A DBNull or
+                    // any other type throws here.
+                    double c = (double)row[item + "_FC_Log2"];
                     list.Add((float)c);
                 }
 
-                result = string.Join<float>(",", list.ToArray());
+                result = string.Join(",", list.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
 
             return result;
@@ -448,9 +449,9 @@ namespace ExcelAddIn1.Reports.Version3
                 foreach (string item in sampleNames)
                 {
                     // Each "_Avg_NData_Log2" cell must hold a double, or the cast throws. The
-                    // value is written out using the current culture's number format.
+                    // value is written out using the invariant culture's number format.
                     double val = (double)row[item + "_Avg_NData_Log2"];
-                    list.Add(item+"|"+val);
+                    list.Add(item+"|"+val.ToString(CultureInfo.InvariantCulture));
                 }
 
                 result = string.Join(",", list.ToArray());

@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 
 namespace ExcelAddIn1.Reports.Version3
@@ -90,15 +91,15 @@ namespace ExcelAddIn1.Reports.Version3
             //기준값계산
             if (foldType == FoldType.Both)
             {
-                exp += "([" + sample + "_FC] > " + upfold + "OR" + "[" + sample + "_FC] < " + dnfold + ")";
+                exp += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR" + "[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                exp += "([" + sample + "_FC] > " + upfold + ")";
+                exp += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                exp += "([" + sample + "_FC] < " + dnfold + ")";
+                exp += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
 
             // The flag test is combined with AND across both groups, so a nonzero flag in either
@@ -111,9 +112,9 @@ namespace ExcelAddIn1.Reports.Version3
 
             // Only one of the two groups needs log2 normalized data above the threshold.
             exp += " AND (";
-            exp += "[" + controlName + "_NData_Log2] > " + normalizedRC;
+            exp += "[" + controlName + "_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             exp += " OR ";
-            exp += "[" + externalName + "_NData_Log2] > " + normalizedRC;
+            exp += "[" + externalName + "_NData_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             exp += ")";
 
             // Rows with a fold change of exactly 0 are excluded in every foldType.
@@ -163,7 +164,7 @@ namespace ExcelAddIn1.Reports.Version3
             float p = pValue;
 
             //대조군
-            exp += "[" + sample + "_FC] > " + u;
+            exp += "[" + sample + "_FC] > " + u.ToString(CultureInfo.InvariantCulture);
             exp += " AND (";
             // Both groups must have a flag value of 0, the same condition as in
             // GetSignificantExpression.
@@ -172,9 +173,9 @@ namespace ExcelAddIn1.Reports.Version3
             exp += "([" + controlName + "_Flags] = 0)";
             exp += ")";
             exp += " AND (";
-            exp += "[" + controlName + "_NData_Log2] > " + c;
+            exp += "[" + controlName + "_NData_Log2] > " + c.ToString(CultureInfo.InvariantCulture);
             exp += " OR ";
-            exp += "[" + externalName + "_NData_Log2] > " + c;
+            exp += "[" + externalName + "_NData_Log2] > " + c.ToString(CultureInfo.InvariantCulture);
             exp += ") AND [" + sample + "_FC] <> 0";
 
             List<string> list = new List<string>();
@@ -209,16 +210,16 @@ namespace ExcelAddIn1.Reports.Version3
             float p = pValue;
 
             //대조군
-            exp += "[" + sample + "_FC] < " + d;
+            exp += "[" + sample + "_FC] < " + d.ToString(CultureInfo.InvariantCulture);
             exp += " AND (";
             exp += "([" + externalName + "_Flags] = 0)";
             exp += " AND ";
             exp += "([" + controlName + "_Flags] = 0)";
             exp += ")";
             exp += " AND (";
-            exp += "[" + controlName + "_NData_Log2] > " + c;
+            exp += "[" + controlName + "_NData_Log2] > " + c.ToString(CultureInfo.InvariantCulture);
             exp += " OR ";
-            exp += "[" + externalName + "_NData_Log2] > " + c;
+            exp += "[" + externalName + "_NData_Log2] > " + c.ToString(CultureInfo.InvariantCulture);
             exp += ") AND [" + sample + "_FC] <> 0";
 
             List<string> list = new List<string>();
@@ -255,7 +256,7 @@ namespace ExcelAddIn1.Reports.Version3
             float r = (float)options["ReadCount(Log2)"];
 
             //대조군
-            exp += "[" + sample + "_FC_Log2] > " + f;
+            exp += "[" + sample + "_FC_Log2] > " + f.ToString(CultureInfo.InvariantCulture);
             exp += " AND (";
             exp += "([" + externalName + "_Flags] = 0)";
             exp += " AND ";
@@ -264,9 +265,9 @@ namespace ExcelAddIn1.Reports.Version3
             // The string runs straight into the closing parenthesis of the flag block. Select's
             // parser still treats AND as a keyword after ")".
             exp += "AND (";
-            exp += "[" + controlName + "_NData_Log2] > " + r;
+            exp += "[" + controlName + "_NData_Log2] > " + r.ToString(CultureInfo.InvariantCulture);
             exp += " OR ";
-            exp += "[" + externalName + "_NData_Log2] > " + r;
+            exp += "[" + externalName + "_NData_Log2] > " + r.ToString(CultureInfo.InvariantCulture);
             exp += ") AND [" + sample + "_FC] <> 0";
 
             List<string> list = new List<string>();
@@ -302,16 +303,16 @@ namespace ExcelAddIn1.Reports.Version3
             float r = (float)options["ReadCount(Log2)"];
 
             //대조군
-            exp += "[" + sample + "_FC_Log2] < " + f;
+            exp += "[" + sample + "_FC_Log2] < " + f.ToString(CultureInfo.InvariantCulture);
             exp += " AND (";
             exp += "([" + externalName + "_Flags] = 0)";
             exp += " AND ";
             exp += "([" + controlName + "_Flags] = 0)";
             exp += ")";
             exp += "AND (";
-            exp += "[" + controlName + "_NData_Log2] > " + r;
+            exp += "[" + controlName + "_NData_Log2] > " + r.ToString(CultureInfo.InvariantCulture);
             exp += " OR ";
-            exp += "[" + externalName + "_NData_Log2] > " + r;
+            exp += "[" + externalName + "_NData_Log2] > " + r.ToString(CultureInfo.InvariantCulture);
             exp += ") AND [" + sample + "_FC] <> 0";
 
             List<string> list = new List<string>();
@@ -348,7 +349,7 @@ namespace ExcelAddIn1.Reports.Version3
         } // 차트 Y축 제목 지정
 
         /// <summary>
-        /// Returns the linear fold changes for the ID in compareList order, joined by commas.
+        /// Returns the log2 fold changes for the ID in compareList order, joined by commas.
         /// Returns an empty string when the ID is absent. The first matching row is used.
         /// </summary>
         string IReportGeneGraph.GetFoldchange(string key)
@@ -379,12 +380,12 @@ namespace ExcelAddIn1.Reports.Version3
                 List<float> list = new List<float>();
                 foreach (string item in this.compareList)
                 {
-                    // Each "_FC" cell must be a non-null double, or the cast throws.
-                    double c = (double)row[item + "_FC"];
+                    // Each "_FC_Log2" cell must be a non-null double, or the cast throws.
+                    double c = (double)row[item + "_FC_Log2"];
                     list.Add((float)c);
                 }
 
-                result = string.Join<float>(",", list.ToArray());
+                result = string.Join(",", list.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
 
             return result;
@@ -439,7 +440,7 @@ namespace ExcelAddIn1.Reports.Version3
                     // This reads the non-averaged column. A table built with "_Avg" headers would
                     // not contain it, and the lookup would throw.
                     double val = (double)row[item + "_NData_Log2"];
-                    list.Add(item + "|" + val);
+                    list.Add(item + "|" + val.ToString(CultureInfo.InvariantCulture));
                 }
 
                 result = string.Join(",", list.ToArray());

@@ -3,6 +3,7 @@ namespace ExcelAddIn1.Reports.Version3
     using System.Collections;
     using System.Collections.Generic;
     using System.Data;
+    using System.Globalization;
     using System.Linq;
 
     /// <summary>
@@ -56,24 +57,24 @@ namespace ExcelAddIn1.Reports.Version3
             {
                 // With no space before OR, the text reads "2OR[": the number is followed directly
                 // by the keyword.
-                expression += "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if( foldType == FoldType.Up )
             {
-                expression += "([" + sample + "_FC] > " + upfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if( foldType == FoldType.Dn )
             {
-                expression += "([" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
 
             //
             // 정규화된 RC
             //
             expression += " AND (";
-            expression += "[" + controlSampleName + "_NRC_Log2] > " + normalizedRC;
+            expression += "[" + controlSampleName + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalSampleName + "_NRC_Log2] > " + normalizedRC;
+            expression += "[" + externalSampleName + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             return "(" + expression + ")";
@@ -126,15 +127,15 @@ namespace ExcelAddIn1.Reports.Version3
                 expression += " AND ";
             }
 
-            expression += "[" + sample + "_FC] > " + upFoldUser;
+            expression += "[" + sample + "_FC] > " + upFoldUser.ToString(CultureInfo.InvariantCulture);
 
             //
             // 정규화된 RC
             //
             expression += " AND (";
-            expression += "[" + controlSampleName + "_NRC_Log2] > " + normalizedRCUser;
+            expression += "[" + controlSampleName + "_NRC_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalSampleName + "_NRC_Log2] > " + normalizedRCUser;
+            expression += "[" + externalSampleName + "_NRC_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             return expression;
@@ -161,15 +162,15 @@ namespace ExcelAddIn1.Reports.Version3
                 expression += " AND ";
             }
 
-            expression += "[" + sample + "_FC] < " + dnFoldUser;
+            expression += "[" + sample + "_FC] < " + dnFoldUser.ToString(CultureInfo.InvariantCulture);
 
             //
             // 정규화된 RC
             //
             expression += " AND (";
-            expression += "[" + controlSampleName + "_NRC_Log2] > " + normalizedRCUser;
+            expression += "[" + controlSampleName + "_NRC_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalSampleName + "_NRC_Log2] > " + normalizedRCUser;
+            expression += "[" + externalSampleName + "_NRC_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             return expression;
@@ -194,15 +195,15 @@ namespace ExcelAddIn1.Reports.Version3
             float upFoldUser = this.UPFoldchange;
             float normalizedRCUser = this.NormalizedRC;
 
-            expression += "[" + sample + "_FC] > " + upFoldUser;
+            expression += "[" + sample + "_FC] > " + upFoldUser.ToString(CultureInfo.InvariantCulture);
 
             //
             // 정규화된 RC
             //
             expression += " AND (";
-            expression += "[" + controlSampleName + "_NRC_Log2] > " + normalizedRCUser;
+            expression += "[" + controlSampleName + "_NRC_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalSampleName + "_NRC_Log2] > " + normalizedRCUser;
+            expression += "[" + externalSampleName + "_NRC_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             List<string> result = new List<string>();
@@ -231,15 +232,15 @@ namespace ExcelAddIn1.Reports.Version3
             float dnFoldUser = this.DNFoldchange;
             float normalizedRCUser = this.NormalizedRC;
 
-            expression += "[" + sample + "_FC] < " + dnFoldUser;
+            expression += "[" + sample + "_FC] < " + dnFoldUser.ToString(CultureInfo.InvariantCulture);
 
             //
             // 정규화된 RC
             //
             expression += " AND (";
-            expression += "[" + controlSampleName + "_NRC_Log2] > " + normalizedRCUser;
+            expression += "[" + controlSampleName + "_NRC_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalSampleName + "_NRC_Log2] > " + normalizedRCUser;
+            expression += "[" + externalSampleName + "_NRC_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             List<string> result = new List<string>();
@@ -278,15 +279,15 @@ namespace ExcelAddIn1.Reports.Version3
             float upFoldUser = ( float ) options["FoldChange(Log2)"];
             float normalizedRCUser = ( float ) options["ReadCount(Log2)"];
 
-            expression += "[" + sample + "_FC_Log2] > " + upFoldUser;
+            expression += "[" + sample + "_FC_Log2] > " + upFoldUser.ToString(CultureInfo.InvariantCulture);
 
             //
             // 정규화된 RC
             //
             expression += " AND (";
-            expression += "[" + controlSampleName + "_NRC_Log2] > " + normalizedRCUser;
+            expression += "[" + controlSampleName + "_NRC_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalSampleName + "_NRC_Log2] > " + normalizedRCUser;
+            expression += "[" + externalSampleName + "_NRC_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             List<string> result = new List<string>();
@@ -323,15 +324,15 @@ namespace ExcelAddIn1.Reports.Version3
             float dnFoldUser = ( float ) options["FoldChange(Log2)"];
             float normalizedRCUser = ( float ) options["ReadCount(Log2)"];
 
-            expression = "[" + sample + "_FC_Log2] < " + dnFoldUser;
+            expression = "[" + sample + "_FC_Log2] < " + dnFoldUser.ToString(CultureInfo.InvariantCulture);
 
             //
             // 정규화된 RC
             //
             expression += "AND (";
-            expression += "[" + controlSampleName + "_NRC_Log2] > " + normalizedRCUser;
+            expression += "[" + controlSampleName + "_NRC_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalSampleName + "_NRC_Log2] > " + normalizedRCUser;
+            expression += "[" + externalSampleName + "_NRC_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             List<string> result = new List<string>();
@@ -375,8 +376,8 @@ namespace ExcelAddIn1.Reports.Version3
         }
 
         /// <summary>
-        /// Returns the comma-joined "_FC" values for key in compareList order, or an empty string
-        /// when the ID is absent.
+        /// Returns the comma-joined "_FC_Log2" values for key in compareList order, or an empty
+        /// string when the ID is absent.
         /// </summary>
         string IReportGeneGraph.GetFoldchange( string key )
         {
@@ -400,11 +401,11 @@ namespace ExcelAddIn1.Reports.Version3
                 foreach( string item in this.compareList )
                 {
                     // The column must hold doubles; DBNull throws.
-                    double val = ( double ) row[item + "_FC"];
+                    double val = ( double ) row[item + "_FC_Log2"];
                     values.Add( ( float ) val );
                 }
 
-                return string.Join( ",", values.ToArray() );
+                return string.Join( ",", values.ConvertAll( v => v.ToString( CultureInfo.InvariantCulture ) ) );
             }
 
             return string.Empty;
@@ -449,7 +450,7 @@ namespace ExcelAddIn1.Reports.Version3
                 foreach( string item in sampleList )
                 {
                     double val = ( double ) row[item + "_NRC_Log2"];
-                    sampleNameList.Add( item + "|" + val );
+                    sampleNameList.Add( item + "|" + val.ToString(CultureInfo.InvariantCulture) );
                 }
 
                 return string.Join( ",", sampleNameList.ToArray() );

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 
@@ -119,21 +120,21 @@ namespace ExcelAddIn1.Reports.Version3
             {
                 // There is no space before or after OR. The closing bracket of the float and the
                 // opening bracket of the column name are what keep the tokens apart.
-                input += "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                input += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                input += "([" + sample + "_FC] > " + upfold + ")";
+                input += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                input += "([" + sample + "_FC] < " + dnfold + ")";
+                input += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
 
             input += " AND (";
-            input += "[" + left + "_Tags_Log2] > " + normalizedRC;
+            input += "[" + left + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             input += " OR ";
-            input += "[" + right + "_Tags_Log2] > " + normalizedRC;
+            input += "[" + right + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             input += ")";
 
             // A fold change of exactly 0 is excluded in every branch, so those rows never count as
@@ -182,18 +183,18 @@ namespace ExcelAddIn1.Reports.Version3
             float normalizedRC = NormalizedRC;
 
 
-            input += "[" + sample + "_FC] > " + foldchange;
+            input += "[" + sample + "_FC] > " + foldchange.ToString(CultureInfo.InvariantCulture);
             input += " AND (";
-            input += "[" + left + "_Tags_Log2] > " + normalizedRC;
+            input += "[" + left + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             input += " OR ";
-            input += "[" + right + "_Tags_Log2] > " + normalizedRC;
+            input += "[" + right + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             input += ") AND [" + sample + "_FC] <> 0";
 
 
             List<string> result = new List<string>();
             string _id;
-            // Each filter value is joined in with the current culture's float format. A comma
-            // decimal separator would produce a filter that does not parse.
+            // Each filter value is joined in with the invariant culture's float format, the one
+            // Select parses.
             var array = table.Select(input);
             for (int i = 0; i < array.Length; i++)
             {
@@ -220,11 +221,11 @@ namespace ExcelAddIn1.Reports.Version3
             float foldchange = DNFoldchange;
             float normalizedRC = NormalizedRC;
 
-            input += "[" + sample + "_FC] < " + foldchange;
+            input += "[" + sample + "_FC] < " + foldchange.ToString(CultureInfo.InvariantCulture);
             input += " AND (";
-            input += "[" + left + "_Tags_Log2] > " + normalizedRC;
+            input += "[" + left + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             input += " OR ";
-            input += "[" + right + "_Tags_Log2] > " + normalizedRC;
+            input += "[" + right + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             input += ") AND [" + sample + "_FC] <> 0";
 
 
@@ -282,10 +283,10 @@ namespace ExcelAddIn1.Reports.Version3
                 List<float> fc = new List<float>();
                 foreach (var sample in compareList)
                 {
-                    double fc_value = (double)row[sample + "_FC"];
+                    double fc_value = (double)row[sample + "_FC_Log2"];
                     fc.Add((float)fc_value);
                 }
-                return string.Join(",", fc.ToArray());
+                return string.Join(",", fc.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
 
             }
             else return string.Empty;
@@ -328,7 +329,7 @@ namespace ExcelAddIn1.Reports.Version3
                 foreach (var sample in combinedNameList)
                 {
                     double nrc_value = (double)row[sample + "_Tags_Log2"];
-                    combinedNRC.Add(sample + "|" + nrc_value);
+                    combinedNRC.Add(sample + "|" + nrc_value.ToString(CultureInfo.InvariantCulture));
                 }
 
                 return string.Join(",", combinedNRC.ToArray());
@@ -364,11 +365,11 @@ namespace ExcelAddIn1.Reports.Version3
             float foldchange = (float)options["FoldChange(Log2)"];
             float normalizedRC = (float)options["ReadCount(Log2)"];
 
-            input += "[" + sample + "_FC_Log2] > " + foldchange;
+            input += "[" + sample + "_FC_Log2] > " + foldchange.ToString(CultureInfo.InvariantCulture);
             input += " AND (";
-            input += "[" + left + "_Tags_Log2] > " + normalizedRC;
+            input += "[" + left + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             input += " OR ";
-            input += "[" + right + "_Tags_Log2] > " + normalizedRC;
+            input += "[" + right + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             input += ") AND [" + sample + "_FC] <> 0";
 
             List<string> result = new List<string>();
@@ -397,13 +398,13 @@ namespace ExcelAddIn1.Reports.Version3
             float foldchange = (float)options["FoldChange(Log2)"];
             float normalizedRC = (float)options["ReadCount(Log2)"];
 
-            input += "[" + sample + "_FC_Log2] < " + foldchange;
+            input += "[" + sample + "_FC_Log2] < " + foldchange.ToString(CultureInfo.InvariantCulture);
             // No space before AND. It still parses because the previous token is a number followed
             // by a space-free keyword boundary. Keep this in mind if the numeric format changes.
             input += "AND (";
-            input += "[" + left + "_Tags_Log2] > " + normalizedRC;
+            input += "[" + left + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             input += " OR ";
-            input += "[" + right + "_Tags_Log2] > " + normalizedRC;
+            input += "[" + right + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             input += ") AND [" + sample + "_FC] <> 0";
 
             List<string> result = new List<string>();

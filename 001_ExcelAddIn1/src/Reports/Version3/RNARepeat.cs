@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 
 namespace ExcelAddIn1.Reports.Version3
@@ -69,25 +70,25 @@ namespace ExcelAddIn1.Reports.Version3
             if (foldType == FoldType.Both)
             {
                 // There is no space around OR. This relies on the brackets to separate the tokens.
-                input += "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                input += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                input += "([" + sample + "_FC] > " + upfold + ")";
+                input += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                input += "([" + sample + "_FC] < " + dnfold + ")";
+                input += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
 
             input += " AND (";
-            input += "[" + left + "_Avg_NRC_Log2] > " + value3;
+            input += "[" + left + "_Avg_NRC_Log2] > " + value3.ToString(CultureInfo.InvariantCulture);
             input += " OR ";
-            input += "[" + right + "_Avg_NRC_Log2] > " + value3;
+            input += "[" + right + "_Avg_NRC_Log2] > " + value3.ToString(CultureInfo.InvariantCulture);
             input += ")";
             if (!float.IsNaN(pValue))
             {
-                input += " AND [" + sample + "_PV] < " + pValue;
+                input += " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
 
             return "(" + input + ") AND [" + sample + "_FC] <> 0";
@@ -128,15 +129,15 @@ namespace ExcelAddIn1.Reports.Version3
             float normalizedRC = NormalizedRC;
             float pv = pValue;
 
-            input += "[" + sample + "_FC] > " + foldchange;
+            input += "[" + sample + "_FC] > " + foldchange.ToString(CultureInfo.InvariantCulture);
             input += " AND (";
-            input += "[" + left + "_Avg_NRC_Log2] > " + normalizedRC;
+            input += "[" + left + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             input += " OR ";
-            input += "[" + right + "_Avg_NRC_Log2] > " + normalizedRC;
+            input += "[" + right + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             input += ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pv))
             {
-                input += " AND [" + sample + "_PV] < " + pv;
+                input += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
 
             List<string> result = new List<string>();
@@ -162,15 +163,15 @@ namespace ExcelAddIn1.Reports.Version3
             float normalizedRC = NormalizedRC;
             float pv = pValue;
 
-            input += "[" + sample + "_FC] < " + foldchange;
+            input += "[" + sample + "_FC] < " + foldchange.ToString(CultureInfo.InvariantCulture);
             input += " AND (";
-            input += "[" + left + "_Avg_NRC_Log2] > " + normalizedRC;
+            input += "[" + left + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             input += " OR ";
-            input += "[" + right + "_Avg_NRC_Log2] > " + normalizedRC;
+            input += "[" + right + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             input += ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pv))
             {
-                input += " AND [" + sample + "_PV] < " + pv;
+                input += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
 
 
@@ -204,15 +205,15 @@ namespace ExcelAddIn1.Reports.Version3
             float normalizedRC = (float)options["ReadCount(Log2)"];
             float pv = (float)options["pValue"];
 
-            input += "[" + sample + "_FC_Log2] > " + foldchange;
+            input += "[" + sample + "_FC_Log2] > " + foldchange.ToString(CultureInfo.InvariantCulture);
             input += " AND (";
-            input += "[" + left + "_Avg_NRC_Log2] > " + normalizedRC;
+            input += "[" + left + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             input += " OR ";
-            input += "[" + right + "_Avg_NRC_Log2] > " + normalizedRC;
+            input += "[" + right + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             input += ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pv))
             {
-                input += " AND [" + sample + "_PV] < " + pv;
+                input += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
 
             List<string> result = new List<string>();
@@ -254,16 +255,16 @@ namespace ExcelAddIn1.Reports.Version3
             float normalizedRC = (float)options["ReadCount(Log2)"];
             float pv = (float)options["pValue"];
 
-            input += "[" + sample + "_FC_Log2] < " + foldchange;
+            input += "[" + sample + "_FC_Log2] < " + foldchange.ToString(CultureInfo.InvariantCulture);
             // No space before AND, as in the ChIP version.
             input += "AND (";
-            input += "[" + left + "_Avg_NRC_Log2] > " + normalizedRC;
+            input += "[" + left + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             input += " OR ";
-            input += "[" + right + "_Avg_NRC_Log2] > " + normalizedRC;
+            input += "[" + right + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             input += ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pv))
             {
-                input += " AND [" + sample + "_PV] < " + pv;
+                input += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
 
             List<string> result = new List<string>();
@@ -316,10 +317,10 @@ namespace ExcelAddIn1.Reports.Version3
                 List<float> fc = new List<float>();
                 foreach (var sample in compareList)
                 {
-                    double fc_value = (double)row[sample + "_FC"];
+                    double fc_value = (double)row[sample + "_FC_Log2"];
                     fc.Add((float)fc_value);
                 }
-                return string.Join(",", fc.ToArray());
+                return string.Join(",", fc.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
 
             }
             else return string.Empty;
@@ -361,7 +362,7 @@ namespace ExcelAddIn1.Reports.Version3
                 foreach (var sample in combinedNameList)
                 {
                     double nrc_value = (double)row[sample + "_Avg_NRC_Log2"];
-                    combinedNRC.Add(sample + "|" + nrc_value);
+                    combinedNRC.Add(sample + "|" + nrc_value.ToString(CultureInfo.InvariantCulture));
                 }
 
                 return string.Join(",", combinedNRC.ToArray());

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
@@ -81,24 +82,24 @@ namespace ExcelAddIn1.Reports.Version3
                 // Keeps rows whose fold change is above upfold or below dnfold, so rows between
                 // the two bounds are dropped. For example, with upfold 2 and dnfold 0.5, a fold
                 // change of 3 or 0.4 is kept and 1.2 is not.
-                result += "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                result += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                result += "([" + sample + "_FC] > " + upfold + ")";
+                result += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                result += "([" + sample + "_FC] < " + dnfold + ")";
+                result += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
 
             // The expression test passes if either condition is above the threshold, so a gene
             // expressed in only one of the two conditions still qualifies. The comparison is
             // strict, so a value equal to normalizedRC fails.
             result += " AND (";
-            result += "[" + control + "_NRC_Log2] > " + normalizedRC;
+            result += "[" + control + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             result += " OR ";
-            result += "[" + experimental + "_NRC_Log2] > " + normalizedRC;
+            result += "[" + experimental + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             result += ")";
 
             // The outer parentheses let callers join this clause to others with AND or OR without
@@ -148,11 +149,11 @@ namespace ExcelAddIn1.Reports.Version3
             float norm = this.NormalizedRC;
             // This compares against the linear "_FC" column, unlike the Venn filters, which use
             // "_FC_Log2".
-            expression += "[" + sample + "_FC] > " + fold;
+            expression += "[" + sample + "_FC] > " + fold.ToString(CultureInfo.InvariantCulture);
             expression += " AND (";
-            expression += "[" + control + "_NRC_Log2] > " + norm;
+            expression += "[" + control + "_NRC_Log2] > " + norm.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + experimental + "_NRC_Log2] > " + norm;
+            expression += "[" + experimental + "_NRC_Log2] > " + norm.ToString(CultureInfo.InvariantCulture);
             // Rows with a fold change of exactly zero are excluded even when the other tests pass.
             expression += ") AND [" + sample + "_FC] <> 0";
             List<string> result = new List<string>();
@@ -182,11 +183,11 @@ namespace ExcelAddIn1.Reports.Version3
             float fold = this.DNFoldchange;
             float norm = this.NormalizedRC;
             // Down-regulated rows are those below DNFoldchange on the linear fold-change column.
-            expression += "[" + sample + "_FC] < " + fold;
+            expression += "[" + sample + "_FC] < " + fold.ToString(CultureInfo.InvariantCulture);
             expression += " AND (";
-            expression += "[" + control + "_NRC_Log2] > " + norm;
+            expression += "[" + control + "_NRC_Log2] > " + norm.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + experimental + "_NRC_Log2] > " + norm;
+            expression += "[" + experimental + "_NRC_Log2] > " + norm.ToString(CultureInfo.InvariantCulture);
             expression += ") AND [" + sample + "_FC] <> 0";
             List<string> result = new List<string>();
             string primaryID;
@@ -218,11 +219,11 @@ namespace ExcelAddIn1.Reports.Version3
             float norm = (float)options["ReadCount(Log2)"];
             // The threshold applies to log2 fold change, so a value of 1 here corresponds to a
             // twofold change.
-            expression += "[" + sample + "_FC_Log2] > " + fold;
+            expression += "[" + sample + "_FC_Log2] > " + fold.ToString(CultureInfo.InvariantCulture);
             expression += " AND (";
-            expression += "[" + control + "_NRC_Log2] > " + norm;
+            expression += "[" + control + "_NRC_Log2] > " + norm.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + experimental + "_NRC_Log2] > " + norm;
+            expression += "[" + experimental + "_NRC_Log2] > " + norm.ToString(CultureInfo.InvariantCulture);
             expression += ") AND [" + sample + "_FC] <> 0";
             List<string> result = new List<string>();
             string primaryID;
@@ -255,11 +256,11 @@ namespace ExcelAddIn1.Reports.Version3
             float norm = (float)options["ReadCount(Log2)"];
             // Down-regulated rows are those whose log2 fold change is below the given value,
             // usually a negative number.
-            expression += "[" + sample + "_FC_Log2] < " + fold;
+            expression += "[" + sample + "_FC_Log2] < " + fold.ToString(CultureInfo.InvariantCulture);
             expression += "AND (";
-            expression += "[" + control + "_NRC_Log2] > " + norm;
+            expression += "[" + control + "_NRC_Log2] > " + norm.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + experimental + "_NRC_Log2] > " + norm;
+            expression += "[" + experimental + "_NRC_Log2] > " + norm.ToString(CultureInfo.InvariantCulture);
             expression += ") AND [" + sample + "_FC] <> 0";
             List<string> result = new List<string>();
             string primaryID;
@@ -317,11 +318,11 @@ namespace ExcelAddIn1.Reports.Version3
                 {
                     // The unbox to double throws if the cell is DBNull or stored as another
                     // numeric type.
-                    double fc = (double)dr[sample + "_FC"];
+                    double fc = (double)dr[sample + "_FC_Log2"];
                     floats.Add((float)fc);
                 }
                 // Returns one value per comparison, in compareList order, for example "2.5,-1.3".
-                return String.Join(",", floats.ToArray());
+                return String.Join(",", floats.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
             return String.Empty;
         }
@@ -360,7 +361,7 @@ namespace ExcelAddIn1.Reports.Version3
                     double value = (double)dr[sample + "_NRC_Log2"];
                     // Each entry has the form "name|value", and entries are joined with commas,
                     // for example "Ctrl|5.2,Treat|7.1".
-                    result.Add(sample + "|" + value);
+                    result.Add(sample + "|" + value.ToString(CultureInfo.InvariantCulture));
                 }
                 return String.Join(",", result.ToArray());
             }

@@ -3,6 +3,7 @@ namespace ExcelAddIn1.Reports.Version3
     using System;
     using System.Collections.Generic;
     using System.Data;
+    using System.Globalization;
     using System.Linq;
     using Newtonsoft.Json;
     using System.Windows.Forms;
@@ -168,24 +169,24 @@ namespace ExcelAddIn1.Reports.Version3
             //
             if( foldType == FoldType.Both )
             {
-                expression += "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if( foldType == FoldType.Up )
             {
-                expression += "([" + sample + "_FC] > " + upfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if( foldType == FoldType.Dn )
             {
-                expression += "([" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
 
             //
             // 정규화된 RC
             //
             expression += " AND (";
-            expression += "[" + controlSampleName + "_NRC_Log2] > " + normalizedRC;
+            expression += "[" + controlSampleName + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalSampleName + "_NRC_Log2] > " + normalizedRC;
+            expression += "[" + externalSampleName + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             // FC 0 이 아닌 것만.. ( ComparativeFC Action 에서 Exception 발생하여 막음. )

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
@@ -74,23 +75,23 @@ namespace ExcelAddIn1.Reports.Version3
             {
                 // Keeps rows whose fold change is above upfold or below dnfold. For example, with
                 // upfold 2 and dnfold 0.5, a value of 3 or 0.4 is kept and 1.2 is dropped.
-                result += "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                result += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                result += "([" + sample + "_FC] > " + upfold + ")";
+                result += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                result += "([" + sample + "_FC] < " + dnfold + ")";
+                result += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
 
             // In this report the expression threshold is tested against the per-condition averages
             // in "_Avg_Data_Log2", and passing in either condition is enough.
             result += " AND (";
-            result += "[" + control + "_Avg_Data_Log2] > " + value3;
+            result += "[" + control + "_Avg_Data_Log2] > " + value3.ToString(CultureInfo.InvariantCulture);
             result += " OR ";
-            result += "[" + experimental + "_Avg_Data_Log2] > " + value3;
+            result += "[" + experimental + "_Avg_Data_Log2] > " + value3.ToString(CultureInfo.InvariantCulture);
             result += ")";
 
             // A NaN pValue turns off the p-value test, so only the fold-change and expression
@@ -98,7 +99,7 @@ namespace ExcelAddIn1.Reports.Version3
             if (!float.IsNaN(pValue))
             {
                 // The test is strict, so a p-value equal to the cutoff is excluded.
-                result += " AND [" + sample + "_PV] < " + pValue;
+                result += " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
 
             // The zero fold-change exclusion sits outside the parentheses but is joined with AND,
@@ -151,15 +152,15 @@ namespace ExcelAddIn1.Reports.Version3
             float pv = this.pValue;
             // This compares against the linear "_FC" column, while the Venn filters below use
             // "_FC_Log2".
-            expression += "[" + sample + "_FC] > " + fold;
+            expression += "[" + sample + "_FC] > " + fold.ToString(CultureInfo.InvariantCulture);
             expression += " AND (";
-            expression += "[" + control + "_Avg_Data_Log2] > " + norm;
+            expression += "[" + control + "_Avg_Data_Log2] > " + norm.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + experimental + "_Avg_Data_Log2] > " + norm;
+            expression += "[" + experimental + "_Avg_Data_Log2] > " + norm.ToString(CultureInfo.InvariantCulture);
             expression += ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pv))
             {
-                expression += " AND [" + sample + "_PV] < " + pv;
+                expression += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
             List<string> result = new List<string>();
             string primaryID;
@@ -188,15 +189,15 @@ namespace ExcelAddIn1.Reports.Version3
             float fold = this.DNFoldchange;
             float norm = this.NormalizedRC;
             float pv = this.pValue;
-            expression += "[" + sample + "_FC] < " + fold;
+            expression += "[" + sample + "_FC] < " + fold.ToString(CultureInfo.InvariantCulture);
             expression += " AND (";
-            expression += "[" + control + "_Avg_Data_Log2] > " + norm;
+            expression += "[" + control + "_Avg_Data_Log2] > " + norm.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + experimental + "_Avg_Data_Log2] > " + norm;
+            expression += "[" + experimental + "_Avg_Data_Log2] > " + norm.ToString(CultureInfo.InvariantCulture);
             expression += ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pv))
             {
-                expression += " AND [" + sample + "_PV] < " + pv;
+                expression += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
             List<string> result = new List<string>();
             string primaryID;
@@ -229,15 +230,15 @@ namespace ExcelAddIn1.Reports.Version3
             // there to disable it.
             float pv = (float)options["pValue"];
             // The threshold applies to log2 fold change, so 1 corresponds to a twofold change.
-            expression += "[" + sample + "_FC_Log2] > " + fold;
+            expression += "[" + sample + "_FC_Log2] > " + fold.ToString(CultureInfo.InvariantCulture);
             expression += " AND (";
-            expression += "[" + control + "_Avg_Data_Log2] > " + norm;
+            expression += "[" + control + "_Avg_Data_Log2] > " + norm.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + experimental + "_Avg_Data_Log2] > " + norm;
+            expression += "[" + experimental + "_Avg_Data_Log2] > " + norm.ToString(CultureInfo.InvariantCulture);
             expression += ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pv))
             {
-                expression += " AND [" + sample + "_PV] < " + pv;
+                expression += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
             List<string> result = new List<string>();
             string primaryID;
@@ -270,15 +271,15 @@ namespace ExcelAddIn1.Reports.Version3
             float pv = (float)options["pValue"];
             // Down-regulated rows are those whose log2 fold change is below the given value,
             // usually a negative number.
-            expression += "[" + sample + "_FC_Log2] < " + fold;
+            expression += "[" + sample + "_FC_Log2] < " + fold.ToString(CultureInfo.InvariantCulture);
             expression += "AND (";
-            expression += "[" + control + "_Avg_Data_Log2] > " + norm;
+            expression += "[" + control + "_Avg_Data_Log2] > " + norm.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + experimental + "_Avg_Data_Log2] > " + norm;
+            expression += "[" + experimental + "_Avg_Data_Log2] > " + norm.ToString(CultureInfo.InvariantCulture);
             expression += ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pv))
             {
-                expression += " AND [" + sample + "_PV] < " + pv;
+                expression += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
             List<string> result = new List<string>();
             string primaryID;
@@ -334,12 +335,12 @@ namespace ExcelAddIn1.Reports.Version3
                 foreach (string sample in compareList)
                 {
                     // The unbox to double throws if the cell is DBNull or holds another type.
-                    double fc = (double)dr[sample + "_FC"];
+                    double fc = (double)dr[sample + "_FC_Log2"];
                     floats.Add((float)fc);
                 }
                 // Returns one fold change per comparison, in compareList order, for example
                 // "2.5,-1.3".
-                return String.Join(",", floats.ToArray());
+                return String.Join(",", floats.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
             return String.Empty;
         }
@@ -378,7 +379,7 @@ namespace ExcelAddIn1.Reports.Version3
                     double value = (double)dr[sample + "_Avg_Data_Log2"];
                     // Produces "name|average" entries joined by commas, for example
                     // "Ctrl|5.2,Treat|7.1".
-                    result.Add(sample + "|" + value);
+                    result.Add(sample + "|" + value.ToString(CultureInfo.InvariantCulture));
                 }
                 return String.Join(",", result.ToArray());
             }

@@ -4,6 +4,7 @@ namespace ExcelAddIn1.Reports.Version3
     using System.Collections;
     using System.Collections.Generic;
     using System.Data;
+    using System.Globalization;
     using System.Linq;
 
     /// <summary>
@@ -68,17 +69,17 @@ namespace ExcelAddIn1.Reports.Version3
             //
             if( foldType == FoldType.Both )
             {
-                // The numbers are concatenated with the current culture's float formatting, so a
-                // comma decimal separator would yield an expression Select cannot parse.
-                expression += "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                // The numbers are concatenated with the invariant culture's float formatting, the
+                // one Select parses.
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if( foldType == FoldType.Up )
             {
-                expression += "([" + sample + "_FC] > " + upfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if( foldType == FoldType.Dn )
             {
-                expression += "([" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
 
             //
@@ -87,9 +88,9 @@ namespace ExcelAddIn1.Reports.Version3
             expression += " AND (";
             // Either sample may pass the read-count test; a row needs only one of the two above
             // the threshold.
-            expression += "[" + controlSampleName + "_Data_Log2] > " + normalizedRC;
+            expression += "[" + controlSampleName + "_Data_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalSampleName + "_Data_Log2] > " + normalizedRC;
+            expression += "[" + externalSampleName + "_Data_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             // Unlike the base Report version, no "_FC <> 0" guard is appended here, so zero-fold
@@ -136,15 +137,15 @@ namespace ExcelAddIn1.Reports.Version3
             float upFoldUser = this.UPFoldchange;
             float normalizedRCUser = this.NormalizedRC;
 
-            expression += "[" + sample + "_FC] > " + upFoldUser;
+            expression += "[" + sample + "_FC] > " + upFoldUser.ToString(CultureInfo.InvariantCulture);
 
             //
             // 정규화된 RC
             //
             expression += " AND (";
-            expression += "[" + controlSampleName + "_Data_Log2] > " + normalizedRCUser;
+            expression += "[" + controlSampleName + "_Data_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalSampleName + "_Data_Log2] > " + normalizedRCUser;
+            expression += "[" + externalSampleName + "_Data_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             //
@@ -183,15 +184,15 @@ namespace ExcelAddIn1.Reports.Version3
             float dnFoldUser = this.DNFoldchange;
             float normalizedRCUser = this.NormalizedRC;
 
-            expression += "[" + sample + "_FC] < " + dnFoldUser;
+            expression += "[" + sample + "_FC] < " + dnFoldUser.ToString(CultureInfo.InvariantCulture);
 
             //
             // 정규화된 RC
             //
             expression += " AND (";
-            expression += "[" + controlSampleName + "_Data_Log2] > " + normalizedRCUser;
+            expression += "[" + controlSampleName + "_Data_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalSampleName + "_Data_Log2] > " + normalizedRCUser;
+            expression += "[" + externalSampleName + "_Data_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             //
@@ -229,15 +230,15 @@ namespace ExcelAddIn1.Reports.Version3
             float upFoldUser = ( float ) options["FoldChange(Log2)"];
             float normalizedRCUser = ( float ) options["ReadCount(Log2)"];
 
-            expression += "[" + sample + "_FC_Log2] > " + upFoldUser;
+            expression += "[" + sample + "_FC_Log2] > " + upFoldUser.ToString(CultureInfo.InvariantCulture);
 
             //
             // 정규화된 RC
             //
             expression += " AND (";
-            expression += "[" + controlSampleName + "_Data_Log2] > " + normalizedRCUser;
+            expression += "[" + controlSampleName + "_Data_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalSampleName + "_Data_Log2] > " + normalizedRCUser;
+            expression += "[" + externalSampleName + "_Data_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             //
@@ -280,15 +281,15 @@ namespace ExcelAddIn1.Reports.Version3
             float dnFoldUser = ( float ) options["FoldChange(Log2)"];
             float normalizedRCUser = ( float ) options["ReadCount(Log2)"];
 
-            expression = "[" + sample + "_FC_Log2] < " + dnFoldUser;
+            expression = "[" + sample + "_FC_Log2] < " + dnFoldUser.ToString(CultureInfo.InvariantCulture);
 
             //
             // 정규화된 RC
             //
             expression += "AND (";
-            expression += "[" + controlSampleName + "_Data_Log2] > " + normalizedRCUser;
+            expression += "[" + controlSampleName + "_Data_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalSampleName + "_Data_Log2] > " + normalizedRCUser;
+            expression += "[" + externalSampleName + "_Data_Log2] > " + normalizedRCUser.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             //
@@ -328,7 +329,7 @@ namespace ExcelAddIn1.Reports.Version3
         }
 
         /// <summary>
-        /// Returns the "_FC" values of the row whose ID equals key, one per compared sample in
+        /// Returns the "_FC_Log2" values of the row whose ID equals key, one per compared sample in
         /// compareList order, joined with commas (e.g. "1.5,0.8"). An unknown key gives an empty
         /// string.
         /// </summary>
@@ -355,11 +356,11 @@ namespace ExcelAddIn1.Reports.Version3
                 {
                     // The unboxing cast requires the column to hold doubles; a DBNull or another
                     // numeric type throws InvalidCastException.
-                    double val = ( double ) row[item + "_FC"];
+                    double val = ( double ) row[item + "_FC_Log2"];
                     values.Add( ( float ) val );
                 }
 
-                return string.Join( ",", values.ToArray() );
+                return string.Join( ",", values.ConvertAll( v => v.ToString( CultureInfo.InvariantCulture ) ) );
             }
 
             return string.Empty;
@@ -403,7 +404,7 @@ namespace ExcelAddIn1.Reports.Version3
                 foreach( string item in sampleList )
                 {
                     double val = ( double ) row[item + "_Data_Log2"];
-                    sampleNameList.Add( item + "|" + val );
+                    sampleNameList.Add( item + "|" + val.ToString(CultureInfo.InvariantCulture) );
                 }
 
                 return string.Join( ",", sampleNameList.ToArray() );

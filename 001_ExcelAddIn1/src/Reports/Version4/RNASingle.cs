@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Data;
 
@@ -59,23 +60,23 @@ namespace ExcelAddIn1.Reports.Version4
             // foldType adds no fold clause, which leaves the expression starting with " AND".
             if (foldType == FoldType.Both)
             {
-                expression += "([" + sample + "_FC] > " + upfold + "OR[" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                expression += "([" + sample + "_FC] > " + upfold + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                expression += "([" + sample + "_FC] < " + dnfold + ")";
+                expression += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
 
             // Expression is required on only one side of the comparison, so a gene switched on
             // from near zero still passes.
             expression += " AND (";
-            expression += "[" + controlName + "_NRC_Log2] > " + normalizedRC;
+            expression += "[" + controlName + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalName + "_NRC_Log2] > " + normalizedRC;
+            expression += "[" + externalName + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += ")";
 
             return "(" + expression + ")"; 
@@ -117,11 +118,11 @@ namespace ExcelAddIn1.Reports.Version4
 
             var up = UPFoldchange;
             var nrc = NormalizedRC;
-            expression += "[" + sample + "_FC] > " + up;
+            expression += "[" + sample + "_FC] > " + up.ToString(CultureInfo.InvariantCulture);
             expression += " AND (";
-            expression += "[" + controlName + "_NRC_Log2] > " + nrc;
+            expression += "[" + controlName + "_NRC_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalName + "_NRC_Log2] > " + nrc;
+            expression += "[" + externalName + "_NRC_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             expression += ") AND [" + sample + "_FC] <> 0";
 
             List<string> list = new List<string>();
@@ -151,11 +152,11 @@ namespace ExcelAddIn1.Reports.Version4
 
             var up = DNFoldchange;
             var nrc = NormalizedRC;
-            expression += "[" + sample + "_FC] < " + up;
+            expression += "[" + sample + "_FC] < " + up.ToString(CultureInfo.InvariantCulture);
             expression += " AND (";
-            expression += "[" + controlName + "_NRC_Log2] > " + nrc;
+            expression += "[" + controlName + "_NRC_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalName + "_NRC_Log2] > " + nrc;
+            expression += "[" + externalName + "_NRC_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             expression += ") AND [" + sample + "_FC] <> 0";
 
             List<string> list = new List<string>();
@@ -185,11 +186,11 @@ namespace ExcelAddIn1.Reports.Version4
 
             var up = (float)options["FoldChange(Log2)"];
             var nrc = (float)options["ReadCount(Log2)"];
-            expression += "[" + sample + "_FC_Log2] > " + up;
+            expression += "[" + sample + "_FC_Log2] > " + up.ToString(CultureInfo.InvariantCulture);
             expression += " AND (";
-            expression += "[" + controlName + "_NRC_Log2] > " + nrc;
+            expression += "[" + controlName + "_NRC_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalName + "_NRC_Log2] > " + nrc;
+            expression += "[" + externalName + "_NRC_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             expression += ") AND [" + sample + "_FC] <> 0";
 
             List<string> list = new List<string>();
@@ -223,11 +224,11 @@ namespace ExcelAddIn1.Reports.Version4
 
             var up = (float)options["FoldChange(Log2)"];
             var nrc = (float)options["ReadCount(Log2)"];
-            expression += "[" + sample + "_FC_Log2] < " + up;
+            expression += "[" + sample + "_FC_Log2] < " + up.ToString(CultureInfo.InvariantCulture);
             expression += "AND (";
-            expression += "[" + controlName + "_NRC_Log2] > " + nrc;
+            expression += "[" + controlName + "_NRC_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + externalName + "_NRC_Log2] > " + nrc;
+            expression += "[" + externalName + "_NRC_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             expression += ") AND [" + sample + "_FC] <> 0";
 
 
@@ -283,12 +284,12 @@ namespace ExcelAddIn1.Reports.Version4
                 List<float> dataList = new List<float>();
                 foreach (var s in compareList)
                 {
-                    // The cast requires the _FC columns to hold doubles. Any other stored type or
-                    // a DBNull throws InvalidCastException.
-                    var fc = (double)row[s + "_FC"];
+                    // The cast requires the _FC_Log2 columns to hold doubles. Any other stored type
+                    // or a DBNull throws InvalidCastException.
+                    var fc = (double)row[s + "_FC_Log2"];
                     dataList.Add((float)fc);
                 }
-                return string.Join(",", dataList.ToArray());
+                return string.Join(",", dataList.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
             else
                 return string.Empty;
@@ -330,7 +331,7 @@ namespace ExcelAddIn1.Reports.Version4
                 foreach (var h in header)
                 {
                     var nrc = (double)row[h + "_NRC_Log2"];
-                    dataList.Add(h + "|" + nrc);
+                    dataList.Add(h + "|" + nrc.ToString(CultureInfo.InvariantCulture));
                 }
                 return string.Join(",", dataList.ToArray());
             }
