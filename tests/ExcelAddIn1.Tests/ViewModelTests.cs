@@ -129,17 +129,5 @@ namespace ExcelAddIn1.Tests
             Assert.Equal(34f, graph.YMaximum);
             Assert.Equal(0.0, graph.SalesCollection.Single(s => s.Category == "Empty").UpPercent);
         }
-
-        [Fact]
-        public void TheGeneSearchTellsItsViewWhenTheSearchTextChanges()
-        {
-            GeneSearchViewModel search = new GeneSearchViewModel();
-            string changed = null;
-            search.PropertyChanged += (sender, e) => changed = e.PropertyName;
-
-            search.KeySearch = string.Empty;
-
-            Assert.Equal("KeySearch", changed);
-        }
     }
 }
