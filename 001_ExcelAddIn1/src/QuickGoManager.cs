@@ -36,12 +36,14 @@ namespace ExcelAddIn1
             }
             catch (IOException e)
             {
-                // File errors are shown to the user and whatever was collected so far is returned.
+                // File errors are shown to the user and passed on, so the caller adds no group.
                 System.Windows.Forms.MessageBox.Show(e.Message, "GO");
+                throw;
             }
             catch (ArgumentException e)
             {
                 System.Windows.Forms.MessageBox.Show(e.Message, "GO");
+                throw;
             }
 
             return symbolList;
