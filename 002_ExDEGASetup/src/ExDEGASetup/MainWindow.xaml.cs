@@ -1,5 +1,3 @@
-#pragma warning disable CS1591
-
 namespace ExDEGASetup {
     using System.Diagnostics;
     using System;
@@ -8,11 +6,6 @@ namespace ExDEGASetup {
     using System.IO.Compression;
     using System.Net;
     using System.Windows;
-    using System.Windows.Markup;
-    using System.ComponentModel;
-    using System.Windows;
-    using System.Windows.Controls;
-    using System.Windows.Shapes;
 
     public partial class MainWindow : System.Windows.Window {
         private static string directoryPath;
@@ -43,19 +36,16 @@ namespace ExDEGASetup {
             psi.WindowStyle = ProcessWindowStyle.Hidden;
             psi.CreateNoWindow = true;
 
-            int exitCode;
-
             using (Process proc = Process.Start(psi)) {
                 proc.WaitForExit();
 
-                Process[] Processes = Process.GetProcessesByName("VSTOInstaller");
-                if (Processes.Length > 0) {
-                    Processes[0].WaitForExit();
+                Process[] processes = Process.GetProcessesByName("VSTOInstaller");
+                if (processes.Length > 0) {
+                    processes[0].WaitForExit();
                 }
 
                 RemoveApplicationFiles();
                 RemoveSetupFile();
-                exitCode = proc.ExitCode;
 
                 this.Dispatcher.Invoke(() =>
                 {
@@ -114,7 +104,7 @@ namespace ExDEGASetup {
                 RemoveSetupFile();
 
                 //Registry Setting. 
-                using (var domains = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\\\Microsoft\\\\Windows\\\\CurrentVersion\\\\Internet Settings\\\\ZoneMap\\\\Domains"))
+                using (var domains = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings\\ZoneMap\\Domains"))
                 using (var domain = domains.CreateSubKey("contoso.example"))
                 using (var key = domain.CreateSubKey("www")) {
                     key.SetValue("https", 2);
@@ -143,7 +133,7 @@ namespace ExDEGASetup {
 
                 RunSetupFile();
             }
-            catch (WebException webExc) {
+            catch (WebException) {
                 MessageBox.Show("인터넷 환경이 원활하지 않습니다. 인터넷 연결을 확인해 주세요.", "Contoso");
             }
 
@@ -174,38 +164,37 @@ namespace ExDEGASetup {
 
         private void Create_Shortcut() {
             string strLnkFile = "ExDEGA_GraphicPlus_v2.0.lnk";
-            FileInfo fi = new FileInfo(strLnkFile);
 
-            string strTargetFile = @"Data\\ExDEGA_GraphicPlus_v2.0\\ExDEGA_GraphicPlus_v2.0.exe";
-            string strTargetFolder = @"Data\\ExDEGA_GraphicPlus_v2.0";
+            string strTargetFile = @"Data\ExDEGA_GraphicPlus_v2.0\ExDEGA_GraphicPlus_v2.0.exe";
+            string strTargetFolder = @"Data\ExDEGA_GraphicPlus_v2.0";
 
-            string sourcepath = @"Data\\Sample_data";
-            string source1path = @"Data\\User_Manual";
+            string strSampleDataSource = @"Data\Sample_data";
+            string strUserManualSource = @"Data\User_Manual";
 
-            string strTargetFolderPath = System.IO.Path.GetFullPath(strTargetFile);
-            string strTargetFolder2 = System.IO.Path.GetFullPath(strTargetFolder);
+            string strTargetFilePath = System.IO.Path.GetFullPath(strTargetFile);
+            string strTargetFolderPath = System.IO.Path.GetFullPath(strTargetFolder);
 
-            string Sample_datapath = System.IO.Path.GetFullPath(@"Sample_data");
-            string Sample_data1path = System.IO.Path.GetFullPath(sourcepath);
-            string User_manual_path = System.IO.Path.GetFullPath(source1path);
-            string User_manual1path = System.IO.Path.GetFullPath(@"User_Manual");
+            string sampleDataPath = System.IO.Path.GetFullPath(@"Sample_data");
+            string sampleDataSourcePath = System.IO.Path.GetFullPath(strSampleDataSource);
+            string userManualSourcePath = System.IO.Path.GetFullPath(strUserManualSource);
+            string userManualPath = System.IO.Path.GetFullPath(@"User_Manual");
             try {
                 IWshRuntimeLibrary.WshShell objWsh = new IWshRuntimeLibrary.WshShell();
 
                 IWshRuntimeLibrary.IWshShortcut objLink = (IWshRuntimeLibrary.IWshShortcut)objWsh.CreateShortcut(strLnkFile);
 
-                objLink.TargetPath = strTargetFolderPath;
-                objLink.WorkingDirectory = strTargetFolder2;
+                objLink.TargetPath = strTargetFilePath;
+                objLink.WorkingDirectory = strTargetFolderPath;
 
                 objLink.Save();
 
-                CopyFolde(Sample_data1path, Sample_datapath);
-                CopyFolde(User_manual_path, User_manual1path);
+                CopyFolder(sampleDataSourcePath, sampleDataPath);
+                CopyFolder(userManualSourcePath, userManualPath);
             }
-            catch (Exception ex) {
+            catch (Exception) {
             }
         }
-        public void CopyFolde(string source, string dest)
+        public void CopyFolder(string source, string dest)
         {
             if (!Directory.Exists(dest))
             {
@@ -219,14 +208,13 @@ namespace ExDEGASetup {
             foreach (string file in files)
             {
                 string name = System.IO.Path.GetFileName(file);
-                string dest1 = System.IO.Path.Combine(dest, name);
-                File.Copy(file, dest1, true);
+                string destFile = System.IO.Path.Combine(dest, name);
+                File.Copy(file, destFile, true);
             }
             foreach (string dir in dirs)
             {
-                CopyFolde(dir, System.IO.Path.Combine(dest, System.IO.Path.GetFileName(dir)));
+                CopyFolder(dir, System.IO.Path.Combine(dest, System.IO.Path.GetFileName(dir)));
             }
         }
     }
 }
-#pragma warning restore CS1591
