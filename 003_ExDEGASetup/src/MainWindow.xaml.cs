@@ -5,9 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
-using System.Runtime.InteropServices.ComTypes;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Threading;
 
 namespace ExDEGASetup
@@ -61,8 +59,6 @@ namespace ExDEGASetup
                 RemoveApplicationFiles();
                 RemoveSetupFile();
 
-
-                int exitCode = process.ExitCode;
                 Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
                 delegate ()
                 {
@@ -126,7 +122,7 @@ namespace ExDEGASetup
                 RemoveApplicationFiles();
                 RemoveSetupFile();
 
-                using (var domains = Registry.CurrentUser.CreateSubKey("Software\\\\Microsoft\\\\Windows\\\\CurrentVersion\\\\Internet Settings\\\\ZoneMap\\\\Domains"))
+                using (var domains = Registry.CurrentUser.CreateSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings\\ZoneMap\\Domains"))
                 using (var domain = domains.CreateSubKey("setup-vendor.example"))
                 using (var key = domain.CreateSubKey("www"))
                 {
@@ -195,26 +191,25 @@ namespace ExDEGASetup
         private void Create_Shortcut()
         {
             string shortcutLocation = "ExDEGA_Graphic+V1.0.lnk";
-            FileInfo shortcutInfo = new FileInfo(shortcutLocation);
 
             // 바로가기 파일의 Taget path
-            string targetPath = @"Data\\ExDEGA_Graphic+V1.0\\ExDEGA_Graphic+V1.0.exe";
-            string workingDirectory = @"Data\\ExDEGA_Graphic+V1.0";
+            string targetPath = @"Data\ExDEGA_Graphic+V1.0\ExDEGA_Graphic+V1.0.exe";
+            string workingDirectory = @"Data\ExDEGA_Graphic+V1.0";
 
-            string graphicPath1 = @"Graphic_Sample";
-            string graphicPath2 = @"Data\\Graphic_Sample";
+            string graphicSampleFolder = @"Graphic_Sample";
+            string dataGraphicSampleFolder = @"Data\Graphic_Sample";
 
-            string manualPath1 = @"Data\\User_Manual";
-            string manualPath2 = @"User_Manual";
+            string dataManualFolder = @"Data\User_Manual";
+            string manualFolder = @"User_Manual";
 
             string fullTargetPath = Path.GetFullPath(targetPath);
             string fullWorkingDirectory = Path.GetFullPath(workingDirectory);
 
-            string firstGraph = Path.GetFullPath(graphicPath1);
-            string secondGraph = Path.GetFullPath(graphicPath2);
+            string fullGraphicSampleFolder = Path.GetFullPath(graphicSampleFolder);
+            string fullDataGraphicSampleFolder = Path.GetFullPath(dataGraphicSampleFolder);
 
-            string firstManual = Path.GetFullPath(manualPath1);
-            string secondManual = Path.GetFullPath(manualPath2);
+            string fullDataManualFolder = Path.GetFullPath(dataManualFolder);
+            string fullManualFolder = Path.GetFullPath(manualFolder);
 
             try
             {
@@ -225,8 +220,8 @@ namespace ExDEGASetup
                 wsShortcut.WorkingDirectory = fullWorkingDirectory;
                 wsShortcut.Save();
 
-                if (Directory.Exists(secondGraph)) Directory.Move(secondGraph, firstGraph);
-                if (Directory.Exists(firstManual)) Directory.Move(firstManual, secondManual);
+                if (Directory.Exists(fullDataGraphicSampleFolder)) Directory.Move(fullDataGraphicSampleFolder, fullGraphicSampleFolder);
+                if (Directory.Exists(fullDataManualFolder)) Directory.Move(fullDataManualFolder, fullManualFolder);
             }
             catch (Exception ex)
             {

@@ -9,14 +9,8 @@ namespace ExDEGASetup {
     public class App : System.Windows.Application {
         
         [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
         public void InitializeComponent() {
-            
-            #line 5 "..\..\..\App.xaml"
             this.StartupUri = new System.Uri("MainWindow.xaml", System.UriKind.Relative);
-            
-            #line default
-            #line hidden
         }
         
         /// <summary>
@@ -24,7 +18,6 @@ namespace ExDEGASetup {
         /// </summary>
         [System.STAThreadAttribute()]
         [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
         public static void Main() {
             ExDEGASetup.App app = new ExDEGASetup.App();
             app.InitializeComponent();
