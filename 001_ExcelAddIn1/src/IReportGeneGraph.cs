@@ -30,6 +30,6 @@ namespace ExcelAddIn1
         /// <summary>
         /// エラーメッセージ
         /// </summary>
-        string ErrorMassage { get; }
+        string ErrorMessage { get; }
     }
 }

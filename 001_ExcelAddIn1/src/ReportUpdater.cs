@@ -238,7 +238,7 @@ namespace ExcelAddIn1
             }
         }
 
-        public Excel.Range FindQucikGOPos(string find)
+        public Excel.Range FindQuickGOPos(string find)
         {
             return this.oGOSheet.UsedRange.Find(find, Type.Missing, Type.Missing, Excel.XlLookAt.xlWhole, Type.Missing, Excel.XlSearchDirection.xlNext, Type.Missing, Type.Missing, Type.Missing);
         }
@@ -255,7 +255,7 @@ namespace ExcelAddIn1
             List<string> filteredValues = new List<string>();
             try
             {
-                oRangeTop = FindQucikGOPos(goName);
+                oRangeTop = FindQuickGOPos(goName);
                 oRangeStart = this.oGOSheet.Cells[oRangeTop.Row + 1, oRangeTop.Column];
                 oRangeEnd = this.oGOSheet.Cells[this.oReportSheet.UsedRange.Rows.Count, oRangeTop.Column];
 

@@ -34,13 +34,13 @@ namespace ExcelAddIn1.Control
         if (e.SelectedSeries.Label == "% Up Significant")
         {
           this.DownColumn.SelectedIndex = -1;
-          vm?.BarChard_UpSelected(e.SelectedSegment);
+          vm?.BarChart_UpSelected(e.SelectedSegment);
           Debug.WriteLine("Up");
         }
         else if (e.SelectedSeries.Label == "% Down Significant")
         {
           this.UpColumn.SelectedIndex = -1;
-          vm?.BarChard_DownSelected(e.SelectedSegment);
+          vm?.BarChart_DownSelected(e.SelectedSegment);
           Debug.WriteLine("Down");
         }
         else 

@@ -14,12 +14,12 @@ namespace ExcelAddIn1.Control
     }
 
     /// <summary>
-    /// Shares HeatmapViewModel with the heatmap view but calls ExportData2 instead of ExportData.
+    /// Shares HeatmapViewModel with the heatmap view but calls ExportKeggColors instead of ExportData.
     /// </summary>
     private void OnDataExport(object sender, System.Windows.RoutedEventArgs e)
     {
       HeatmapViewModel vm = this.DataContext as HeatmapViewModel;
-      vm?.ExportData2();
+      vm?.ExportKeggColors();
     }
 
 

@@ -213,7 +213,7 @@ namespace ExcelAddIn1.ViewModel
             report.UserInfo.GeneGroupViewModel.Select(model.Category);
         }
 
-        public void BarChard_UpSelected(ChartSegment selectedSegment)
+        public void BarChart_UpSelected(ChartSegment selectedSegment)
         {
             var model = selectedSegment.Item as Sales;
             if (model == null) return;
@@ -224,7 +224,7 @@ namespace ExcelAddIn1.ViewModel
             // selected.
             report.FilterWithKey(model.UpGenes.ToArray(), true);
         }
-        public void BarChard_DownSelected(ChartSegment selectedSegment)
+        public void BarChart_DownSelected(ChartSegment selectedSegment)
         {
             var model = selectedSegment.Item as Sales;
             if (model == null) return;

@@ -33,7 +33,7 @@ namespace ExcelAddIn1.ViewModel
         /// Exports the found genes as heatmap colour codes for one column. In fold-change mode
         /// exactly one column may be picked; in read-count mode any number may be picked.
         /// </summary>
-        internal void ExportData2()
+        internal void ExportKeggColors()
         {
             if (IsSelectedElement() == false)
             {
@@ -207,7 +207,7 @@ namespace ExcelAddIn1.ViewModel
         /// Writes one gene symbol per line for the found rows, with no header row and no selection
         /// check.
         /// </summary>
-        internal void ExportData4()
+        internal void ExportGeneSymbols()
         {
             var report = Globals.ExDEGAAddIn.CurrentReport;
             var table = report.GetDataTable();
@@ -269,7 +269,7 @@ namespace ExcelAddIn1.ViewModel
         /// <summary>
         /// Exports the selected columns' raw values, untransformed, with the gene symbol first.
         /// </summary>
-        internal void ExportData3()
+        internal void ExportSelectedColumns()
         {
             if (IsSelectedElement() == false)
             {

@@ -60,7 +60,7 @@ namespace ExcelAddIn1.ViewModel
                 {
                     // Shown when no pasted line matched a known key.
                     IReportGeneGraph reportGeneGraph1 = report as IReportGeneGraph;
-                    MessageBox.Show(reportGeneGraph1.ErrorMassage, "ExDEGA", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    MessageBox.Show(reportGeneGraph1.ErrorMessage, "ExDEGA", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 }
             }
         }

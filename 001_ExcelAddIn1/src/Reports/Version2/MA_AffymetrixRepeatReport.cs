@@ -383,7 +383,7 @@ namespace ExcelAddIn1.Reports.Version2 {
         /// <summary>
         /// Message shown when a value other than the primary key is used.
         /// </summary>
-        string IReportGeneGraph.ErrorMassage {
+        string IReportGeneGraph.ErrorMessage {
             get {
                 return "[" + PrimaryKey + "] 값을 사용해야 합니다.";
             }

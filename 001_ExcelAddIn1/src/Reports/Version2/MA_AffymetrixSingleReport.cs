@@ -332,7 +332,7 @@ namespace ExcelAddIn1.Reports.Version2 {
             return string.Join(",", list.ToArray());
         }
 
-        string IReportGeneGraph.ErrorMassage {
+        string IReportGeneGraph.ErrorMessage {
             get {
                 return "[" + PrimaryKey + "] 값을 사용해야 합니다.";
             }

@@ -367,7 +367,7 @@ namespace ExcelAddIn1.Reports.Version2
             return string.Empty;
         }
 
-        string IReportGeneGraph.ErrorMassage
+        string IReportGeneGraph.ErrorMessage
         {
             get
             {

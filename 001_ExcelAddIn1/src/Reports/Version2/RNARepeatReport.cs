@@ -352,7 +352,7 @@ namespace ExcelAddIn1.Reports.Version2
             }
         }
 
-        string IReportGeneGraph.ErrorMassage
+        string IReportGeneGraph.ErrorMessage
         {
             get { return "[" + PrimaryKey + "] 값을 사용해야 합니다."; }
         }

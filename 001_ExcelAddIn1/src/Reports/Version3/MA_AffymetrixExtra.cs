@@ -397,6 +397,6 @@ namespace ExcelAddIn1.Reports.Version3
                 return string.Empty;
         }
 
-        string IReportGeneGraph.ErrorMassage { get { return "[" + PrimaryKey + "] 값을 사용해야 합니다."; } }
+        string IReportGeneGraph.ErrorMessage { get { return "[" + PrimaryKey + "] 값을 사용해야 합니다."; } }
     }
 }

@@ -429,7 +429,7 @@ namespace ExcelAddIn1.Reports.Version3
                 return string.Empty;
         }
 
-        string IReportGeneGraph.ErrorMassage
+        string IReportGeneGraph.ErrorMessage
         {
             get { return "[" + PrimaryKey + "] 값을 사용해야 합니다."; }
         }

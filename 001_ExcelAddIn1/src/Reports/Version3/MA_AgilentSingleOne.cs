@@ -546,7 +546,7 @@ namespace ExcelAddIn1.Reports.Version3
             }
         }
 
-        string IReportGeneGraph.ErrorMassage
+        string IReportGeneGraph.ErrorMessage
         {
             get
             {

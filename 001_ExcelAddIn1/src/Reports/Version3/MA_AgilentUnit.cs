@@ -345,7 +345,7 @@ namespace ExcelAddIn1.Reports.Version3
             return string.Join(",", list.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
         }
 
-        string IReportGeneGraph.ErrorMassage =>
+        string IReportGeneGraph.ErrorMessage =>
             ("[" + this.PrimaryKey + "] 값을 사용해야 합니다.");
 
         /// <summary>
@@ -707,7 +707,7 @@ namespace ExcelAddIn1.Reports.Version3
             return string.Join(",", list.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
         }
 
-        string IReportGeneGraph.ErrorMassage =>
+        string IReportGeneGraph.ErrorMessage =>
             ("[" + this.PrimaryKey + "] 값을 사용해야 합니다.");
 
         /// <summary>

@@ -460,7 +460,7 @@ namespace ExcelAddIn1.Reports.Version3
             return result;
         }
 
-        string IReportGeneGraph.ErrorMassage
+        string IReportGeneGraph.ErrorMessage
         {
             // The message names the key column that plot lookups match against.
             get { return "[" + this.PrimaryKey + "] 값을 사용해야 합니다."; }

@@ -449,7 +449,7 @@ namespace ExcelAddIn1.Reports.Version3
             return result;
         }
 
-        string IReportGeneGraph.ErrorMassage
+        string IReportGeneGraph.ErrorMessage
         {
             // The message names the key column the plot lookups require.
             get { return "[" + this.PrimaryKey + "] 값을 사용해야 합니다."; }

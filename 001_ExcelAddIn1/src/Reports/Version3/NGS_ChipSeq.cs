@@ -338,7 +338,7 @@ namespace ExcelAddIn1.Reports.Version3
             else return string.Empty;
         }
 
-        string IReportGeneGraph.ErrorMassage
+        string IReportGeneGraph.ErrorMessage
         {
             get
             {

@@ -371,7 +371,7 @@ namespace ExcelAddIn1.Reports.Version3
             else return string.Empty;
         }
 
-        string IReportGeneGraph.ErrorMassage
+        string IReportGeneGraph.ErrorMessage
         {
             get
             {

@@ -368,7 +368,7 @@ namespace ExcelAddIn1.Reports.Version3
             return String.Empty;
         }
 
-        string IReportGeneGraph.ErrorMassage
+        string IReportGeneGraph.ErrorMessage
         {
             // This is the message shown when the plot input is not a value from the primary key
             // column.

@@ -386,7 +386,7 @@ namespace ExcelAddIn1.Reports.Version3
             return String.Empty;
         }
 
-        string IReportGeneGraph.ErrorMassage
+        string IReportGeneGraph.ErrorMessage
         {
             get { return "[" + PrimaryKey + "] 값을 사용해야 합니다."; }
         }

@@ -413,7 +413,7 @@ namespace ExcelAddIn1.Reports.Version3
             return string.Empty;
         }
 
-        string IReportGeneGraph.ErrorMassage
+        string IReportGeneGraph.ErrorMessage
         {
             get
             {

@@ -359,7 +359,7 @@ namespace ExcelAddIn1.Reports.Version4
             else return string.Empty;
         }
 
-        string IReportGeneGraph.ErrorMassage
+        string IReportGeneGraph.ErrorMessage
         {
             get
             {

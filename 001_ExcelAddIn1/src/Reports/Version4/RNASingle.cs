@@ -339,7 +339,7 @@ namespace ExcelAddIn1.Reports.Version4
                 return string.Empty;
         }
 
-        string IReportGeneGraph.ErrorMassage { get { return "[" + PrimaryKey + "] 값을 사용해야 합니다."; } }
+        string IReportGeneGraph.ErrorMessage { get { return "[" + PrimaryKey + "] 값을 사용해야 합니다."; } }
         #region Report Update
         /// <summary>
         /// This report type never offers or performs an update.

@@ -364,7 +364,7 @@ namespace ExcelAddIn1.Reports.Version1
             return string.Empty;
         }
 
-        string IReportGeneGraph.ErrorMassage
+        string IReportGeneGraph.ErrorMessage
         {
             get
             {

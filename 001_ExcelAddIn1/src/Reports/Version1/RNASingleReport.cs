@@ -308,7 +308,7 @@ namespace ExcelAddIn1.Reports.Version1
             return string.Empty;
         }
 
-        string IReportGeneGraph.ErrorMassage
+        string IReportGeneGraph.ErrorMessage
         {
             get
             {

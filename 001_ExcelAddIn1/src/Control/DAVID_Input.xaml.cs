@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace ExcelAddIn1.Control
 {
   /// <summary>
-  /// David_Input.xaml の相互作用ロジック
+  /// DAVID_Input.xaml の相互作用ロジック
   /// </summary>
   public partial class DAVID_Input : UserControl
   {
@@ -20,12 +20,12 @@ namespace ExcelAddIn1.Control
     private void OnDataExport(object sender, System.Windows.RoutedEventArgs e)
     {
       HeatmapViewModel vm = this.DataContext as HeatmapViewModel;
-      vm?.ExportData3();
+      vm?.ExportSelectedColumns();
     }
     private void OnDataExport2(object sender, System.Windows.RoutedEventArgs e)
     {
       HeatmapViewModel vm = this.DataContext as HeatmapViewModel;
-      vm?.ExportData4();
+      vm?.ExportGeneSymbols();
     }
   }
 }

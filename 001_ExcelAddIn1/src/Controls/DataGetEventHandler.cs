@@ -3,5 +3,5 @@ using System.Collections.Generic;
 namespace ExcelAddIn1.Controls
 {
     /// <param name="item">合致したすべての遺伝子シンボル</param>
-    public delegate void DataGetEventHandlder(List<string> item);
+    public delegate void DataGetEventHandler(List<string> item);
 }
