@@ -288,12 +288,12 @@ namespace ExcelAddIn1.Reports.Version1
         /// </summary>
         string IReportGeneGraph.GetFoldchange(string key)
         {
-            string queryKeySet;
+            string rowKey;
             int queryResultIndex = int.MinValue;
             for (int i = 0; i < this.table.Rows.Count; i++)
             {
-                queryKeySet = this.table.Rows[i][this.PrimaryKey] as string;
-                if (queryKeySet == key)
+                rowKey = this.table.Rows[i][this.PrimaryKey] as string;
+                if (rowKey == key)
                 {
                     queryResultIndex = i;
                     break;
@@ -308,8 +308,8 @@ namespace ExcelAddIn1.Reports.Version1
                 {
                     // Unboxing to double requires every _FC_Log2 cell to hold a double. A DBNull
                     // cell throws InvalidCastException.
-                    double temp = (double)resultRow[sample + "_FC_Log2"];
-                    list.Add((float)temp);
+                    double foldChangeLog2 = (double)resultRow[sample + "_FC_Log2"];
+                    list.Add((float)foldChangeLog2);
                 }
                 // Values are comma-joined in compareList order, e.g. "1.5,0.4" for two samples.
                 return string.Join(",", list.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
@@ -324,12 +324,12 @@ namespace ExcelAddIn1.Reports.Version1
         /// </summary>
         string IReportGeneGraph.GetExpressionValue(string key)
         {
-            string queryKeySet;
+            string rowKey;
             int queryResultIndex = int.MinValue;
             for (int i = 0; i < this.table.Rows.Count; i++)
             {
-                queryKeySet = this.table.Rows[i][this.PrimaryKey] as string;
-                if (queryKeySet == key)
+                rowKey = this.table.Rows[i][this.PrimaryKey] as string;
+                if (rowKey == key)
                 {
                     queryResultIndex = i;
                     break;
@@ -355,8 +355,8 @@ namespace ExcelAddIn1.Reports.Version1
                 List<string> list = new List<string>();
                 foreach (var sampleName in sampleSet)
                 {
-                    double temp = (double)resultRow[sampleName + "_Avg_NRC_Log2"];
-                    list.Add(sampleName + "|" + temp.ToString(CultureInfo.InvariantCulture));
+                    double avgNrcLog2 = (double)resultRow[sampleName + "_Avg_NRC_Log2"];
+                    list.Add(sampleName + "|" + avgNrcLog2.ToString(CultureInfo.InvariantCulture));
                 }
                 return string.Join(",", list.ToArray());
             }

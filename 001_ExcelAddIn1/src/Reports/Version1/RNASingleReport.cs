@@ -238,12 +238,12 @@ namespace ExcelAddIn1.Reports.Version1
         /// </summary>
         string IReportGeneGraph.GetFoldchange(string key)
         {
-            string queryKeySet;
+            string rowKey;
             int queryResultIndex = int.MinValue;
             for (int i = 0; i < this.table.Rows.Count; i++)
             {
-                queryKeySet = this.table.Rows[i][this.PrimaryKey] as string;
-                if (queryKeySet == key)
+                rowKey = this.table.Rows[i][this.PrimaryKey] as string;
+                if (rowKey == key)
                 {
                     queryResultIndex = i;
                     break;
@@ -256,8 +256,8 @@ namespace ExcelAddIn1.Reports.Version1
                 List<float> list = new List<float>();
                 foreach (var sample in compareList)
                 {
-                    double temp = (double)resultRow[sample + "_FC_Log2"];
-                    list.Add((float)temp);
+                    double foldChangeLog2 = (double)resultRow[sample + "_FC_Log2"];
+                    list.Add((float)foldChangeLog2);
                 }
                 return string.Join(",", list.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
@@ -271,12 +271,12 @@ namespace ExcelAddIn1.Reports.Version1
         /// </summary>
         string IReportGeneGraph.GetExpressionValue(string key)
         {
-            string queryKeySet;
+            string rowKey;
             int queryResultIndex = int.MinValue;
             for (int i = 0; i < this.table.Rows.Count; i++)
             {
-                queryKeySet = this.table.Rows[i][this.PrimaryKey] as string;
-                if (queryKeySet == key)
+                rowKey = this.table.Rows[i][this.PrimaryKey] as string;
+                if (rowKey == key)
                 {
                     queryResultIndex = i;
                     break;
@@ -300,8 +300,8 @@ namespace ExcelAddIn1.Reports.Version1
                 List<string> list = new List<string>();
                 foreach (var sampleName in sampleSet)
                 {
-                    double temp = (double)resultRow[sampleName + "_NRC_Log2"];
-                    list.Add(sampleName + "|" + temp.ToString(CultureInfo.InvariantCulture));
+                    double nrcLog2 = (double)resultRow[sampleName + "_NRC_Log2"];
+                    list.Add(sampleName + "|" + nrcLog2.ToString(CultureInfo.InvariantCulture));
                 }
                 return string.Join(",", list.ToArray());
             }

@@ -151,9 +151,7 @@ namespace ExcelAddIn1.Reports.Version1
 
         override public void Update(FoldType foldType = FoldType.Both)
         {
-            List<string> list = new List<string>();
-
-            string gene;
+            List<string> filteredKeys = new List<string>();
 
             DataRow[] rows = null;
 
@@ -178,15 +176,14 @@ namespace ExcelAddIn1.Reports.Version1
                 rows = table.Select(expression);
                 for (int i = 0; i < rows.Length; i++)
                 {
-                    gene = rows[i][PrimaryKey] as string;
-                    list.Add(gene);
+                    filteredKeys.Add(rows[i][PrimaryKey] as string);
                 }
 
-                if (list.Count > 0)
+                if (filteredKeys.Count > 0)
                 {
                     // Rows are filtered by PrimaryKey values collected from the matching rows.
                     // KeepOpened is passed in all three branches.
-                    FilterWithKey(list.ToArray(), KeepOpened: true);
+                    FilterWithKey(filteredKeys.ToArray(), KeepOpened: true);
                 }
                 else
                 {

@@ -199,9 +199,8 @@ namespace ExcelAddIn1.Reports.Version2 {
             p1 = float.MinValue == p1 ? UPFoldchange : p1;
             p2 = float.MinValue == p2 ? NormalizedRC : p2;
             p3 = float.IsNaN(p3) ? pValue : p3;
-            var expression = GetAppendExpressions();
 
-            return "(" + expression + ")";
+            return "(" + GetAppendExpressions() + ")";
         }
 
         /// <summary>
@@ -238,9 +237,8 @@ namespace ExcelAddIn1.Reports.Version2 {
             p1 = float.MinValue == p1 ? DNFoldchange : p1;
             p2 = float.MinValue == p2 ? NormalizedRC : p2;
             p3 = float.IsNaN(p3) ? pValue : p3;
-            var expression = GetAppendExpressions();
 
-            return "(" + expression + ")";
+            return "(" + GetAppendExpressions() + ")";
         }
 
         /// <summary>
@@ -374,8 +372,8 @@ namespace ExcelAddIn1.Reports.Version2 {
             nameList = nameList.Distinct().ToList();
             foreach (var nameItem in nameList) {
                 // The cell must hold a double. The value is formatted with the invariant culture.
-                var avgnrc = ((double)row[nameItem + "_Avg_NData_Log2"]);    //float 도 변환할 수 있다.
-                list.Add(nameItem + "|" + avgnrc.ToString(CultureInfo.InvariantCulture));
+                var avgNDataLog2 = ((double)row[nameItem + "_Avg_NData_Log2"]);    //float 도 변환할 수 있다.
+                list.Add(nameItem + "|" + avgNDataLog2.ToString(CultureInfo.InvariantCulture));
             }
             return string.Join(",", list.ToArray());            
         }

@@ -170,9 +170,8 @@ namespace ExcelAddIn1.Reports.Version2 {
             // float.MinValue marks "not supplied".
             p1 = float.MinValue == p1 ? UPFoldchange : p1;
             p2 = float.MinValue == p2 ? NormalizedRC : p2;
-            var expression = GetAppendExpressions();
 
-            return expression;
+            return GetAppendExpressions();
         }
 
         /// <summary>
@@ -203,9 +202,8 @@ namespace ExcelAddIn1.Reports.Version2 {
 
             p1 = float.MinValue == p1 ? DNFoldchange : p1;
             p2 = float.MinValue == p2 ? NormalizedRC : p2;
-            var expression = GetAppendExpressions();
 
-            return expression;
+            return GetAppendExpressions();
         }
 
         /// <summary>
@@ -326,8 +324,8 @@ namespace ExcelAddIn1.Reports.Version2 {
             nameList = nameList.Distinct().ToList();
             foreach (var nameItem in nameList) {
                 // Every distinct group needs its own _NData_Log2 column, or the indexer throws.
-                var nrc_log2 = ((double)row[nameItem + "_NData_Log2"]);    //float 도 변환할 수 있다.
-                list.Add(nameItem + "|" + nrc_log2.ToString(CultureInfo.InvariantCulture));
+                var nDataLog2 = ((double)row[nameItem + "_NData_Log2"]);    //float 도 변환할 수 있다.
+                list.Add(nameItem + "|" + nDataLog2.ToString(CultureInfo.InvariantCulture));
             }
             return string.Join(",", list.ToArray());
         }

@@ -176,9 +176,8 @@ namespace ExcelAddIn1.Reports.Version2 {
             p1 = float.MinValue == p1 ? UPFoldchange : p1;
             p2 = float.MinValue == p2 ? NormalizedRC : p2;
             p3 = float.IsNaN(p3) ? pValue : p3;
-            var expression = GetAppendExpressions();
 
-            return "(" + expression + ")";
+            return "(" + GetAppendExpressions() + ")";
         }
 
         /// <summary>
@@ -213,9 +212,8 @@ namespace ExcelAddIn1.Reports.Version2 {
             p1 = float.MinValue == p1 ? DNFoldchange : p1;
             p2 = float.MinValue == p2 ? NormalizedRC : p2;
             p3 = float.IsNaN(p3) ? pValue : p3;
-            var expression = GetAppendExpressions();
 
-            return "(" + expression + ")";
+            return "(" + GetAppendExpressions() + ")";
         }
 
         /// <summary>
@@ -342,8 +340,8 @@ namespace ExcelAddIn1.Reports.Version2 {
             nameList = nameList.Distinct().ToList();
             foreach (var nameItem in nameList) {
                 // Each distinct group needs an _Avg_Raw_Log2 column holding a double.
-                var nrc_log2 = ((double)row[nameItem + "_Avg_Raw_Log2"]);    //float 도 변환할 수 있다.
-                list.Add(nameItem + "|" + nrc_log2.ToString(CultureInfo.InvariantCulture));
+                var rawLog2 = ((double)row[nameItem + "_Avg_Raw_Log2"]);    //float 도 변환할 수 있다.
+                list.Add(nameItem + "|" + rawLog2.ToString(CultureInfo.InvariantCulture));
             }
             return string.Join(",", list.ToArray());
         }

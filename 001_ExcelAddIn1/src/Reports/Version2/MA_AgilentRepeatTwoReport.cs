@@ -164,7 +164,7 @@ namespace ExcelAddIn1.Reports.Version2
         /// The default p1 and p2 values equal float.MinValue. They act as sentinels meaning "use
         /// the report's current fold and signal settings".
         /// </summary>
-        string IReportGOGraph.GetUpExpression(string sample, float p1 = -3.4028235E+38f, float p2 = -3.4028235E+38f, float p3 = float.NaN, string go ="")
+        string IReportGOGraph.GetUpExpression(string sample, float p1 = float.MinValue, float p2 = float.MinValue, float p3 = float.NaN, string go ="")
         {
             string exp = string.Empty;
             string controlName = this.GetControlName(sample);
@@ -201,7 +201,7 @@ namespace ExcelAddIn1.Reports.Version2
             return $"({exp})";
         }
 
-        string IReportGOGraph.GetDnExpression(string sample, float p1 = -3.4028235E+38f, float p2 = -3.4028235E+38f, float p3 = float.NaN, string go="")
+        string IReportGOGraph.GetDnExpression(string sample, float p1 = float.MinValue, float p2 = float.MinValue, float p3 = float.NaN, string go="")
         {
             string exp = string.Empty;
             string controlName = this.GetControlName(sample);
@@ -383,8 +383,8 @@ namespace ExcelAddIn1.Reports.Version2
 
                 foreach (string sample in colPrefixs)
                 {
-                    double norms = (double)dr[sample + "_Avg_Raw_Log2"];
-                    expList.Add(sample + "|" + norms.ToString(CultureInfo.InvariantCulture));
+                    double rawLog2 = (double)dr[sample + "_Avg_Raw_Log2"];
+                    expList.Add(sample + "|" + rawLog2.ToString(CultureInfo.InvariantCulture));
                 }
 
                 return string.Join(",", expList.ToArray());

@@ -167,7 +167,7 @@ namespace ExcelAddIn1.Reports.Version2
         /// A p1 or p2 equal to float.MinValue (the defaults) falls back to UPFoldchange or
         /// NormalizedRC. p3 is not read.
         /// </summary>
-        string IReportGOGraph.GetUpExpression(string sample, float p1 = -3.4028235E+38f, float p2 = -3.4028235E+38f, float p3 = float.NaN, string go ="")
+        string IReportGOGraph.GetUpExpression(string sample, float p1 = float.MinValue, float p2 = float.MinValue, float p3 = float.NaN, string go ="")
         {
             string exp = string.Empty;
             string controlName = this.GetControlName(sample);
@@ -204,7 +204,7 @@ namespace ExcelAddIn1.Reports.Version2
             return $"({exp})";
         }
 
-        string IReportGOGraph.GetDnExpression(string sample, float p1 = -3.4028235E+38f, float p2 = -3.4028235E+38f, float p3 = float.NaN, string go="")
+        string IReportGOGraph.GetDnExpression(string sample, float p1 = float.MinValue, float p2 = float.MinValue, float p3 = float.NaN, string go="")
         {
             string exp = string.Empty;
             string controlName = this.GetControlName(sample);
@@ -394,8 +394,8 @@ namespace ExcelAddIn1.Reports.Version2
                 foreach (string sample in colPrefixs)
                 {
                     // The cast requires a double column. DBNull throws.
-                    double norms = (double)dr[sample + "_Raw_Log2"];
-                    expList.Add(sample + "|" + norms.ToString(CultureInfo.InvariantCulture));
+                    double rawLog2 = (double)dr[sample + "_Raw_Log2"];
+                    expList.Add(sample + "|" + rawLog2.ToString(CultureInfo.InvariantCulture));
                 }
 
                 return string.Join(",", expList.ToArray());

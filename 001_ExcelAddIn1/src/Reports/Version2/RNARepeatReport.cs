@@ -45,10 +45,10 @@ namespace ExcelAddIn1.Reports.Version2
 
         /// <summary>
         /// Builds a DataTable.Select filter string. Example with sample S, upfold 2, dnfold 0.5,
-        /// value3 1, pValue 0.01 and Both: (([S_FC] &gt; 2OR[S_FC] &lt; 0.5) AND ([c_Avg_NRC_Log2]
+        /// normalizedRC 1, pValue 0.01 and Both: (([S_FC] &gt; 2OR[S_FC] &lt; 0.5) AND ([c_Avg_NRC_Log2]
         /// &gt; 1 OR [e_Avg_NRC_Log2] &gt; 1) AND [S_PV] &lt; 0.01).
         /// </summary>
-        public override string GetSignificantExpression(string sample, float upfold, float dnfold, float value3, float pValue, FoldType foldType)
+        public override string GetSignificantExpression(string sample, float upfold, float dnfold, float normalizedRC, float pValue, FoldType foldType)
         {
             string expression = string.Empty;
             string cName = GetControlName(sample);
@@ -70,9 +70,9 @@ namespace ExcelAddIn1.Reports.Version2
             }
             expression += " AND (";
             // A gene passes when either group in the comparison is above the read count threshold.
-            expression += "[" + cName + "_Avg_NRC_Log2] > " + value3.ToString(CultureInfo.InvariantCulture);
+            expression += "[" + cName + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
-            expression += "[" + eName + "_Avg_NRC_Log2] > " + value3.ToString(CultureInfo.InvariantCulture);
+            expression += "[" + eName + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += ")";
             // NaN means no p-value cut, so no _PV term is added.
             if (!float.IsNaN(pValue))
@@ -205,7 +205,7 @@ namespace ExcelAddIn1.Reports.Version2
 
             // No space goes before "AND", so the text reads "...> 1AND (". The number ends the
             // token, so the parser still splits the two.
-            expression += "[" + sample + "_FC_Log2] > " + ((float)fvlog2).ToString(CultureInfo.InvariantCulture);
+            expression += "[" + sample + "_FC_Log2] > " + fvlog2.ToString(CultureInfo.InvariantCulture);
             expression += "AND (";
             expression += "[" + cName + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
@@ -227,7 +227,7 @@ namespace ExcelAddIn1.Reports.Version2
             string cName = GetControlName(sample);
             string eName = GetExternalName(sample);
 
-            expression += "[" + sample + "_FC_Log2] < " + ((float)fvlog2).ToString(CultureInfo.InvariantCulture);
+            expression += "[" + sample + "_FC_Log2] < " + fvlog2.ToString(CultureInfo.InvariantCulture);
             expression += "AND (";
             expression += "[" + cName + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
@@ -284,14 +284,11 @@ namespace ExcelAddIn1.Reports.Version2
                 DataRow dr = table.Rows[index];
                 List<float> values = new List<float>();
 
-                string fKey;
                 foreach (string s in compareList)
                 {
-                    fKey = s + "_FC_Log2";
-
                     // An unboxing cast: the _FC_Log2 cell must hold a double. A DBNull or any other
                     // type throws.
-                    double doubleValue = (double)dr[fKey];
+                    double doubleValue = (double)dr[s + "_FC_Log2"];
                     values.Add((float)doubleValue);
                 }
 
@@ -368,8 +365,8 @@ namespace ExcelAddIn1.Reports.Version2
         /// </summary>
         bool IReportUpdater.UpdateReport()
         {
-            RNARepeatReportUpdater u = new RNARepeatReportUpdater(this);
-            return u.Make();
+            RNARepeatReportUpdater updater = new RNARepeatReportUpdater(this);
+            return updater.Make();
         }
         #endregion // interface IUpdater
     }

@@ -164,7 +164,7 @@ namespace ExcelAddIn1.Reports.Version2
             string cName = GetControlName(sample);
             string eName = GetExternalName(sample);
 
-            expression += "[" + sample + "_FC_Log2] > " + ((float)fvlog2).ToString(CultureInfo.InvariantCulture);
+            expression += "[" + sample + "_FC_Log2] > " + fvlog2.ToString(CultureInfo.InvariantCulture);
             expression += "AND (";
             expression += "[" + cName + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
@@ -179,7 +179,7 @@ namespace ExcelAddIn1.Reports.Version2
             string cName = GetControlName(sample);
             string eName = GetExternalName(sample);
 
-            expression += "[" + sample + "_FC_Log2] < " + ((float)fvlog2).ToString(CultureInfo.InvariantCulture);
+            expression += "[" + sample + "_FC_Log2] < " + fvlog2.ToString(CultureInfo.InvariantCulture);
             expression += "AND (";
             expression += "[" + cName + "_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
@@ -224,12 +224,9 @@ namespace ExcelAddIn1.Reports.Version2
                 DataRow dr = table.Rows[index];
                 List<float> values = new List<float>();
 
-                string fKey;
                 foreach (string s in compareList)
                 {
-                    fKey = s + "_FC_Log2";
-
-                    double doubleValue = (double)dr[fKey];
+                    double doubleValue = (double)dr[s + "_FC_Log2"];
                     values.Add((float)doubleValue);
                 }
 
@@ -369,7 +366,7 @@ namespace ExcelAddIn1.Reports.Version2
             }
 
             // The key lists and the fDict and pDict arrays are filled in here but not placed into
-            // dataTable in the code shown.
+            // dataTable.
             List<string> aKeys = GetKeyData("ID", false);
             List<string> sKeys = GetKeyData("Gene Symbol", false);
 
@@ -385,9 +382,7 @@ namespace ExcelAddIn1.Reports.Version2
             }
 
             // The result is always true.
-            bool isShowAp = true;
-
-            return isShowAp;
+            return true;
         }
         #endregion // interface IUpdater
 

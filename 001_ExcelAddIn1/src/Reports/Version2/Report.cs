@@ -173,7 +173,6 @@ return "(" + expression + ")";
 public override void Update(FoldType foldType = FoldType.Both)
 {
 List<string> filteredKeys = new List<string>();
-string strkey;
 DataRow[] rows = null;
 try
 {
@@ -197,8 +196,7 @@ if (!string.IsNullOrEmpty(strExpression))
 rows = table.Select(strExpression);
 for (int j = 0, m = rows.Length; j < m; j++)
 {
-strkey = rows[j][PrimaryKey] as string;
-filteredKeys.Add(strkey);
+filteredKeys.Add(rows[j][PrimaryKey] as string);
 }
 if (filteredKeys.Count > 0)
 {
