@@ -204,13 +204,12 @@ namespace ExcelAddIn1.Reports.Version3
         {
             string expression = string.Empty;
 
-            // The named variable holds the negative down cutoff, so the comparison selects RHO
-            // below -Foldchange.
-            var up = DNFoldchange;
+            // DNFoldchange is negative here, so the comparison selects RHO below -Foldchange.
+            var dn = DNFoldchange;
             var nrc = NormalizedRC;
             var pv = pValue;
 
-            expression += "[" + sample + "_RHO] < " + up.ToString(CultureInfo.InvariantCulture);
+            expression += "[" + sample + "_RHO] < " + dn.ToString(CultureInfo.InvariantCulture);
 
             if (!float.IsNaN(nrc))
             {
@@ -285,11 +284,11 @@ namespace ExcelAddIn1.Reports.Version3
         {
             string expression = string.Empty;
 
-            var up = (float)options["FoldChange(Log2)"];
+            var dn = (float)options["FoldChange(Log2)"];
             var nrc = (float)options["ReadCount(Log2)"];
             var pValue = (float)options["pValue"];
 
-            expression += "[" + sample + "_RHO] < " + up.ToString(CultureInfo.InvariantCulture);
+            expression += "[" + sample + "_RHO] < " + dn.ToString(CultureInfo.InvariantCulture);
 
             if (!float.IsNaN(nrc))
             {
@@ -352,8 +351,8 @@ namespace ExcelAddIn1.Reports.Version3
                 List<float> dataList = new List<float>();
                 foreach (var s in compareList)
                 {
-                    var fc = (double)row[s + "_RHO"];
-                    dataList.Add((float)fc);
+                    var rho = (double)row[s + "_RHO"];
+                    dataList.Add((float)rho);
                 }
                 return string.Join(",", dataList.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
@@ -382,14 +381,12 @@ namespace ExcelAddIn1.Reports.Version3
             {
                 DataRow row = table.Rows[index];
                 // Distinct builds a new list, so compareList itself is not changed.
-                List<string> header = compareList;
-                
-                header = header.Distinct().ToList();
+                List<string> header = compareList.Distinct().ToList();
                 List<string> dataList = new List<string>();
                 foreach (var h in header)
                 {
-                    var nrc = (double)row[h + "_PV"];
-                    dataList.Add(h + "|" + nrc.ToString(CultureInfo.InvariantCulture));
+                    var pv = (double)row[h + "_PV"];
+                    dataList.Add(h + "|" + pv.ToString(CultureInfo.InvariantCulture));
                 }
                 return string.Join(",", dataList.ToArray());
             }

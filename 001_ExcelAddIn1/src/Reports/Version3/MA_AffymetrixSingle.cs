@@ -151,7 +151,7 @@ namespace ExcelAddIn1.Reports.Version3
 
         /// <summary>
         /// Up-regulated genes, using the report's current thresholds, narrowed to the given GO
-        /// group. The pv value is read but never applied.
+        /// group.
         /// </summary>
         List<string> IReportGOGraph.GetUpWithGeneSymbol(string sample, string go, Hashtable options)
         {
@@ -160,7 +160,6 @@ namespace ExcelAddIn1.Reports.Version3
             string externalName = GetExternalName(sample);
             float fc = UPFoldchange;
             float nr = NormalizedRC;
-            float pv = pValue;
 
             exStr += "[" + sample + "_FC] > " + fc.ToString(CultureInfo.InvariantCulture);
             exStr += " AND (";
@@ -193,7 +192,6 @@ namespace ExcelAddIn1.Reports.Version3
             string externalName = GetExternalName(sample);
             float fc = DNFoldchange;
             float nr = NormalizedRC;
-            float pv = pValue;
 
             exStr += "[" + sample + "_FC] < " + fc.ToString(CultureInfo.InvariantCulture);
             exStr += " AND (";
@@ -310,13 +308,13 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         string IReportGeneGraph.GetFoldchange(string key)
         {
-            string symbol = "";
+            string id = "";
 
             int index = int.MinValue;
             for (int i = 0; i < table.Rows.Count; i++)
             {
-                symbol = table.Rows[i][PrimaryKey] as string;
-                if (symbol == key)
+                id = table.Rows[i][PrimaryKey] as string;
+                if (id == key)
                 {
                     index = i;
                     break;
@@ -326,16 +324,16 @@ namespace ExcelAddIn1.Reports.Version3
             if (index >= 0)
             {
                 DataRow row = table.Rows[index];
-                List<float> tempList = new System.Collections.Generic.List<float>();
+                List<float> foldChanges = new System.Collections.Generic.List<float>();
                 foreach (string item in compareList)
                 {
                     // The unboxing cast requires the column to be stored as double; any other type
                     // or DBNull throws.
-                    double temp = (double)row[item + "_FC_Log2"];
-                    tempList.Add((float)temp);
+                    double foldChange = (double)row[item + "_FC_Log2"];
+                    foldChanges.Add((float)foldChange);
                 }
 
-                return string.Join(",", tempList.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
+                return string.Join(",", foldChanges.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
             }
             else
                 return string.Empty;
@@ -347,13 +345,13 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         string IReportGeneGraph.GetExpressionValue(string key)
         {
-            string symbol = "";
+            string id = "";
 
             int index = int.MinValue;
             for (int i = 0; i < table.Rows.Count; i++)
             {
-                symbol = table.Rows[i][PrimaryKey] as string;
-                if (symbol == key)
+                id = table.Rows[i][PrimaryKey] as string;
+                if (id == key)
                 {
                     index = i;
                     break;
@@ -363,28 +361,28 @@ namespace ExcelAddIn1.Reports.Version3
             if (index >= 0)
             {
                 DataRow row = table.Rows[index];
-                List<string> tempList = new System.Collections.Generic.List<string>();
+                List<string> groupNames = new System.Collections.Generic.List<string>();
 
                 foreach (string item in compareList)
                 {
                     string controlName = GetControlName(item);
                     string externalName = GetExternalName(item);
 
-                    tempList.Add(controlName);
-                    tempList.Add(externalName);
+                    groupNames.Add(controlName);
+                    groupNames.Add(externalName);
                 }
 
                 // A control shared by several comparisons is plotted only once.
-                tempList = tempList.Distinct().ToList();
-                List<string> tempList2 = new List<string>();
+                groupNames = groupNames.Distinct().ToList();
+                List<string> values = new List<string>();
 
-                foreach (string item in tempList)
+                foreach (string item in groupNames)
                 {
-                    double temp = (double)row[item + "_NData_Log2"];
-                    tempList2.Add(item + "|" + temp.ToString(CultureInfo.InvariantCulture));
+                    double value = (double)row[item + "_NData_Log2"];
+                    values.Add(item + "|" + value.ToString(CultureInfo.InvariantCulture));
                 }
 
-                return string.Join(",", tempList2.ToArray());
+                return string.Join(",", values.ToArray());
             }
             else
                 return string.Empty;

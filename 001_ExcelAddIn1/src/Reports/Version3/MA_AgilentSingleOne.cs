@@ -142,50 +142,50 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         public override string GetSignificantExpression(string sample, float upfold, float dnfold, float raw_log2, float pValue, FoldType foldType)
         {
-            string upExpression = string.Empty;
+            string expression = string.Empty;
 
             string fcHeader = GetHeaderName(sample, HEADERTYPE.Foldchange);
-            string subheader1 = GetControlName(sample);
-            string subheader2 = GetExternalName(sample);
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
 
-            // If foldType is none of the three values, upExpression stays empty and the result
+            // If foldType is none of the three values, expression stays empty and the result
             // starts with " AND (", which Select cannot parse.
             if (foldType == FoldType.Both)
             {
                 // Floats are concatenated in the invariant culture's format, so a decimal comma
                 // culture still gives "1.5".
-                upExpression = "([" + fcHeader + "] > " + upfold.ToString(CultureInfo.InvariantCulture) + "" + " OR [" + fcHeader + "] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
+                expression = "([" + fcHeader + "] > " + upfold.ToString(CultureInfo.InvariantCulture) + "" + " OR [" + fcHeader + "] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                upExpression = "([" + fcHeader + "] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
+                expression = "([" + fcHeader + "] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                upExpression = "([" + fcHeader + "] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
+                expression = "([" + fcHeader + "] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
-            upExpression += " AND (";
+            expression += " AND (";
 
             // The detection flag is checked on the higher side. FC > 1 requires the external
             // sample to be present, and FC < 1 requires the control. A row with FC exactly 1
             // matches neither branch and is always excluded.
-            upExpression += "(" + "[" + fcHeader + "] > 1 AND [" + subheader2 + "_Flags] = 'P')";
-            upExpression += " OR ";
+            expression += "(" + "[" + fcHeader + "] > 1 AND [" + externalName + "_Flags] = 'P')";
+            expression += " OR ";
 
-            upExpression += "([" + fcHeader + "] < 1 AND [" + subheader1 + "_Flags] = 'P')";
+            expression += "([" + fcHeader + "] < 1 AND [" + controlName + "_Flags] = 'P')";
 
-            upExpression += ")";
+            expression += ")";
 
-            upExpression += " AND " + "(";
-            upExpression += "[" + subheader1 + "_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
+            expression += " AND " + "(";
+            expression += "[" + controlName + "_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
 
-            upExpression += " OR ";
+            expression += " OR ";
 
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
-            upExpression += ")";
+            expression += "[" + externalName + "_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
+            expression += ")";
 
             // The final "<> 0" drops rows whose fold change was stored as 0.
-            return "(" + upExpression + ") AND " + "[" + fcHeader + "] <> 0";
+            return "(" + expression + ") AND " + "[" + fcHeader + "] <> 0";
         }
 
         #endregion
@@ -225,40 +225,39 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         List<string> IReportGOGraph.GetUpWithGeneSymbol(string sample, string go, Hashtable options)
         {
-            string upExpression = string.Empty;
+            string expression = string.Empty;
 
-            string subheader1 = GetControlName(sample);
-            string subheader2 = GetExternalName(sample);
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
 
             string fcHeader = GetHeaderName(sample, HEADERTYPE.Foldchange);
 
             float fc = this.UPFoldchange;
             float nrc = this.NormalizedRC;
-            float pvalue = this.pValue;
 
-            upExpression = "([" + fcHeader + "] > " + fc.ToString(CultureInfo.InvariantCulture) + ")";
-            upExpression += " AND (";
+            expression = "([" + fcHeader + "] > " + fc.ToString(CultureInfo.InvariantCulture) + ")";
+            expression += " AND (";
 
-            upExpression += "(" + "[" + fcHeader + "] > 1 AND [" + subheader2 + "_Flags] = 'P')";
-            upExpression += " OR ";
+            expression += "(" + "[" + fcHeader + "] > 1 AND [" + externalName + "_Flags] = 'P')";
+            expression += " OR ";
 
-            upExpression += "([" + fcHeader + "] < 1 AND [" + subheader1 + "_Flags] = 'P')";
+            expression += "([" + fcHeader + "] < 1 AND [" + controlName + "_Flags] = 'P')";
 
-            upExpression += ")";
+            expression += ")";
 
-            upExpression += " AND " + "(";
-            upExpression += "[" + subheader1 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
+            expression += " AND " + "(";
+            expression += "[" + controlName + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
 
-            upExpression += " OR ";
+            expression += " OR ";
 
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
-            upExpression += ")" + " AND " + "[" + fcHeader + "] <> 0";
+            expression += "[" + externalName + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
+            expression += ")" + " AND " + "[" + fcHeader + "] <> 0";
 
             List<string> exists = new List<string>();
             string id;
             // Select throws if any referenced column such as "<control>_Flags" or
             // "<sample>_Raw_Log2" is absent from the table.
-            DataRow[] rows = this.table.Select(upExpression);
+            DataRow[] rows = this.table.Select(expression);
             for (int i = 0; i < rows.Length; i++)
             {
                 // A key that is not a string becomes null and still enters the list. Intersect
@@ -277,38 +276,37 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         List<string> IReportGOGraph.GetDnWithGeneSymbol(string sample, string go, Hashtable options)
         {
-            string upExpression = string.Empty;
+            string expression = string.Empty;
 
-            string subheader1 = GetControlName(sample);
-            string subheader2 = GetExternalName(sample);
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
 
             string fcHeader = GetHeaderName(sample, HEADERTYPE.Foldchange);
 
             float fc = this.DNFoldchange;
             float nrc = this.NormalizedRC;
-            float pvalue = this.pValue;
 
-            upExpression = "([" + fcHeader + "] < " + fc.ToString(CultureInfo.InvariantCulture) + ")";
-            upExpression += " AND (";
+            expression = "([" + fcHeader + "] < " + fc.ToString(CultureInfo.InvariantCulture) + ")";
+            expression += " AND (";
 
-            upExpression += "(" + "[" + fcHeader + "] > 1 AND [" + subheader2 + "_Flags] = 'P')";
-            upExpression += " OR ";
+            expression += "(" + "[" + fcHeader + "] > 1 AND [" + externalName + "_Flags] = 'P')";
+            expression += " OR ";
 
-            upExpression += "([" + fcHeader + "] < 1 AND [" + subheader1 + "_Flags] = 'P')";
+            expression += "([" + fcHeader + "] < 1 AND [" + controlName + "_Flags] = 'P')";
 
-            upExpression += ")";
+            expression += ")";
 
-            upExpression += " AND " + "(";
-            upExpression += "[" + subheader1 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
+            expression += " AND " + "(";
+            expression += "[" + controlName + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
 
-            upExpression += " OR ";
+            expression += " OR ";
 
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
-            upExpression += ")" + " AND " + "[" + fcHeader + "] <> 0";
+            expression += "[" + externalName + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
+            expression += ")" + " AND " + "[" + fcHeader + "] <> 0";
 
             List<string> exists = new List<string>();
             string id;
-            DataRow[] rows = this.table.Select(upExpression);
+            DataRow[] rows = this.table.Select(expression);
             for (int i = 0; i < rows.Length; i++)
             {
                 id = rows[i][PrimaryKey] as string;
@@ -334,10 +332,10 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         List<string> IReportVennController_3.GetUp(string sample, List<string> ids, FilterType type, Hashtable options)
         {
-            string upExpression = string.Empty;
+            string expression = string.Empty;
 
-            string subheader1 = GetControlName(sample);
-            string subheader2 = GetExternalName(sample);
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
 
             string fcLog2Header = GetHeaderName(sample, HEADERTYPE.Foldchange_Log2);
             string fcHeader = GetHeaderName(sample, HEADERTYPE.Foldchange);
@@ -348,24 +346,24 @@ namespace ExcelAddIn1.Reports.Version3
             float nrc = (float)options["ReadCount(Log2)"];
             float pvalue = (float)options["pValue"];
             
-            upExpression = "([" + fcLog2Header + "] > " + fc.ToString(CultureInfo.InvariantCulture) + ")";
-            upExpression += " AND ";
+            expression = "([" + fcLog2Header + "] > " + fc.ToString(CultureInfo.InvariantCulture) + ")";
+            expression += " AND ";
 
-            upExpression += "(" + "(" + "[" + fcHeader + "] > 1 AND [" + subheader2 + "_Flags] = 'P')";
-            upExpression += " OR ";
+            expression += "(" + "(" + "[" + fcHeader + "] > 1 AND [" + externalName + "_Flags] = 'P')";
+            expression += " OR ";
 
-            upExpression += "(" + "[" + fcHeader + "] < 1 AND [" + subheader1 + "_Flags] = 'P')" + ")";
-            upExpression += " AND ";
+            expression += "(" + "[" + fcHeader + "] < 1 AND [" + controlName + "_Flags] = 'P')" + ")";
+            expression += " AND ";
 
-            upExpression += "(" + "[" + subheader1 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
-            upExpression += " OR ";
+            expression += "(" + "[" + controlName + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
+            expression += " OR ";
 
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
-            upExpression += ")" + " AND " + "[" + fcHeader + "] <> 0";
+            expression += "[" + externalName + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
+            expression += ")" + " AND " + "[" + fcHeader + "] <> 0";
 
             List<string> exists = new List<string>();
             string id;
-            DataRow[] rows = this.table.Select(upExpression);
+            DataRow[] rows = this.table.Select(expression);
             for (int i = 0; i < rows.Length; i++)
             {
                 id = rows[i][PrimaryKey] as string;
@@ -382,10 +380,10 @@ namespace ExcelAddIn1.Reports.Version3
 
         List<string> IReportVennController_3.GetDn(string sample, List<string> ids, FilterType type, Hashtable options)
         {
-            string upExpression = string.Empty;
+            string expression = string.Empty;
 
-            string subheader1 = GetControlName(sample);
-            string subheader2 = GetExternalName(sample);
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
 
             string fcLog2Header = GetHeaderName(sample, HEADERTYPE.Foldchange_Log2);
             string fcHeader = GetHeaderName(sample, HEADERTYPE.Foldchange);
@@ -396,26 +394,26 @@ namespace ExcelAddIn1.Reports.Version3
 
             // For down-regulation on the log2 scale, the caller must pass a negative value such as
             // -1. Passing +1 would admit any probe with log2 FC below 1.
-            upExpression = "([" + fcLog2Header + "] < " + fc.ToString(CultureInfo.InvariantCulture) + ")";
+            expression = "([" + fcLog2Header + "] < " + fc.ToString(CultureInfo.InvariantCulture) + ")";
 
-            upExpression += " AND ";
+            expression += " AND ";
 
-            upExpression += "(" + "(" + "[" + fcHeader + "] > 1 AND [" + subheader2 + "_Flags] = 'P')";
-            upExpression += " OR ";
+            expression += "(" + "(" + "[" + fcHeader + "] > 1 AND [" + externalName + "_Flags] = 'P')";
+            expression += " OR ";
 
-            upExpression += "(" + "[" + fcHeader + "] < 1 AND [" + subheader1 + "_Flags] = 'P')" + ")";
-            upExpression += " AND ";
+            expression += "(" + "[" + fcHeader + "] < 1 AND [" + controlName + "_Flags] = 'P')" + ")";
+            expression += " AND ";
 
-            upExpression += "(" + "[" + subheader1 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
+            expression += "(" + "[" + controlName + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
 
-            upExpression += " OR ";
+            expression += " OR ";
 
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
-            upExpression += ")" + " AND " + "[" + fcHeader + "] <> 0";
+            expression += "[" + externalName + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
+            expression += ")" + " AND " + "[" + fcHeader + "] <> 0";
            
             List<string> exists = new List<string>();
             string id;
-            DataRow[] rows = this.table.Select(upExpression);
+            DataRow[] rows = this.table.Select(expression);
             for (int i = 0; i < rows.Length; i++)
             {
                 id = rows[i][PrimaryKey] as string;
@@ -512,11 +510,11 @@ namespace ExcelAddIn1.Reports.Version3
 
                 foreach (string sample in this.compareList)
                 {
-                    string subheader1 = GetControlName(sample);
-                    string subheader2 = GetExternalName(sample);
+                    string controlName = GetControlName(sample);
+                    string externalName = GetExternalName(sample);
 
-                    sampleNameList.Add(subheader1);
-                    sampleNameList.Add(subheader2);
+                    sampleNameList.Add(controlName);
+                    sampleNameList.Add(externalName);
                 }
                 sampleNameList = sampleNameList.Distinct().ToList();
 

@@ -135,36 +135,36 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         public override string GetSignificantExpression(string sample, float upfold, float dnfold, float raw_log2, float pValue, FoldType foldType)
         {
-            string upExpression = string.Empty;
+            string expression = string.Empty;
 
             string fcHeader = GetHeaderName(sample, HEADERTYPE.Foldchange);
-            string subheader1 = GetControlName(sample);
-            string subheader2 = GetExternalName(sample);
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
 
             if (foldType == FoldType.Both)
             {
                 // Unlike the other report, a row with FC exactly 1 can pass if the flag is 'P', as
                 // long as it clears the thresholds.
-                upExpression = "(([" + fcHeader + "] > " + upfold.ToString(CultureInfo.InvariantCulture) + " OR [" + fcHeader + "] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ") AND [" + sample + "_Flags] = 'P')";
+                expression = "(([" + fcHeader + "] > " + upfold.ToString(CultureInfo.InvariantCulture) + " OR [" + fcHeader + "] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ") AND [" + sample + "_Flags] = 'P')";
             }
             else if (foldType == FoldType.Up)
             {
-                upExpression = "([" + fcHeader + "] > " + upfold.ToString(CultureInfo.InvariantCulture) + " AND [" + sample + "_Flags] = 'P')";
+                expression = "([" + fcHeader + "] > " + upfold.ToString(CultureInfo.InvariantCulture) + " AND [" + sample + "_Flags] = 'P')";
             }
             else if (foldType == FoldType.Dn)
             {
-                upExpression = "([" + fcHeader + "] < " + dnfold.ToString(CultureInfo.InvariantCulture) + " AND [" + sample + "_Flags] = 'P')";
+                expression = "([" + fcHeader + "] < " + dnfold.ToString(CultureInfo.InvariantCulture) + " AND [" + sample + "_Flags] = 'P')";
             }
-            upExpression += " AND (";
-            upExpression += "[" + subheader1 + "_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
+            expression += " AND (";
+            expression += "[" + controlName + "_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
 
-            upExpression += " OR ";
+            expression += " OR ";
 
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
-            upExpression += ")";
+            expression += "[" + externalName + "_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
+            expression += ")";
 
             // Rows with a stored fold change of 0 are always excluded.
-            return "(" + upExpression + ") AND " + "[" + fcHeader + "] <> 0";
+            return "(" + expression + ") AND " + "[" + fcHeader + "] <> 0";
         }
 
         #endregion
@@ -200,29 +200,28 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         List<string> IReportGOGraph.GetUpWithGeneSymbol(string sample, string go, Hashtable options)
         {
-            string upExpression = string.Empty;
+            string expression = string.Empty;
 
-            string subheader1 = GetControlName(sample);
-            string subheader2 = GetExternalName(sample);
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
 
             string fcHeader = GetHeaderName(sample, HEADERTYPE.Foldchange);
 
             float fc = this.UPFoldchange;
             float nrc = this.NormalizedRC;
-            float pvalue = this.pValue;
             
 
             // Filter numbers are written in the invariant culture, the format Select reads.
-            upExpression = "([" + fcHeader + "] > " + fc.ToString(CultureInfo.InvariantCulture) + " AND [" + sample + "_Flags] = 'P')";
-            upExpression += " AND (";
-            upExpression += "[" + subheader1 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
-            upExpression += " OR ";
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
-            upExpression += ")" + " AND " + "[" + fcHeader + "] <> 0";
+            expression = "([" + fcHeader + "] > " + fc.ToString(CultureInfo.InvariantCulture) + " AND [" + sample + "_Flags] = 'P')";
+            expression += " AND (";
+            expression += "[" + controlName + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
+            expression += " OR ";
+            expression += "[" + externalName + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
+            expression += ")" + " AND " + "[" + fcHeader + "] <> 0";
 
             List<string> exists = new List<string>();
             string id;
-            DataRow[] rows = this.table.Select(upExpression);
+            DataRow[] rows = this.table.Select(expression);
             for (int i = 0; i < rows.Length; i++)
             {
                 id = rows[i][PrimaryKey] as string;
@@ -235,28 +234,27 @@ namespace ExcelAddIn1.Reports.Version3
 
         List<string> IReportGOGraph.GetDnWithGeneSymbol(string sample, string go, Hashtable options)
         {
-            string upExpression = string.Empty;
+            string expression = string.Empty;
 
-            string subheader1 = GetControlName(sample);
-            string subheader2 = GetExternalName(sample);
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
 
             string fcHeader = GetHeaderName(sample, HEADERTYPE.Foldchange);
 
             float fc = this.DNFoldchange;
             float nrc = this.NormalizedRC;
-            float pvalue = this.pValue;
 
 
-            upExpression = "([" + fcHeader + "] < " + fc.ToString(CultureInfo.InvariantCulture) + " AND [" + sample + "_Flags] = 'P')";
-            upExpression += " AND (";
-            upExpression += "[" + subheader1 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
-            upExpression += " OR ";
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
-            upExpression += ")" + " AND " + "[" + fcHeader + "] <> 0";
+            expression = "([" + fcHeader + "] < " + fc.ToString(CultureInfo.InvariantCulture) + " AND [" + sample + "_Flags] = 'P')";
+            expression += " AND (";
+            expression += "[" + controlName + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
+            expression += " OR ";
+            expression += "[" + externalName + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
+            expression += ")" + " AND " + "[" + fcHeader + "] <> 0";
 
             List<string> exists = new List<string>();
             string id;
-            DataRow[] rows = this.table.Select(upExpression);
+            DataRow[] rows = this.table.Select(expression);
             for (int i = 0; i < rows.Length; i++)
             {
                 id = rows[i][PrimaryKey] as string;
@@ -281,10 +279,10 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         List<string> IReportVennController_3.GetUp(string sample, List<string> ids, FilterType type, Hashtable options)
         {
-            string upExpression = string.Empty;
+            string expression = string.Empty;
 
-            string subheader1 = GetControlName(sample);
-            string subheader2 = GetExternalName(sample);
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
 
             string fcLog2Header = GetHeaderName(sample, HEADERTYPE.Foldchange_Log2);
             string fcHeader = GetHeaderName(sample, HEADERTYPE.Foldchange);
@@ -293,21 +291,21 @@ namespace ExcelAddIn1.Reports.Version3
             float nrc = (float)options["ReadCount(Log2)"];
             float pvalue = (float)options["pValue"];
 
-            upExpression = "([" + fcLog2Header + "] > " + fc.ToString(CultureInfo.InvariantCulture) + " AND [" + sample + "_Flags] = 'P')";
+            expression = "([" + fcLog2Header + "] > " + fc.ToString(CultureInfo.InvariantCulture) + " AND [" + sample + "_Flags] = 'P')";
             // No space is needed before "AND" because the preceding text ends in ')', which the
             // expression parser accepts as a token boundary.
-            upExpression += "AND (";
+            expression += "AND (";
 
-            upExpression += "[" + subheader1 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
+            expression += "[" + controlName + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
 
-            upExpression += " OR ";
+            expression += " OR ";
 
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
-            upExpression += ")" + " AND " + "[" + fcHeader + "] <> 0";
+            expression += "[" + externalName + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
+            expression += ")" + " AND " + "[" + fcHeader + "] <> 0";
 
             List<string> exists = new List<string>();
             string id;
-            DataRow[] rows = this.table.Select(upExpression);
+            DataRow[] rows = this.table.Select(expression);
             for (int i = 0; i < rows.Length; i++)
             {
                 id = rows[i][PrimaryKey] as string;
@@ -326,10 +324,10 @@ namespace ExcelAddIn1.Reports.Version3
 
         List<string> IReportVennController_3.GetDn(string sample, List<string> ids, FilterType type, Hashtable options)
         {
-            string upExpression = string.Empty;
+            string expression = string.Empty;
 
-            string subheader1 = GetControlName(sample);
-            string subheader2 = GetExternalName(sample);
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
 
             string fcLog2Header = GetHeaderName(sample, HEADERTYPE.Foldchange_Log2);
             string fcHeader = GetHeaderName(sample, HEADERTYPE.Foldchange);
@@ -340,18 +338,18 @@ namespace ExcelAddIn1.Reports.Version3
 
             // The down threshold is compared directly on the log2 scale, so a decrease needs a
             // negative value such as -1.
-            upExpression = "([" + fcLog2Header + "] < " + fc.ToString(CultureInfo.InvariantCulture) + " AND [" + sample + "_Flags] = 'P')";
-            upExpression += "AND (";
-            upExpression += "[" + subheader1 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
+            expression = "([" + fcLog2Header + "] < " + fc.ToString(CultureInfo.InvariantCulture) + " AND [" + sample + "_Flags] = 'P')";
+            expression += "AND (";
+            expression += "[" + controlName + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
 
-            upExpression += " OR ";
+            expression += " OR ";
 
-            upExpression += "[" + subheader2 + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
-            upExpression += ")" + " AND " + "[" + fcHeader + "] <> 0";
+            expression += "[" + externalName + "_Raw_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
+            expression += ")" + " AND " + "[" + fcHeader + "] <> 0";
 
             List<string> exists = new List<string>();
             string id;
-            DataRow[] rows = this.table.Select(upExpression);
+            DataRow[] rows = this.table.Select(expression);
             for (int i = 0; i < rows.Length; i++)
             {
                 id = rows[i][PrimaryKey] as string;
@@ -445,11 +443,11 @@ namespace ExcelAddIn1.Reports.Version3
 
                 foreach (string sample in this.compareList)
                 {
-                    string subheader1 = GetControlName(sample);
-                    string subheader2 = GetExternalName(sample);
+                    string controlName = GetControlName(sample);
+                    string externalName = GetExternalName(sample);
 
-                    sampleNameList.Add(subheader1);
-                    sampleNameList.Add(subheader2);
+                    sampleNameList.Add(controlName);
+                    sampleNameList.Add(externalName);
                 }
                 sampleNameList = sampleNameList.Distinct().ToList();
 

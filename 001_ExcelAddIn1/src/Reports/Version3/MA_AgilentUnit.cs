@@ -109,37 +109,37 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         public override string GetSignificantExpression(string sample, float upfold, float dnfold, float raw_log2, float pValue, FoldType foldType)
         {
-            string str = string.Empty;
+            string expression = string.Empty;
             string controlName = this.GetControlName(sample);
             string externalName = this.GetExternalName(sample);
             // For a foldType other than Both, Up or Dn, no fold clause is added. The string then
             // starts with " AND ", which leaves the expression malformed.
             if (foldType == FoldType.Both)
             {
-                str = str + "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
+                expression = expression + "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                str = str + "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
+                expression = expression + "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                str = str + "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
+                expression = expression + "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
-            str = str + " AND ";
-            str = str + "([" + controlName + "_Avg_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
-            str = str + " OR ";
-            str = str + "[" + externalName + "_Avg_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
-            str = str + ")";
+            expression = expression + " AND ";
+            expression = expression + "([" + controlName + "_Avg_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
+            expression = expression + " OR ";
+            expression = expression + "[" + externalName + "_Avg_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
+            expression = expression + ")";
             // NaN is the marker for "no p-value cutoff". Any other value, including 0, adds a
             // strict "<" test.
             if (!float.IsNaN(pValue))
             {
-                str = str + " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
+                expression = expression + " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
             // The outer parentheses keep the OR inside the fold clause from binding to the
             // trailing _FC <> 0 test.
-            return ("(" + str + ") AND [" + sample + "_FC] <> 0");
+            return ("(" + expression + ") AND [" + sample + "_FC] <> 0");
         }
 
         string IReportGOGraph.GetDnExpression(string sample, float p1, float p2, float p3, string go)
@@ -320,7 +320,7 @@ namespace ExcelAddIn1.Reports.Version3
         string IReportGeneGraph.GetFoldchange(string key)
         {
             // Any negative value marks "not found". int.MinValue can never be a row index.
-            int index = -2147483648;
+            int index = int.MinValue;
             for (int i = 0; i < this.table.Rows.Count; i++)
             {
                 if ((this.table.Rows[i][this.PrimaryKey] as string) == key)
@@ -335,11 +335,11 @@ namespace ExcelAddIn1.Reports.Version3
             }
             DataRow row = this.table.Rows[index];
             List<float> list = new List<float>();
-            foreach (string str in compareList)
+            foreach (string sample in compareList)
             {
                 // Unboxing requires the cell to hold a double. A DBNull or a float value would
                 // throw InvalidCastException.
-                double foldchange = (double) row[str + "_FC_Log2"];
+                double foldchange = (double) row[sample + "_FC_Log2"];
                 list.Add((float) foldchange);
             }
             return string.Join(",", list.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
@@ -354,7 +354,7 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         string IReportGeneGraph.GetExpressionValue(string key)
         {
-            int index = -2147483648;
+            int index = int.MinValue;
             for (int i = 0; i < this.table.Rows.Count; i++)
             {
                 if ((this.table.Rows[i][this.PrimaryKey] as string) == key)
@@ -369,10 +369,10 @@ namespace ExcelAddIn1.Reports.Version3
             }
             DataRow row = this.table.Rows[index];
             List<string> list = new List<string>();
-            foreach (string str in compareList)
+            foreach (string sample in compareList)
             {
-                string controlName = this.GetControlName(str);
-                string externalName = this.GetExternalName(str);
+                string controlName = this.GetControlName(sample);
+                string externalName = this.GetExternalName(sample);
                 list.Add(controlName);
                 list.Add(externalName);
             }
@@ -487,32 +487,32 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         public override string GetSignificantExpression(string sample, float upfold, float dnfold, float raw_log2, float pValue, FoldType foldType)
         {
-            string str = string.Empty;
+            string expression = string.Empty;
             string controlName = this.GetControlName(sample);
             string externalName = this.GetExternalName(sample);
             if (foldType == FoldType.Both)
             {
-                str = str + "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
+                expression = expression + "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                str = str + "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
+                expression = expression + "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                str = str + "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
+                expression = expression + "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
-            str = str + " AND ";
-            str = str + "([" + controlName + "_Avg_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
-            str = str + " OR ";
-            str = str + "[" + externalName + "_Avg_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
-            str = str + ")";
+            expression = expression + " AND ";
+            expression = expression + "([" + controlName + "_Avg_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
+            expression = expression + " OR ";
+            expression = expression + "[" + externalName + "_Avg_Raw_Log2] > " + raw_log2.ToString(CultureInfo.InvariantCulture);
+            expression = expression + ")";
             // NaN turns the p-value test off. Any other value adds a strict "<" comparison.
             if (!float.IsNaN(pValue))
             {
-                str = str + " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
+                expression = expression + " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
-            return ("(" + str + ") AND [" + sample + "_FC] <> 0");
+            return ("(" + expression + ") AND [" + sample + "_FC] <> 0");
         }
 
         string IReportGOGraph.GetDnExpression(string sample, float p1, float p2, float p3, string go)
@@ -683,7 +683,7 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         string IReportGeneGraph.GetFoldchange(string key)
         {
-            int index = -2147483648;
+            int index = int.MinValue;
             for (int i = 0; i < this.table.Rows.Count; i++)
             {
                 if ((this.table.Rows[i][this.PrimaryKey] as string) == key)
@@ -698,10 +698,10 @@ namespace ExcelAddIn1.Reports.Version3
             }
             DataRow row = this.table.Rows[index];
             List<float> list = new List<float>();
-            foreach (string str in compareList)
+            foreach (string sample in compareList)
             {
                 // The cell must be a boxed double, or the unboxing cast throws.
-                double foldchange = (double) row[str + "_FC_Log2"];
+                double foldchange = (double) row[sample + "_FC_Log2"];
                 list.Add((float) foldchange);
             }
             return string.Join(",", list.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
@@ -716,7 +716,7 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         string IReportGeneGraph.GetExpressionValue(string key)
         {
-            int index = -2147483648;
+            int index = int.MinValue;
             for (int i = 0; i < this.table.Rows.Count; i++)
             {
                 if ((this.table.Rows[i][this.PrimaryKey] as string) == key)
@@ -731,10 +731,10 @@ namespace ExcelAddIn1.Reports.Version3
             }
             DataRow row = this.table.Rows[index];
             List<string> list = new List<string>();
-            foreach (string str in compareList)
+            foreach (string sample in compareList)
             {
-                string controlName = this.GetControlName(str);
-                string externalName = this.GetExternalName(str);
+                string controlName = this.GetControlName(sample);
+                string externalName = this.GetExternalName(sample);
                 list.Add(controlName);
                 list.Add(externalName);
             }

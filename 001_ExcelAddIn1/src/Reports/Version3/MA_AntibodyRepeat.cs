@@ -390,8 +390,8 @@ namespace ExcelAddIn1.Reports.Version3
                 {
                     // The unboxing cast requires each "_FC_Log2" cell to hold a double. A DBNull or
                     // any other type throws here.
-                    double c = (double)row[item + "_FC_Log2"];
-                    list.Add((float)c);
+                    double foldChange = (double)row[item + "_FC_Log2"];
+                    list.Add((float)foldChange);
                 }
 
                 result = string.Join(",", list.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
@@ -434,10 +434,10 @@ namespace ExcelAddIn1.Reports.Version3
                 foreach (string item in this.compareList)
                 {
                     string controlName = GetControlName(item);
-                    string externlaName = GetExternalName(item);
+                    string externalName = GetExternalName(item);
 
                     sampleNames.Add(controlName);
-                    sampleNames.Add(externlaName);
+                    sampleNames.Add(externalName);
                 }
 
                 // Comparisons that share a group would otherwise list it twice. For example,
@@ -450,8 +450,8 @@ namespace ExcelAddIn1.Reports.Version3
                 {
                     // Each "_Avg_NData_Log2" cell must hold a double, or the cast throws. The
                     // value is written out using the invariant culture's number format.
-                    double val = (double)row[item + "_Avg_NData_Log2"];
-                    list.Add(item+"|"+val.ToString(CultureInfo.InvariantCulture));
+                    double value = (double)row[item + "_Avg_NData_Log2"];
+                    list.Add(item+"|"+value.ToString(CultureInfo.InvariantCulture));
                 }
 
                 result = string.Join(",", list.ToArray());

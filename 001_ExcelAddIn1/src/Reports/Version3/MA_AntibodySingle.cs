@@ -149,8 +149,7 @@ namespace ExcelAddIn1.Reports.Version3
         }
 
         /// <summary>
-        /// The thresholds come from the report's current properties, not from options. The p-value
-        /// is read but does not enter the filter.
+        /// The thresholds come from the report's current properties, not from options.
         /// </summary>
         List<string> IReportGOGraph.GetUpWithGeneSymbol(string sample, string go, Hashtable options)
         {
@@ -161,7 +160,6 @@ namespace ExcelAddIn1.Reports.Version3
             //기준값 계산
             float u = UPFoldchange;
             float c = NormalizedRC;
-            float p = pValue;
 
             //대조군
             exp += "[" + sample + "_FC] > " + u.ToString(CultureInfo.InvariantCulture);
@@ -207,7 +205,6 @@ namespace ExcelAddIn1.Reports.Version3
             //기준값 계산
             float d = DNFoldchange;
             float c = NormalizedRC;
-            float p = pValue;
 
             //대조군
             exp += "[" + sample + "_FC] < " + d.ToString(CultureInfo.InvariantCulture);
@@ -381,8 +378,8 @@ namespace ExcelAddIn1.Reports.Version3
                 foreach (string item in this.compareList)
                 {
                     // Each "_FC_Log2" cell must be a non-null double, or the cast throws.
-                    double c = (double)row[item + "_FC_Log2"];
-                    list.Add((float)c);
+                    double foldChange = (double)row[item + "_FC_Log2"];
+                    list.Add((float)foldChange);
                 }
 
                 result = string.Join(",", list.ConvertAll(v => v.ToString(CultureInfo.InvariantCulture)));
@@ -424,10 +421,10 @@ namespace ExcelAddIn1.Reports.Version3
                 foreach (string item in this.compareList)
                 {
                     string controlName = GetControlName(item);
-                    string externlaName = GetExternalName(item);
+                    string externalName = GetExternalName(item);
 
                     sampleNames.Add(controlName);
-                    sampleNames.Add(externlaName);
+                    sampleNames.Add(externalName);
                 }
 
                 // This removes groups that appear in more than one comparison, keeping the
@@ -439,8 +436,8 @@ namespace ExcelAddIn1.Reports.Version3
                 {
                     // This reads the non-averaged column. A table built with "_Avg" headers would
                     // not contain it, and the lookup would throw.
-                    double val = (double)row[item + "_NData_Log2"];
-                    list.Add(item + "|" + val.ToString(CultureInfo.InvariantCulture));
+                    double value = (double)row[item + "_NData_Log2"];
+                    list.Add(item + "|" + value.ToString(CultureInfo.InvariantCulture));
                 }
 
                 result = string.Join(",", list.ToArray());

@@ -253,9 +253,6 @@ namespace ExcelAddIn1.Reports.Version3
                 result.Add( value );
             }
 
-            // This value is unused; the next line queries the group again.
-            List<string> total = this.GetGeneListWithGeneGroup( go );
-
             result = result.Intersect( this.GetGeneListWithGeneGroup( go ) ).ToList();
             return result;
         }
@@ -401,8 +398,8 @@ namespace ExcelAddIn1.Reports.Version3
                 foreach( string item in this.compareList )
                 {
                     // The column must hold doubles; DBNull throws.
-                    double val = ( double ) row[item + "_FC_Log2"];
-                    values.Add( ( float ) val );
+                    double foldChange = ( double ) row[item + "_FC_Log2"];
+                    values.Add( ( float ) foldChange );
                 }
 
                 return string.Join( ",", values.ConvertAll( v => v.ToString( CultureInfo.InvariantCulture ) ) );

@@ -112,34 +112,34 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         public override string GetSignificantExpression(string sample, float upfold, float dnfold, float normalizedRC, float pValue, FoldType foldType = FoldType.Both)
         {
-            string input = string.Empty;
-            string left = GetControlName(sample);
-            string right = GetExternalName(sample);
+            string expression = string.Empty;
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
 
             if (foldType == FoldType.Both)
             {
                 // There is no space before or after OR. The closing bracket of the float and the
                 // opening bracket of the column name are what keep the tokens apart.
-                input += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                input += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                input += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
+                expression += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
 
-            input += " AND (";
-            input += "[" + left + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
-            input += " OR ";
-            input += "[" + right + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
-            input += ")";
+            expression += " AND (";
+            expression += "[" + controlName + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += " OR ";
+            expression += "[" + externalName + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += ")";
 
             // A fold change of exactly 0 is excluded in every branch, so those rows never count as
             // down-regulated.
-            return "(" + input + ") AND [" + sample + "_FC] <> 0";
+            return "(" + expression + ") AND [" + sample + "_FC] <> 0";
         }
         #endregion
 
@@ -176,29 +176,29 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         List<string> IReportGOGraph.GetUpWithGeneSymbol(string sample, string go, Hashtable options)
         {
-            string input = string.Empty;
-            string left = GetControlName(sample);
-            string right = GetExternalName(sample);
+            string expression = string.Empty;
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
             float foldchange = UPFoldchange;
             float normalizedRC = NormalizedRC;
 
 
-            input += "[" + sample + "_FC] > " + foldchange.ToString(CultureInfo.InvariantCulture);
-            input += " AND (";
-            input += "[" + left + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
-            input += " OR ";
-            input += "[" + right + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
-            input += ") AND [" + sample + "_FC] <> 0";
+            expression += "[" + sample + "_FC] > " + foldchange.ToString(CultureInfo.InvariantCulture);
+            expression += " AND (";
+            expression += "[" + controlName + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += " OR ";
+            expression += "[" + externalName + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += ") AND [" + sample + "_FC] <> 0";
 
 
             List<string> result = new List<string>();
             string _id;
             // Each filter value is joined in with the invariant culture's float format, the one
             // Select parses.
-            var array = table.Select(input);
-            for (int i = 0; i < array.Length; i++)
+            var rows = table.Select(expression);
+            for (int i = 0; i < rows.Length; i++)
             {
-                _id = array[i][PrimaryKey] as string;
+                _id = rows[i][PrimaryKey] as string;
                 result.Add(_id);
             }
 
@@ -215,26 +215,26 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         List<string> IReportGOGraph.GetDnWithGeneSymbol(string sample, string go, Hashtable options)
         {
-            string input = string.Empty;
-            string left = GetControlName(sample);
-            string right = GetExternalName(sample);
+            string expression = string.Empty;
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
             float foldchange = DNFoldchange;
             float normalizedRC = NormalizedRC;
 
-            input += "[" + sample + "_FC] < " + foldchange.ToString(CultureInfo.InvariantCulture);
-            input += " AND (";
-            input += "[" + left + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
-            input += " OR ";
-            input += "[" + right + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
-            input += ") AND [" + sample + "_FC] <> 0";
+            expression += "[" + sample + "_FC] < " + foldchange.ToString(CultureInfo.InvariantCulture);
+            expression += " AND (";
+            expression += "[" + controlName + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += " OR ";
+            expression += "[" + externalName + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += ") AND [" + sample + "_FC] <> 0";
 
 
             List<string> result = new List<string>();
             string _id;
-            var array = table.Select(input);
-            for (int i = 0; i < array.Length; i++)
+            var rows = table.Select(expression);
+            for (int i = 0; i < rows.Length; i++)
             {
-                _id = array[i][PrimaryKey] as string;
+                _id = rows[i][PrimaryKey] as string;
                 result.Add(_id);
             }
 
@@ -358,26 +358,26 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         List<string> IReportVennController_3.GetUp(string sample, List<string> ids, FilterType type, Hashtable options = null)
         {
-            string input = string.Empty;
-            string left = GetControlName(sample);
-            string right = GetExternalName(sample);
+            string expression = string.Empty;
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
 
             float foldchange = (float)options["FoldChange(Log2)"];
             float normalizedRC = (float)options["ReadCount(Log2)"];
 
-            input += "[" + sample + "_FC_Log2] > " + foldchange.ToString(CultureInfo.InvariantCulture);
-            input += " AND (";
-            input += "[" + left + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
-            input += " OR ";
-            input += "[" + right + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
-            input += ") AND [" + sample + "_FC] <> 0";
+            expression += "[" + sample + "_FC_Log2] > " + foldchange.ToString(CultureInfo.InvariantCulture);
+            expression += " AND (";
+            expression += "[" + controlName + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += " OR ";
+            expression += "[" + externalName + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += ") AND [" + sample + "_FC] <> 0";
 
             List<string> result = new List<string>();
             string _id;
-            var array = table.Select(input);
-            for (int i = 0; i < array.Length; i++)
+            var rows = table.Select(expression);
+            for (int i = 0; i < rows.Length; i++)
             {
-                _id = array[i][PrimaryKey] as string;
+                _id = rows[i][PrimaryKey] as string;
                 result.Add(_id);
             }
             // An empty ids list means no gene-group restriction, and the whole filtered list is
@@ -391,28 +391,28 @@ namespace ExcelAddIn1.Reports.Version3
 
         List<string> IReportVennController_3.GetDn(string sample, List<string> ids, FilterType type, Hashtable options = null)
         {
-            string input = string.Empty;
-            string left = GetControlName(sample);
-            string right = GetExternalName(sample);
+            string expression = string.Empty;
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
 
             float foldchange = (float)options["FoldChange(Log2)"];
             float normalizedRC = (float)options["ReadCount(Log2)"];
 
-            input += "[" + sample + "_FC_Log2] < " + foldchange.ToString(CultureInfo.InvariantCulture);
+            expression += "[" + sample + "_FC_Log2] < " + foldchange.ToString(CultureInfo.InvariantCulture);
             // No space before AND. It still parses because the previous token is a number followed
             // by a space-free keyword boundary. Keep this in mind if the numeric format changes.
-            input += "AND (";
-            input += "[" + left + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
-            input += " OR ";
-            input += "[" + right + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
-            input += ") AND [" + sample + "_FC] <> 0";
+            expression += "AND (";
+            expression += "[" + controlName + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += " OR ";
+            expression += "[" + externalName + "_Tags_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += ") AND [" + sample + "_FC] <> 0";
 
             List<string> result = new List<string>();
             string _id;
-            var array = table.Select(input);
-            for (int i = 0; i < array.Length; i++)
+            var rows = table.Select(expression);
+            for (int i = 0; i < rows.Length; i++)
             {
-                _id = array[i][PrimaryKey] as string;
+                _id = rows[i][PrimaryKey] as string;
                 result.Add(_id);
             }
             if (ids.Count > 0)

@@ -61,37 +61,37 @@ namespace ExcelAddIn1.Reports.Version3
         /// &lt; p" term. NaN is how "no p-value cut-off" is expressed. Example: pValue 0.05 appends
         /// " AND [S_PV] &lt; 0.05".
         /// </summary>
-        public override string GetSignificantExpression(string sample, float upfold, float dnfold, float value3, float pValue, FoldType foldType)
+        public override string GetSignificantExpression(string sample, float upfold, float dnfold, float normalizedRC, float pValue, FoldType foldType)
         {
-            string input = string.Empty;
-            string left = GetControlName(sample);
-            string right = GetExternalName(sample);
+            string expression = string.Empty;
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
 
             if (foldType == FoldType.Both)
             {
                 // There is no space around OR. This relies on the brackets to separate the tokens.
-                input += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + "OR[" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Up)
             {
-                input += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
+                expression += "([" + sample + "_FC] > " + upfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
             else if (foldType == FoldType.Dn)
             {
-                input += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
+                expression += "([" + sample + "_FC] < " + dnfold.ToString(CultureInfo.InvariantCulture) + ")";
             }
 
-            input += " AND (";
-            input += "[" + left + "_Avg_NRC_Log2] > " + value3.ToString(CultureInfo.InvariantCulture);
-            input += " OR ";
-            input += "[" + right + "_Avg_NRC_Log2] > " + value3.ToString(CultureInfo.InvariantCulture);
-            input += ")";
+            expression += " AND (";
+            expression += "[" + controlName + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += " OR ";
+            expression += "[" + externalName + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += ")";
             if (!float.IsNaN(pValue))
             {
-                input += " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
+                expression += " AND [" + sample + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture);
             }
 
-            return "(" + input + ") AND [" + sample + "_FC] <> 0";
+            return "(" + expression + ") AND [" + sample + "_FC] <> 0";
         }
         #endregion
 
@@ -122,30 +122,30 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         List<string> IReportGOGraph.GetUpWithGeneSymbol(string sample, string go, Hashtable options)
         {
-            string input = string.Empty;
-            string left = GetControlName(sample);
-            string right = GetExternalName(sample);
+            string expression = string.Empty;
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
             float foldchange = UPFoldchange;
             float normalizedRC = NormalizedRC;
             float pv = pValue;
 
-            input += "[" + sample + "_FC] > " + foldchange.ToString(CultureInfo.InvariantCulture);
-            input += " AND (";
-            input += "[" + left + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
-            input += " OR ";
-            input += "[" + right + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
-            input += ") AND [" + sample + "_FC] <> 0";
+            expression += "[" + sample + "_FC] > " + foldchange.ToString(CultureInfo.InvariantCulture);
+            expression += " AND (";
+            expression += "[" + controlName + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += " OR ";
+            expression += "[" + externalName + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pv))
             {
-                input += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
+                expression += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
 
             List<string> result = new List<string>();
             string _id;
-            var array = table.Select(input);
-            for (int i = 0; i < array.Length; i++)
+            var rows = table.Select(expression);
+            for (int i = 0; i < rows.Length; i++)
             {
-                _id = array[i][PrimaryKey] as string;
+                _id = rows[i][PrimaryKey] as string;
                 result.Add(_id);
             }
 
@@ -156,32 +156,32 @@ namespace ExcelAddIn1.Reports.Version3
 
         List<string> IReportGOGraph.GetDnWithGeneSymbol(string sample, string go, Hashtable options)
         {
-            string input = string.Empty;
-            string left = GetControlName(sample);
-            string right = GetExternalName(sample);
+            string expression = string.Empty;
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
             float foldchange = DNFoldchange;
             float normalizedRC = NormalizedRC;
             float pv = pValue;
 
-            input += "[" + sample + "_FC] < " + foldchange.ToString(CultureInfo.InvariantCulture);
-            input += " AND (";
-            input += "[" + left + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
-            input += " OR ";
-            input += "[" + right + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
-            input += ") AND [" + sample + "_FC] <> 0";
+            expression += "[" + sample + "_FC] < " + foldchange.ToString(CultureInfo.InvariantCulture);
+            expression += " AND (";
+            expression += "[" + controlName + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += " OR ";
+            expression += "[" + externalName + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pv))
             {
-                input += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
+                expression += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
 
 
 
             List<string> result = new List<string>();
             string _id;
-            var array = table.Select(input);
-            for (int i = 0; i < array.Length; i++)
+            var rows = table.Select(expression);
+            for (int i = 0; i < rows.Length; i++)
             {
-                _id = array[i][PrimaryKey] as string;
+                _id = rows[i][PrimaryKey] as string;
                 result.Add(_id);
             }
 
@@ -197,42 +197,42 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         List<string> IReportVennController_3.GetUp(string sample, List<string> ids, FilterType type, Hashtable options = null)
         {
-            string input = string.Empty;
-            string left = GetControlName(sample);
-            string right = GetExternalName(sample);
+            string expression = string.Empty;
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
 
             float foldchange = (float)options["FoldChange(Log2)"];
             float normalizedRC = (float)options["ReadCount(Log2)"];
             float pv = (float)options["pValue"];
 
-            input += "[" + sample + "_FC_Log2] > " + foldchange.ToString(CultureInfo.InvariantCulture);
-            input += " AND (";
-            input += "[" + left + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
-            input += " OR ";
-            input += "[" + right + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
-            input += ") AND [" + sample + "_FC] <> 0";
+            expression += "[" + sample + "_FC_Log2] > " + foldchange.ToString(CultureInfo.InvariantCulture);
+            expression += " AND (";
+            expression += "[" + controlName + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += " OR ";
+            expression += "[" + externalName + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pv))
             {
-                input += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
+                expression += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
 
             List<string> result = new List<string>();
             string _id;
-            var array = table.Select(input);
-            for (int i = 0; i < array.Length; i++)
+            var rows = table.Select(expression);
+            for (int i = 0; i < rows.Length; i++)
             {
                 // This debug-only loop prints every selected row and does not affect the result.
                 // The "Gene symbol" lookup throws if the table has no such column.
-                foreach (var item in array[i].ItemArray)
+                foreach (var item in rows[i].ItemArray)
                 {
                     Debug.WriteLine(item);
                 }
-                Debug.WriteLine(array[i].ItemArray.ToString());
-                Debug.WriteLine(array[i]["Gene symbol"] as string);
+                Debug.WriteLine(rows[i].ItemArray.ToString());
+                Debug.WriteLine(rows[i]["Gene symbol"] as string);
             }
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < rows.Length; i++)
             {
-                _id = array[i][PrimaryKey] as string;
+                _id = rows[i][PrimaryKey] as string;
                 result.Add(_id);
             }
             if (ids.Count > 0)
@@ -247,32 +247,32 @@ namespace ExcelAddIn1.Reports.Version3
         /// </summary>
         List<string> IReportVennController_3.GetDn(string sample, List<string> ids, FilterType type, Hashtable options = null)
         {
-            string input = string.Empty;
-            string left = GetControlName(sample);
-            string right = GetExternalName(sample);
+            string expression = string.Empty;
+            string controlName = GetControlName(sample);
+            string externalName = GetExternalName(sample);
 
             float foldchange = (float)options["FoldChange(Log2)"];
             float normalizedRC = (float)options["ReadCount(Log2)"];
             float pv = (float)options["pValue"];
 
-            input += "[" + sample + "_FC_Log2] < " + foldchange.ToString(CultureInfo.InvariantCulture);
+            expression += "[" + sample + "_FC_Log2] < " + foldchange.ToString(CultureInfo.InvariantCulture);
             // No space before AND, as in the ChIP version.
-            input += "AND (";
-            input += "[" + left + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
-            input += " OR ";
-            input += "[" + right + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
-            input += ") AND [" + sample + "_FC] <> 0";
+            expression += "AND (";
+            expression += "[" + controlName + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += " OR ";
+            expression += "[" + externalName + "_Avg_NRC_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
+            expression += ") AND [" + sample + "_FC] <> 0";
             if (!float.IsNaN(pv))
             {
-                input += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
+                expression += " AND [" + sample + "_PV] < " + pv.ToString(CultureInfo.InvariantCulture);
             }
 
             List<string> result = new List<string>();
             string _id;
-            var array = table.Select(input);
-            for (int i = 0; i < array.Length; i++)
+            var rows = table.Select(expression);
+            for (int i = 0; i < rows.Length; i++)
             {
-                _id = array[i][PrimaryKey] as string;
+                _id = rows[i][PrimaryKey] as string;
                 result.Add(_id);
             }
             if (ids.Count > 0)

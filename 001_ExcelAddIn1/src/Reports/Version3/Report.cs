@@ -113,7 +113,6 @@ namespace ExcelAddIn1.Reports.Version3
             Dictionary<string, List<object>> dict;
             List<object> values;
             int columnIndex;
-            bool addSuccess;
             foreach( var col in validColumns )
             {
                 dict = new Dictionary<string, List<object>>();
@@ -128,8 +127,7 @@ namespace ExcelAddIn1.Reports.Version3
                         .ToList();
 
                     // A header repeated within one column set is ignored, and the first copy wins.
-                    addSuccess = !dict.ContainsKey( header.Key );
-                    if( addSuccess )
+                    if( !dict.ContainsKey( header.Key ) )
                         dict.Add( header.Key, values );
                 }
 

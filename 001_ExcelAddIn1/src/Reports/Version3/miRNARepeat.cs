@@ -65,7 +65,7 @@ namespace ExcelAddIn1.Reports.Version3
         /// <summary>
         /// Significance
         /// </summary>
-        public override string GetSignificantExpression(string sample, float upfold, float dnfold, float value3, float pValue, FoldType foldType = FoldType.Both)
+        public override string GetSignificantExpression(string sample, float upfold, float dnfold, float normalizedRC, float pValue, FoldType foldType = FoldType.Both)
         {
             string result = string.Empty;
             string control = GetControlName(sample);
@@ -89,9 +89,9 @@ namespace ExcelAddIn1.Reports.Version3
             // In this report the expression threshold is tested against the per-condition averages
             // in "_Avg_Data_Log2", and passing in either condition is enough.
             result += " AND (";
-            result += "[" + control + "_Avg_Data_Log2] > " + value3.ToString(CultureInfo.InvariantCulture);
+            result += "[" + control + "_Avg_Data_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             result += " OR ";
-            result += "[" + experimental + "_Avg_Data_Log2] > " + value3.ToString(CultureInfo.InvariantCulture);
+            result += "[" + experimental + "_Avg_Data_Log2] > " + normalizedRC.ToString(CultureInfo.InvariantCulture);
             result += ")";
 
             // A NaN pValue turns off the p-value test, so only the fold-change and expression

@@ -356,8 +356,8 @@ namespace ExcelAddIn1.Reports.Version3
                 {
                     // The unboxing cast requires the column to hold doubles; a DBNull or another
                     // numeric type throws InvalidCastException.
-                    double val = ( double ) row[item + "_FC_Log2"];
-                    values.Add( ( float ) val );
+                    double foldChange = ( double ) row[item + "_FC_Log2"];
+                    values.Add( ( float ) foldChange );
                 }
 
                 return string.Join( ",", values.ConvertAll( v => v.ToString( CultureInfo.InvariantCulture ) ) );

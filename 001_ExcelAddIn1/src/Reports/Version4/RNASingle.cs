@@ -150,9 +150,9 @@ namespace ExcelAddIn1.Reports.Version4
             string controlName = GetControlName(sample);
             string externalName = GetExternalName(sample);
 
-            var up = DNFoldchange;
+            var dn = DNFoldchange;
             var nrc = NormalizedRC;
-            expression += "[" + sample + "_FC] < " + up.ToString(CultureInfo.InvariantCulture);
+            expression += "[" + sample + "_FC] < " + dn.ToString(CultureInfo.InvariantCulture);
             expression += " AND (";
             expression += "[" + controlName + "_NRC_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
@@ -222,9 +222,9 @@ namespace ExcelAddIn1.Reports.Version4
             string controlName = GetControlName(sample);
             string externalName = GetExternalName(sample);
 
-            var up = (float)options["FoldChange(Log2)"];
+            var dn = (float)options["FoldChange(Log2)"];
             var nrc = (float)options["ReadCount(Log2)"];
-            expression += "[" + sample + "_FC_Log2] < " + up.ToString(CultureInfo.InvariantCulture);
+            expression += "[" + sample + "_FC_Log2] < " + dn.ToString(CultureInfo.InvariantCulture);
             expression += "AND (";
             expression += "[" + controlName + "_NRC_Log2] > " + nrc.ToString(CultureInfo.InvariantCulture);
             expression += " OR ";
@@ -318,10 +318,10 @@ namespace ExcelAddIn1.Reports.Version4
                 List<string> header = new List<string>();
                 foreach (var s in compareList)
                 {
-                    string v1 = GetControlName(s);
-                    string v2 = GetExternalName(s);
-                    header.Add(v1);
-                    header.Add(v2);
+                    string controlName = GetControlName(s);
+                    string externalName = GetExternalName(s);
+                    header.Add(controlName);
+                    header.Add(externalName);
                 }
                 // Samples often share a control. Distinct keeps each name once in first-seen
                 // order, e.g. [C,E1,C,E2] becomes [C,E1,E2].

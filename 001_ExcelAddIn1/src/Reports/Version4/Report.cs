@@ -33,14 +33,14 @@ namespace ExcelAddIn1.Reports.Version4
                 return table;
 
             compareList = JsonConvert.DeserializeObject<List<string>>(Info.SampleList);
-            List<string> lst = new List<string>();
+            List<string> columns = new List<string>();
 
             // Each header name is also the property name holding that column's values as a JSON
             // array.
-            lst = JsonConvert.DeserializeObject<List<string>>(Info.GetProperties("DataHeaders"));
+            columns = JsonConvert.DeserializeObject<List<string>>(Info.GetProperties("DataHeaders"));
 
             Dictionary<string, List<object>> dic = new Dictionary<string, List<object>>();
-            foreach (var item in lst)
+            foreach (var item in columns)
             {
                 dic.Add(item, JsonConvert.DeserializeObject<List<object>>(Info.GetProperties(item)));
             }
