@@ -287,10 +287,10 @@ namespace ExcelAddIn1
             return GetGeneListWithSelectGeneGroup(selectGeneGroupList, type);
         }
 
-        protected List<string> GetGeneListWithSelectGeneGroup(List<string> ids, FilterType type)
+        protected List<string> GetGeneListWithSelectGeneGroup(List<string> groupNames, FilterType type)
         {
             List<string> result = null;
-            foreach (string name in ids)
+            foreach (string name in groupNames)
             {
                 List<string> genes = GetGeneListWithGeneGroup(name);
                 if (result == null)

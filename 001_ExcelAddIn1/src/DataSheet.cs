@@ -253,8 +253,7 @@ namespace ExcelAddIn1
                 // begins in column A.
                 Excel.Range endCell = Sheet.Cells[GetGOAPos().Row + 1, Sheet.UsedRange.Columns.Count];
 
-                Excel.Range range = Sheet.Range[startCell, endCell];
-                return range;
+                return Sheet.Range[startCell, endCell];
             } 
             else
             {
@@ -272,16 +271,16 @@ namespace ExcelAddIn1
         }
         public string[] GetQuickGoHeaders()
         {
-            Excel.Range h = GetQuickGoRange("");
+            Excel.Range headerRange = GetQuickGoRange("");
             // A single cell's Value2 is a scalar, not an array, so the one-cell case needs its own
             // branch. The cast also assumes that value is text.
-            if (h.Cells.Count > 1)
+            if (headerRange.Cells.Count > 1)
             {
-                return ExcelUtils.ConvertToStringArray((Array)h.Cells.Value2,false);
+                return ExcelUtils.ConvertToStringArray((Array)headerRange.Cells.Value2,false);
             } 
             else
             {
-                return new string[] { (string)h.Cells.Value2 };
+                return new string[] { (string)headerRange.Cells.Value2 };
             }
         }
         public bool IsQuickGo(string name)

@@ -8,48 +8,48 @@ namespace ExcelAddIn1
     class DictionaryToDataTable
     {
 
-        public static DataTable ConvertTo(Dictionary<string, List<object>> list, string dataTableName, bool uniqueID = false)
+        public static DataTable ConvertTo(Dictionary<string, List<object>> columns, string dataTableName, bool uniqueID = false)
         {
             DataTable table = new DataTable(dataTableName);
             
             if(uniqueID)
             {
-                DataColumn dlumn = table.Columns.Add("uniqueID", typeof(Int64));
-                dlumn.AllowDBNull = false;
-                dlumn.Unique = true;
+                DataColumn idColumn = table.Columns.Add("uniqueID", typeof(Int64));
+                idColumn.AllowDBNull = false;
+                idColumn.Unique = true;
             }
             
-            foreach (string header in list.Keys)
+            foreach (string header in columns.Keys)
             {
                 DataColumn dc = new DataColumn(header, typeof(object));
                 table.Columns.Add(dc);
             }
 
             long id = 1;
-            bool JPed = true;
-            foreach (KeyValuePair<string, List<object>> pair in list)
+            bool isFirstColumn = true;
+            foreach (KeyValuePair<string, List<object>> pair in columns)
             {
-                object[] rows = pair.Value.ToArray();
-                if (JPed)
+                object[] values = pair.Value.ToArray();
+                if (isFirstColumn)
                 {
-                    foreach (object k in rows) //add rows
+                    foreach (object value in values) //add rows
                     {
                         DataRow dr = table.NewRow();
                         if (uniqueID)
                         {
                             dr["uniqueID"] = id++;
                         }
-                        dr[pair.Key] = k;
+                        dr[pair.Key] = value;
                         table.Rows.Add(dr);
                     }
-                    JPed = false;
+                    isFirstColumn = false;
                 }
                 else
                 {
                     for (int i = 0; i < table.Rows.Count; i++)
                     {
                         DataRow dr = table.Rows[i];
-                        dr[pair.Key] = rows[i];
+                        dr[pair.Key] = values[i];
                     }
                 }
             }

@@ -23,9 +23,9 @@ namespace ExcelAddIn1
                 {
                     if( p.Name == "Company" )
                     {
-                        string com = p.Value as string;
-                        // A non-string property value makes com null, and this call then throws.
-                        if ( com.Equals("lordalor") )
+                        string company = p.Value as string;
+                        // A non-string property value makes company null, and this call then throws.
+                        if ( company.Equals("lordalor") )
                         {
                             return true;
                         }
@@ -116,28 +116,26 @@ namespace ExcelAddIn1
 
         public static Worksheet NewSheet()
         {
-            Worksheet afterWs = Globals.ExDEGAAddIn.Application.Worksheets.Add(Type.Missing, Type.Missing, Type.Missing, Type.Missing);
-
-            return afterWs;
+            return Globals.ExDEGAAddIn.Application.Worksheets.Add(Type.Missing, Type.Missing, Type.Missing, Type.Missing);
         }
 
         /// <summary>
         /// Returns the existing sheet with this name, or adds a sheet and names it.
         /// </summary>
-        public static Worksheet NewSheet(string p)
+        public static Worksheet NewSheet(string name)
         {
             Worksheet ws = null;
             
             try
             {
-                ws = GetWorkSheetByName(p);
+                ws = GetWorkSheetByName(name);
 
                 return ws;
             }
-            catch(Exception e)
+            catch(Exception)
             {
                 ws = Globals.ExDEGAAddIn.Application.Worksheets.Add(Type.Missing, Type.Missing, Type.Missing, Type.Missing);
-                ws.Name = p;
+                ws.Name = name;
                 return ws;
             }
         }
@@ -185,14 +183,11 @@ namespace ExcelAddIn1
                     }
                 }
 
-                Microsoft.Office.Interop.Excel.Range range1 = sheet.Cells[1, 1];
+                Microsoft.Office.Interop.Excel.Range startCell = sheet.Cells[1, 1];
                 // An empty table is skipped above: it would give Cells[0, 0], which Excel rejects.
-                Microsoft.Office.Interop.Excel.Range range2 = sheet.Cells[table.Rows.Count, table.Columns.Count];
+                Microsoft.Office.Interop.Excel.Range endCell = sheet.Cells[table.Rows.Count, table.Columns.Count];
 
-                Microsoft.Office.Interop.Excel._Worksheet workSheet1 = sheet;
-                Microsoft.Office.Interop.Excel.Range range3 = workSheet1.get_Range(range1, range2);
-
-                range3.Value2 = values;
+                sheet.get_Range(startCell, endCell).Value2 = values;
             }
         }
 
@@ -215,26 +210,26 @@ namespace ExcelAddIn1
 
                 // The i-th column of the used range, wherever the used range starts. One cell reads
                 // as a single value, not an array.
-                Microsoft.Office.Interop.Excel.Range range0 = sheet.Range[range.Cells[1, i], range.Cells[range.Rows.Count, i]];
-                object values = range0.Cells.get_Value(Type.Missing);
+                Microsoft.Office.Interop.Excel.Range columnRange = sheet.Range[range.Cells[1, i], range.Cells[range.Rows.Count, i]];
+                object values = columnRange.Cells.get_Value(Type.Missing);
 
-                string[] sv = values is Array ? ConvertToStringArray((Array)values, true) : new string[] { Convert.ToString(values) };
+                string[] columnValues = values is Array ? ConvertToStringArray((Array)values, true) : new string[] { Convert.ToString(values) };
                 // The first column creates the rows; later columns fill rows that already exist.
                 if (i == 1)
                 {
-                    for (int row = 0; row < sv.Length; ++row)
+                    for (int row = 0; row < columnValues.Length; ++row)
                     {
                         DataRow dr = convertedDataTable.NewRow();
-                        dr[dc.ColumnName] = sv[row];
+                        dr[dc.ColumnName] = columnValues[row];
                         convertedDataTable.Rows.Add(dr);
                     }
                 }
                 else
                 {
-                    for (int row = 0; row < sv.Length; ++row)
+                    for (int row = 0; row < columnValues.Length; ++row)
                     {
                         DataRow dr = convertedDataTable.Rows[row];
-                        dr[dc.ColumnName] = sv[row];
+                        dr[dc.ColumnName] = columnValues[row];
                     }
                 }
             }
@@ -255,7 +250,7 @@ namespace ExcelAddIn1
             {
                 modulo = (dividend - 1) % 26;
                 columnName = Convert.ToChar(65 + modulo).ToString() + columnName;
-                dividend = (int)((dividend - modulo) / 26);
+                dividend = (dividend - modulo) / 26;
             }
 
             return columnName;
@@ -318,14 +313,14 @@ namespace ExcelAddIn1
 
         public static string GetRangeName(Worksheet worksheet, Microsoft.Office.Interop.Excel.Range range)
         {
-            string columns = GetExcelColumnName(range.Column);
-            return worksheet.Name + "!" + columns + range.Row; 
+            string columnName = GetExcelColumnName(range.Column);
+            return worksheet.Name + "!" + columnName + range.Row; 
         }
 
         public static string GetRangeName(Microsoft.Office.Interop.Excel.Range range)
         {
-            string columns = GetExcelColumnName(range.Column);
-            return columns + range.Row; 
+            string columnName = GetExcelColumnName(range.Column);
+            return columnName + range.Row; 
         }
 
         /// <summary>
@@ -338,7 +333,7 @@ namespace ExcelAddIn1
             {
                 worksheet.CustomProperties.Add(name, value);
             }
-            catch(Exception e)
+            catch(Exception)
             {
                 foreach (CustomProperty p in worksheet.CustomProperties)
                 {
@@ -382,7 +377,7 @@ namespace ExcelAddIn1
                     }
                 }
             }
-            catch( Exception e )
+            catch( Exception )
             {
 
             }
@@ -398,7 +393,7 @@ namespace ExcelAddIn1
                 // existing entry is overwritten.
                 custProps.Add(name, false, Type.Missing, value, Type.Missing);
             }
-            catch(Exception e)
+            catch(Exception)
             {
                 custProps[name].Value = value;
             }

@@ -33,8 +33,6 @@ namespace ExcelAddIn1
         public static double STDEV(this IEnumerable<double> doubleList)
         {
 
-            //note this is passed as the parameter "doubleList"
-            //math functions
             var average = doubleList.Average();
             double sumValue = 0;
             foreach (double d in doubleList)
@@ -42,7 +40,6 @@ namespace ExcelAddIn1
                 sumValue += (d - average) * (d - average);
             }
             return Math.Sqrt(sumValue / (doubleList.Count() - 1));
-            //end of math functions
         }
 
     }

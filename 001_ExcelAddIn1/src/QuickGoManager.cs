@@ -20,7 +20,7 @@ namespace ExcelAddIn1
             {
                 string[] comments = { "//", "'", "#", "!" };
                 string[] lines = File.ReadAllLines(fileName)
-                  .Where(X => !comments.Any(Y => X.StartsWith(Y))).ToArray();
+                  .Where(text => !comments.Any(prefix => text.StartsWith(prefix))).ToArray();
                 // Loop over lines in file.
 
                 foreach (var line in lines)
@@ -57,17 +57,16 @@ namespace ExcelAddIn1
         {
             List<string> symbolList = new List<string>();
 
-            string[] symbollines = geneList.Split(',');
-            for (int i = 0; i < symbollines.Length; i++)
+            string[] items = geneList.Split(',');
+            for (int i = 0; i < items.Length; i++)
             {
-                if( symbollines[i].Split(' ').Length > 1)
+                if( items[i].Split(' ').Length > 1)
                 {
-                    string seq = symbollines[i].Split(' ')[1];
-                    symbolList.Add(seq);
+                    symbolList.Add(items[i].Split(' ')[1]);
                 }
                 else
                 {
-                    symbolList.Add(symbollines[i]);
+                    symbolList.Add(items[i]);
                 }
             }
 

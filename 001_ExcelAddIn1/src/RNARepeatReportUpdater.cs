@@ -25,20 +25,20 @@ namespace ExcelAddIn1
 
     public bool Make()
     {
-      string[] headers1 = new string[]{"Gene Symbol", "Fold change", "p-value",
+      string[] headersNoSpace = new string[]{"Gene Symbol", "Fold change", "p-value",
         "Average of Normalized RC(log2)"};
-      string[] headers2 = new string[]{"Gene Symbol", "Fold change", "p-value",
+      string[] headersWithSpace = new string[]{"Gene Symbol", "Fold change", "p-value",
         "Average of Normalized RC (log2)"};
 
       // Two header spellings are accepted, differing only by a space before "(log2)"; the first
       // that matches decides which names are used for every later column lookup.
-      if(IsReportCheck(oReportSheet, headers1))
+      if(IsReportCheck(oReportSheet, headersNoSpace))
       {
-        headers = headers1;
+        headers = headersNoSpace;
       }
-      else if(IsReportCheck(oReportSheet, headers2))
+      else if(IsReportCheck(oReportSheet, headersWithSpace))
       {
-        headers = headers2;
+        headers = headersWithSpace;
       }
       else return false;
 

@@ -26,16 +26,16 @@ namespace ExcelAddIn1
     {
       // The two header sets differ only by the space before "(log2)"; whichever matches first
       // fixes the names used for all later reads.
-      string[] headers1 = {"Gene Symbol", "Fold change", "Normalized RC(log2)"};
-      string[] headers2 = {"Gene Symbol", "Fold change", "Normalized RC (log2)"};
+      string[] headersNoSpace = {"Gene Symbol", "Fold change", "Normalized RC(log2)"};
+      string[] headersWithSpace = {"Gene Symbol", "Fold change", "Normalized RC (log2)"};
 
-      if(IsReportCheck(oReportSheet, headers1))
+      if(IsReportCheck(oReportSheet, headersNoSpace))
       {
-        headers = headers1;
+        headers = headersNoSpace;
       }
-      else if(IsReportCheck(oReportSheet, headers2))
+      else if(IsReportCheck(oReportSheet, headersWithSpace))
       {
-        headers = headers2;
+        headers = headersWithSpace;
       }
       else return false;
 

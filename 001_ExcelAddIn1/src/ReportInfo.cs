@@ -77,8 +77,7 @@ namespace ExcelAddIn1
         {
             get
             {
-                string company = ExcelUtils.GetProperties(sheet, "Company") as string;
-                return company;
+                return ExcelUtils.GetProperties(sheet, "Company") as string;
             }
         }
 
@@ -86,9 +85,9 @@ namespace ExcelAddIn1
         {
             get
             {
-                object obj = ExcelUtils.GetProperties(sheet, "Version");
+                object value = ExcelUtils.GetProperties(sheet, "Version");
                 // A missing property reads as an empty string, and so does a non-string value.
-                return (obj != null) ? obj as string : string.Empty;
+                return (value != null) ? value as string : string.Empty;
             }
 
             set
@@ -127,8 +126,8 @@ namespace ExcelAddIn1
         {
             get
             {
-                object obj = ExcelUtils.GetProperties(sheet, "SampleList");
-                return (obj != null) ? obj as string : string.Empty;
+                object value = ExcelUtils.GetProperties(sheet, "SampleList");
+                return (value != null) ? value as string : string.Empty;
             }
         }
 
@@ -136,8 +135,8 @@ namespace ExcelAddIn1
         {
             get
             {
-                object obj = ExcelUtils.GetProperties(sheet, "GoList");
-                return (obj != null) ? obj as string : string.Empty;
+                object value = ExcelUtils.GetProperties(sheet, "GoList");
+                return (value != null) ? value as string : string.Empty;
             }
         }
 
@@ -145,24 +144,24 @@ namespace ExcelAddIn1
         {
             get
             {
-                object obj = ExcelUtils.GetProperties(sheet, "GeneGroupList");
-                return (obj != null) ? obj as string : string.Empty;
+                object value = ExcelUtils.GetProperties(sheet, "GeneGroupList");
+                return (value != null) ? value as string : string.Empty;
             }
         }
 
-        public void SetProperties(string groupName, string info)
+        public void SetProperties(string name, string value)
         {
-            ExcelUtils.SetProperties(sheet, groupName, info);
+            ExcelUtils.SetProperties(sheet, name, value);
         }
 
         /// <summary>
         /// A general getter with the same rule as the named ones: a missing property or a
         /// non-string value comes back as an empty string.
         /// </summary>
-        public string GetProperties(string groupName)
+        public string GetProperties(string name)
         {
-            object obj = ExcelUtils.GetProperties(sheet, groupName);
-            return (obj != null) ? obj as string : string.Empty;
+            object value = ExcelUtils.GetProperties(sheet, name);
+            return (value != null) ? value as string : string.Empty;
         }
 
         /// <summary>
@@ -188,8 +187,7 @@ namespace ExcelAddIn1
         {
             get
             {
-                string jsondata = ExcelUtils.GetProperties(sheet, "DataTable") as string;
-                return jsondata;
+                return ExcelUtils.GetProperties(sheet, "DataTable") as string;
             }
         }
 
@@ -201,8 +199,7 @@ namespace ExcelAddIn1
         {
             get
             {
-                string isexport = ExcelUtils.GetProperties(sheet, "IsExportData") as string;
-                return bool.Parse(isexport);
+                return bool.Parse(ExcelUtils.GetProperties(sheet, "IsExportData") as string);
             }
         }
 
@@ -210,8 +207,7 @@ namespace ExcelAddIn1
         {
             get
             {
-                string datapath = ExcelUtils.GetProperties(sheet, "DataPath") as string;
-                return datapath;
+                return ExcelUtils.GetProperties(sheet, "DataPath") as string;
             }
         }
     }

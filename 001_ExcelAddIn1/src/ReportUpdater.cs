@@ -38,9 +38,9 @@ namespace ExcelAddIn1
             else
             {
                 bool check = false;
-                foreach (string s in headers)
+                foreach (string header in headers)
                 {
-                    check = (sheet.UsedRange.Find(s, Type.Missing, Type.Missing, Excel.XlLookAt.xlWhole, Type.Missing, Excel.XlSearchDirection.xlNext, Type.Missing, Type.Missing, Type.Missing) != null);
+                    check = (sheet.UsedRange.Find(header, Type.Missing, Type.Missing, Excel.XlLookAt.xlWhole, Type.Missing, Excel.XlSearchDirection.xlNext, Type.Missing, Type.Missing, Type.Missing) != null);
                     if (!check)
                     {
                         return false;
@@ -91,7 +91,7 @@ namespace ExcelAddIn1
             string name = string.Empty;
             for (int i = 0; i < count; i++)
             {
-                oRange = (Excel.Range)sheet.Cells[oRangeStart.Row + 1, oRangeStart.Column + i];
+                oRange = sheet.Cells[oRangeStart.Row + 1, oRangeStart.Column + i];
 
                 name = oRange.Value == null ? "" : oRange.Value.ToString();
                 if (System.Runtime.InteropServices.Marshal.IsComObject(oRange)) { System.Runtime.InteropServices.Marshal.ReleaseComObject(oRange); }
@@ -158,7 +158,7 @@ namespace ExcelAddIn1
                     filteredValues = new List<string>(resultArray);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Console.WriteLine("필터링된 데이터가 없습니다.");
             }
@@ -262,7 +262,7 @@ namespace ExcelAddIn1
                 var resultArray = ExcelUtils.ConvertToStringArray(this.oGOSheet.Range[oRangeStart, oRangeEnd].Cells.Value2, true);
                 filteredValues = new List<string>(resultArray);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Console.WriteLine("필터링된 데이터가 없습니다.");
             }

@@ -18,32 +18,32 @@ namespace ExcelAddIn1.Models.Version1
         {
             System.Data.DataTable dataTable = controller.GetDataTable();
             string key = System.String.Empty;
-            DataRow[] rs;
+            DataRow[] rows;
             Significant significant = null;
             foreach (var id in controller.QuickGos)
             {
                 significant = new Significant(id);
-                rs = dataTable.Select(controller.GetTotalExpression(id));
-                significant.count = rs.Length;
-                for (int i = 0; i < rs.Length; i++)
+                rows = dataTable.Select(controller.GetTotalExpression(id));
+                significant.count = rows.Length;
+                for (int i = 0; i < rows.Length; i++)
                 {
-                    key = rs[i][controller.PrimaryKey] as string;
+                    key = rows[i][controller.PrimaryKey] as string;
                     significant.AllGene.Add(key);
                 }
 
-                rs = dataTable.Select(controller.GetUpExpression(sample, p1, p2, p3, id));
-                significant.significantUpCount = rs.Length;
-                for (int i = 0; i < rs.Length; i++)
+                rows = dataTable.Select(controller.GetUpExpression(sample, p1, p2, p3, id));
+                significant.significantUpCount = rows.Length;
+                for (int i = 0; i < rows.Length; i++)
                 {
-                    key = rs[i][controller.PrimaryKey] as System.String;
+                    key = rows[i][controller.PrimaryKey] as System.String;
                     significant.UpGene.Add(key);
                 }
 
-                rs = dataTable.Select(controller.GetDnExpression(sample, p1, p2, p3, id));
-                significant.significantDnCount = rs.Length;
-                for (int i = 0; i < rs.Length; i++)
+                rows = dataTable.Select(controller.GetDnExpression(sample, p1, p2, p3, id));
+                significant.significantDnCount = rows.Length;
+                for (int i = 0; i < rows.Length; i++)
                 {
-                    key = rs[i][controller.PrimaryKey] as System.String;
+                    key = rows[i][controller.PrimaryKey] as System.String;
                     significant.DnGene.Add(key);
                 }
                 significant.Make();

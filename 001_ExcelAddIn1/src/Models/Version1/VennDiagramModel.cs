@@ -16,27 +16,27 @@ namespace ExcelAddIn1.Models.Version1
                 int idx = 0;
                 string[] regionKeys = { "A", "B", "C", "D" };
                 string geneKey = System.String.Empty;
-                System.Data.DataRow[] rs;
+                System.Data.DataRow[] rows;
                 RegionData containerData = null;
                 foreach (var sampleName in sampleNames)
                 {
                     containerData = new RegionData(sampleName);
                     System.String filter = System.String.Empty;
                     filter += controller.GetUpExpression(sampleName, upfv_log2, normalizedRC, pValue);
-                    rs = dataTable.Select(filter);
-                    for (int i = 0; i < rs.Length; i++)
+                    rows = dataTable.Select(filter);
+                    for (int i = 0; i < rows.Length; i++)
                     {
-                        geneKey = rs[i][controller.PrimaryKey] as System.String;
+                        geneKey = rows[i][controller.PrimaryKey] as System.String;
                         containerData.UpGene.Add(geneKey);
                     }
 
                     filter = System.String.Empty;
                     filter += controller.GetDnExpression(sampleName, dnfv_log2, normalizedRC, pValue);
-                    rs = dataTable.Select(filter);
+                    rows = dataTable.Select(filter);
 
-                    for (int i = 0; i < rs.Length; i++)
+                    for (int i = 0; i < rows.Length; i++)
                     {
-                        geneKey = rs[i][controller.PrimaryKey] as System.String;
+                        geneKey = rows[i][controller.PrimaryKey] as System.String;
                         containerData.DnGene.Add(geneKey);
                     }
                     regionList.Add(regionKeys[idx++], containerData);

@@ -16,7 +16,7 @@ namespace ExcelAddIn1.Models.Version2
                 int idx = 0;
                 string[] regionKeys = { "A", "B", "C", "D" };
                 string geneKey = System.String.Empty;
-                System.Data.DataRow[] rs;
+                System.Data.DataRow[] rows;
                 RegionData containerData = null;
                 foreach (var sampleName in sampleNames)
                 {
@@ -29,10 +29,10 @@ namespace ExcelAddIn1.Models.Version2
                         filter += "AND";
                     }
                     filter += controller.GetUpExpression(sampleName, upfv_log2, normalizedRC, pValue);
-                    rs = dataTable.Select(filter);
-                    for (int i = 0; i < rs.Length; i++)
+                    rows = dataTable.Select(filter);
+                    for (int i = 0; i < rows.Length; i++)
                     {
-                        geneKey = rs[i][controller.PrimaryKey] as System.String;
+                        geneKey = rows[i][controller.PrimaryKey] as System.String;
                         containerData.UpGene.Add(geneKey);
                     }
 
@@ -43,10 +43,10 @@ namespace ExcelAddIn1.Models.Version2
                         filter += "AND";
                     }
                     filter += controller.GetDnExpression(sampleName, dnfv_log2, normalizedRC, pValue);
-                    rs = dataTable.Select(filter);
-                    for (int j = 0; j < rs.Length; j++)
+                    rows = dataTable.Select(filter);
+                    for (int j = 0; j < rows.Length; j++)
                     {
-                        geneKey = rs[j][controller.PrimaryKey] as System.String;
+                        geneKey = rows[j][controller.PrimaryKey] as System.String;
                         containerData.DnGene.Add(geneKey);
                     }
                     regionList.Add(regionKeys[idx++], containerData);

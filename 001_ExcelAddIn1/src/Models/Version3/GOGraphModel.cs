@@ -13,8 +13,6 @@ namespace ExcelAddIn1.Models.Version3
 
         public void Make(IReportGOGraph controller, string sample, float p1 = float.MinValue, float p2 = float.MinValue, float p3 = float.NaN)
         {
-            System.Data.DataTable table = controller.GetDataTable();
-
             Significant significant = null;
             List<string> genes = null;
             // significantList is never cleared. Calling Make twice on the same instance, or with a

@@ -15,37 +15,35 @@ namespace ExcelAddIn1.Models.Version3
             {
                 IReportVennController_3 controller = report as IReportVennController_3;
                 this.sampleNames = new List<string>(samples);
-                System.Data.DataTable table = controller.GetDataTable();
 
                 int index = 0;
                 // Samples map to regions in order, so the first sample is "A".
-                string[] region = new string[] { "A", "B", "C", "D" };
-                string expression = string.Empty;
+                string[] regionKeys = new string[] { "A", "B", "C", "D" };
 
                 RegionData data = null;
-                Hashtable ops = null;
+                Hashtable options = null;
                 List<string> genes = null;
 
                 foreach (var sample in sampleNames)
                 {
                     data = new RegionData(sample);
-                    ops = new Hashtable();
+                    options = new Hashtable();
                     // Up and down calls get separate option tables that differ only in the
                     // fold-change cutoff.
-                    ops.Add("FoldChange(Log2)", upfv_log2);
-                    ops.Add("ReadCount(Log2)", normalizedRC);
-                    ops.Add("pValue", pValue);
-                    genes = controller.GetUp(sample, BaseVennDiagramModel.GeneGroupList, BaseVennDiagramModel.GeneFilterType, ops);
+                    options.Add("FoldChange(Log2)", upfv_log2);
+                    options.Add("ReadCount(Log2)", normalizedRC);
+                    options.Add("pValue", pValue);
+                    genes = controller.GetUp(sample, BaseVennDiagramModel.GeneGroupList, BaseVennDiagramModel.GeneFilterType, options);
                     data.UpGene.AddRange(genes);
 
-                    ops = new Hashtable();
-                    ops.Add("FoldChange(Log2)", dnfv_log2);
-                    ops.Add("ReadCount(Log2)", normalizedRC);
-                    ops.Add("pValue", pValue);
-                    genes = controller.GetDn(sample, BaseVennDiagramModel.GeneGroupList, BaseVennDiagramModel.GeneFilterType, ops);
+                    options = new Hashtable();
+                    options.Add("FoldChange(Log2)", dnfv_log2);
+                    options.Add("ReadCount(Log2)", normalizedRC);
+                    options.Add("pValue", pValue);
+                    genes = controller.GetDn(sample, BaseVennDiagramModel.GeneGroupList, BaseVennDiagramModel.GeneFilterType, options);
                     data.DnGene.AddRange(genes);
 
-                    regionList.Add(region[index++], data);
+                    regionList.Add(regionKeys[index++], data);
                 }
 
                 if (sampleNames.Count >= 4)
