@@ -63,7 +63,7 @@ namespace ExcelAddIn1.ViewModel
         /// Built once by the constructor; stays null if construction fails, so the getter would
         /// return null.
         /// </summary>
-        private List<string> ComboBoxItem;
+        private List<string> upDnChoices;
         public List<string> UpDnSelect
         {
             get
@@ -71,16 +71,16 @@ namespace ExcelAddIn1.ViewModel
                 // Reading the combo box source re-runs the whole filter as a side effect, so every
                 // binding refresh re-filters the sheet.
                 Filter();
-                return this.ComboBoxItem;
+                return this.upDnChoices;
             }
         }
 
         private void PopulateUpDn()
         {
-            ComboBoxItem = new List<string>();
-            ComboBoxItem.Add("Both");
-            ComboBoxItem.Add("Up");
-            ComboBoxItem.Add("Dn");
+            upDnChoices = new List<string>();
+            upDnChoices.Add("Both");
+            upDnChoices.Add("Up");
+            upDnChoices.Add("Dn");
         }
 
         public float FoldValue
@@ -161,7 +161,7 @@ namespace ExcelAddIn1.ViewModel
         /// <summary>
         /// 1 joins the selected comparisons with AND; any other value joins them with OR.
         /// </summary>
-        private int type = 1;
+        private int type = (int)FilterType.AND;
 
         public int Type
         {
@@ -273,7 +273,6 @@ namespace ExcelAddIn1.ViewModel
         private void PopulateCompares()
         {
             CompareItems = new ObservableCollection<ElementModel>();
-            // DataFilterViewModel: Compare Table Update
             foreach (string compare in compares)
             {
                 CompareItems.Add(new ElementModel()
@@ -295,20 +294,17 @@ namespace ExcelAddIn1.ViewModel
         {
             BaseReport report = Globals.ExDEGAAddIn.CurrentReport;
 
-            // Behavior: set foldvalue
             // The report's own cut-offs, read from FoldValue: the reciprocal for fold changes
             // (fold 2 gives 0.5), -RHO for the Affymetrix Extra report.
             float FV = report.UPFoldchange; // Fold Value
             float FVL = report.DNFoldchange; // Fold Value Low
 
-            // Behavior: set readvalue
             float RV = IsReadValue ? ReadValue : 0.0f; // Read Value
 
-            // Behavior: set pvalue
             // NaN leaves the p-value term out.
             float PV = IsPValue ? pValue : float.NaN; // P Value
 
-            string IsUpDnState = string.Empty;
+            string upDn = string.Empty;
             string filterStr = string.Empty;
             foreach (ElementModel cModel in CompareItems)
             {
@@ -316,24 +312,24 @@ namespace ExcelAddIn1.ViewModel
                 {
                     if (!report.UserInfo.FilterSamples.Contains(cModel.Name)) report.UserInfo.FilterSamples.Add(cModel.Name);
                     report.AddSelectSample(cModel.Name);
-                    IsUpDnState = cModel.IsUpDn;
+                    upDn = cModel.IsUpDn;
                     
                     // The joiner goes in only between terms, so there is no leading AND or OR.
                     if (!string.IsNullOrEmpty(filterStr))
                     {
-                        filterStr += type == 1 ? " AND " : " OR ";
+                        filterStr += type == (int)FilterType.AND ? " AND " : " OR ";
                     }
                     // An IsUpDn value other than the three listed adds no term. A joiner may
                     // already have been appended for it.
-                    if (IsUpDnState == "Both")
+                    if (upDn == "Both")
                     {
                         filterStr += report.GetSignificantExpression(cModel.Name, FV, FVL, RV, PV, FoldType.Both);
                     }
-                    else if (IsUpDnState == "Up")
+                    else if (upDn == "Up")
                     {
                         filterStr += report.GetSignificantExpression(cModel.Name, FV, FVL, RV, PV, FoldType.Up);
                     }
-                    else if (IsUpDnState == "Dn")
+                    else if (upDn == "Dn")
                     {
                         filterStr += report.GetSignificantExpression(cModel.Name, FV, FVL, RV, PV, FoldType.Dn);
                     }
@@ -396,16 +392,6 @@ namespace ExcelAddIn1.ViewModel
             {
                 MessageBox.Show("Gene Category Graph 는 1개의 비교군을 선택해야 합니다.");
                 return;
-            }
-
-            String CompareName = "";
-            foreach (ElementModel model in CompareItems)
-            {
-                if (model.IsSelected)
-                {
-                    CompareName = model.Name;
-                    break;
-                }
             }
 
             // Gene category selection is cleared before the graph opens, so the graph starts from

@@ -49,10 +49,9 @@ namespace ExcelAddIn1.ViewModel
                 this.SalesCollection = new ObservableCollection<Sales>();
                 this.Data = new List<Model>();
                 BaseReport report = Globals.ExDEGAAddIn.CurrentReport;
-                // 1. Find from query 
                 // Copied into an empty copy of the table, so no found row gives an empty subset.
                 DataTable dt = report.GetDataTable().Clone();
-                report.GetDataTable().AsEnumerable().Where(r => report.UserInfo.FindIDS.Contains(r[report.PrimaryKey])).CopyToDataTable(dt, LoadOption.OverwriteChanges); // 1. SubSet
+                report.GetDataTable().AsEnumerable().Where(r => report.UserInfo.FindIDS.Contains(r[report.PrimaryKey])).CopyToDataTable(dt, LoadOption.OverwriteChanges);
 
                 float FV = report.UserInfo.FoldValue;
                 float FVL = 1.0f / report.UserInfo.FoldValue;
@@ -97,7 +96,7 @@ namespace ExcelAddIn1.ViewModel
                 List<string> up = null;
                 List<string> down = null;
                 List<string> totalSelectedGene = null;
-                float mostUp = 0.0f;
+                float maxPercent = 0.0f;
                 foreach (var geneGroup in report.QuickGos)
                 {
                     totalSelectedGene = report.GetGeneListWithGeneGroup(geneGroup);
@@ -107,10 +106,10 @@ namespace ExcelAddIn1.ViewModel
 
                     // Percentages are taken of the category's gene count, e.g. 3 up out of 60
                     // gives 5. An empty category has no significant genes, so 0.
-                    float upPercent = totalSelectedGene.Count == 0 ? 0 : (float)up.Count() / (float)totalSelectedGene.Count() * 100.0f;
-                    float downPercent = totalSelectedGene.Count == 0 ? 0 : (float)down.Count() / (float)totalSelectedGene.Count() * 100.0f;
-                    mostUp = Math.Max(upPercent, mostUp);
-                    mostUp = Math.Max(downPercent, mostUp);
+                    float upPercent = totalSelectedGene.Count == 0 ? 0 : (float)up.Count() / totalSelectedGene.Count() * 100.0f;
+                    float downPercent = totalSelectedGene.Count == 0 ? 0 : (float)down.Count() / totalSelectedGene.Count() * 100.0f;
+                    maxPercent = Math.Max(upPercent, maxPercent);
+                    maxPercent = Math.Max(downPercent, maxPercent);
 
                     SalesCollection.Add(new Sales()
                     {
@@ -124,7 +123,7 @@ namespace ExcelAddIn1.ViewModel
                     });
 
                     // This is a fraction, not a percent, e.g. (3 + 2) / 60 gives about 0.083.
-                    float percent = totalSelectedGene.Count == 0 ? 0 : (float)((float)up.Count() + (float)down.Count()) / totalSelectedGene.Count();
+                    float percent = totalSelectedGene.Count == 0 ? 0 : ((float)up.Count() + (float)down.Count()) / totalSelectedGene.Count();
 
                     this.Data.Add(new Model()
                     {
@@ -140,7 +139,7 @@ namespace ExcelAddIn1.ViewModel
                 }
 
                 // The Y axis is set one unit above the largest bar, rounded, e.g. 12.4 gives 13.
-                this.YMaximum = (float)Math.Round(mostUp)+ 1;
+                this.YMaximum = (float)Math.Round(maxPercent)+ 1;
             }
             catch (Exception ex)
             {

@@ -107,7 +107,7 @@ namespace ExcelAddIn1.ViewModel
         /// This value is cast to FilterType when the filter runs, so it must match a defined member
         /// of that enum.
         /// </summary>
-        private int type = 1;
+        private int type = (int)FilterType.AND;
 
         public int Type
         {
@@ -193,8 +193,6 @@ namespace ExcelAddIn1.ViewModel
         public void Filter()
         {
             BaseReport report = Globals.ExDEGAAddIn.CurrentReport;
-            List<String> groups = new List<string>();
-            string IsUpOrDownState = string.Empty;
             foreach (ElementModel element in GridItems)
             {
                 if (element.IsSelected)

@@ -22,7 +22,7 @@ namespace ExcelAddIn1.ViewModel
         public GenePatternViewModel2()
         {
             PopulateSamples();
-            PopulateCountries();
+            PopulateOperators();
             Conditions = new ObservableCollection<ConditionModel>();
 
             // A pattern needs at least two samples to compare, so two conditions are created at
@@ -41,10 +41,7 @@ namespace ExcelAddIn1.ViewModel
             }
             else
             {
-                string SampleName;
-                int count = Conditions.Count;
-                SampleName = Samples[count];
-                Conditions.Add(new ConditionModel() { SampleName = SampleName, Pattern = "=" });
+                Conditions.Add(new ConditionModel() { SampleName = Samples[Conditions.Count], Pattern = "=" });
             }
         }
 
@@ -57,8 +54,7 @@ namespace ExcelAddIn1.ViewModel
             }
             else
             {
-                int count = Conditions.Count;
-                Conditions.RemoveAt(count - 1);
+                Conditions.RemoveAt(Conditions.Count - 1);
             }
         }
 
@@ -72,10 +68,10 @@ namespace ExcelAddIn1.ViewModel
             BaseReport report = Globals.ExDEGAAddIn.CurrentReport;
             System.Data.DataTable dt = report.GetDataTable();
             string filterString = "";
-            int totalCnt = Conditions.Count - 1;
-            for (int i = 0; i < totalCnt; i++)
+            int pairCount = Conditions.Count - 1;
+            for (int i = 0; i < pairCount; i++)
             {
-                if (i != (totalCnt - 1))
+                if (i != (pairCount - 1))
                 {
                     filterString = filterString + "[" + Conditions[i].SampleName.Replace("]", "\\]") + "_Avg_NRC_Log2]" + Conditions[i].Pattern;
                     filterString = filterString + "[" + Conditions[i + 1].SampleName.Replace("]", "\\]") + "_Avg_NRC_Log2]";
@@ -160,20 +156,20 @@ namespace ExcelAddIn1.ViewModel
         }
 
         //Operator combobox collection
-        private List<string> CustomerCities;
-        private void PopulateCountries()
+        private List<string> operators;
+        private void PopulateOperators()
         {
-            CustomerCities = new System.Collections.Generic.List<string>();
-            CustomerCities.Add("<");
-            CustomerCities.Add(">");
-            CustomerCities.Add("=");
+            operators = new System.Collections.Generic.List<string>();
+            operators.Add("<");
+            operators.Add(">");
+            operators.Add("=");
         }
 
         public List<string> ComboBoxItemsSource
         {
             get
             {
-                return CustomerCities;
+                return operators;
             }
         }
     }

@@ -30,7 +30,7 @@ namespace ExcelAddIn1.ViewModel
         public void Search()
         {
             BaseReport report = Globals.ExDEGAAddIn.CurrentReport;
-            Excel.Range LastRange = null;
+            Excel.Range usedRange = null;
             Excel.Range resultRange = null;
             if (string.IsNullOrEmpty(KeySearch))
             {
@@ -44,15 +44,15 @@ namespace ExcelAddIn1.ViewModel
                 // All rows are shown first so Find can reach cells hidden by an earlier filter.
                 report.FilterAllData(true);
                 // With no match, Find returns null, and the search reports that nothing matched.
-                LastRange = report.Sheet.UsedRange;
-                resultRange = LastRange.Find(KeySearch, Missing.Value, Missing.Value, Excel.XlLookAt.xlPart, Missing.Value, Excel.XlSearchDirection.xlNext, Missing.Value, Missing.Value, Missing.Value);
+                usedRange = report.Sheet.UsedRange;
+                resultRange = usedRange.Find(KeySearch, Missing.Value, Missing.Value, Excel.XlLookAt.xlPart, Missing.Value, Excel.XlSearchDirection.xlNext, Missing.Value, Missing.Value, Missing.Value);
                 if (resultRange == null)
                 {
                     System.Windows.MessageBox.Show("매치되는 데이터가 없습니다.");
                     return;
                 }
                 List<int> rows = new List<int>();
-                string LastAddress = resultRange.get_Address(Missing.Value, Missing.Value, Excel.XlReferenceStyle.xlA1, Missing.Value, Missing.Value);
+                string firstAddress = resultRange.get_Address(Missing.Value, Missing.Value, Excel.XlReferenceStyle.xlA1, Missing.Value, Missing.Value);
                 do
                 {                   
                     // Sheet rows 1 and 2 are skipped. A match on sheet row 5 is stored as 3 and
@@ -61,14 +61,14 @@ namespace ExcelAddIn1.ViewModel
                     {
                         rows.Add(resultRange.Row - 2);
                     }
-                    Excel.Range nextRange = LastRange.FindNext(resultRange);
+                    Excel.Range nextRange = usedRange.FindNext(resultRange);
                     if (Marshal.IsComObject(resultRange))
                     {
                         Marshal.ReleaseComObject(resultRange);
                     }
                     resultRange = nextRange;
                 }
-                while (resultRange.get_Address(Missing.Value, Missing.Value, Excel.XlReferenceStyle.xlA1, Missing.Value, Missing.Value) != LastAddress);
+                while (resultRange.get_Address(Missing.Value, Missing.Value, Excel.XlReferenceStyle.xlA1, Missing.Value, Missing.Value) != firstAddress);
                 MessageBoxResult decision = System.Windows.MessageBox.Show("Match Count: " + rows.Count, "찾기 결과", MessageBoxButton.YesNo);
 
                 if (decision == MessageBoxResult.Yes)
@@ -100,9 +100,9 @@ namespace ExcelAddIn1.ViewModel
                 {
                     Marshal.ReleaseComObject(resultRange);
                 }
-                if (LastRange != null && Marshal.IsComObject(LastRange))
+                if (usedRange != null && Marshal.IsComObject(usedRange))
                 {
-                    Marshal.ReleaseComObject(LastRange);
+                    Marshal.ReleaseComObject(usedRange);
                 }
             }
         }

@@ -28,7 +28,7 @@ namespace ExcelAddIn1.ViewModel
                 // cannot be read, the flag stays false.
                 IsReapeat = (info.AnalysisType == AnalysisType.Repeat || info.AnalysisType == AnalysisType.Repeat_One || info.AnalysisType == AnalysisType.Repeat_Two);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }

@@ -106,7 +106,7 @@ namespace ExcelAddIn1.ViewModel
 
             // This must run before AddGeneSymbolColumn, because it casts every column to double
             // and a string symbol column would make the cast throw.
-            CalculateFoldchange2(selected);
+            ConvertFoldchangesToColors(selected);
 
             var table_symbol = view.ToTable(false, report.GetGeneSymbol());
             var gene_symbols = table_symbol.AsEnumerable().Select(r => r.Field<string>(report.GetGeneSymbol())).ToList();
@@ -143,9 +143,8 @@ namespace ExcelAddIn1.ViewModel
             }
         }
 
-        private void CalculateFoldchange2(DataTable selected)
+        private void ConvertFoldchangesToColors(DataTable selected)
         {
-            var new_value = 0.0;
             var colcount = selected.Columns.Count;
 
             for (int row = 0; row < selected.Rows.Count; row++)
@@ -214,7 +213,6 @@ namespace ExcelAddIn1.ViewModel
             var view = table.AsEnumerable().Where(r => report.UserInfo.FindIDS.Contains(r[report.PrimaryKey])).AsDataView();
 
             var selected_header = new List<string>();
-            var selected_column = new List<string>();
 
             if (type == (int)ExcelAddIn1.ViewModel.HeatmapViewModel.TYPE.Foldchange)
             {
@@ -223,7 +221,6 @@ namespace ExcelAddIn1.ViewModel
                     if (element.IsSelected)
                     {
                         selected_header.Add(report.GetHeaderName(element.Name, BaseReport.HEADERTYPE.Foldchange));
-                        selected_column.Add(element.Name);
                     }
                 }
             }
@@ -234,7 +231,6 @@ namespace ExcelAddIn1.ViewModel
                     if (element.IsSelected)
                     {
                         selected_header.Add(report.GetHeaderName(element.Name, BaseReport.HEADERTYPE.NormalizedRC_Log2));
-                        selected_column.Add(element.Name);
                     }
                 }
             }
@@ -632,15 +628,13 @@ namespace ExcelAddIn1.ViewModel
         /// </summary>
         private void CalculateFoldchange(DataTable selected)
         {
-            var new_value = 0.0;
             var colcount = selected.Columns.Count;
 
             for (int row = 0; row < selected.Rows.Count; row++)
             {
                 for (int col = 0; col < colcount; col++)
                 {
-                    new_value = Math.Log((double)selected.Rows[row][col], 2);
-                    selected.Rows[row][col] = new_value;
+                    selected.Rows[row][col] = Math.Log((double)selected.Rows[row][col], 2);
                 }
             }
         }
@@ -659,15 +653,15 @@ namespace ExcelAddIn1.ViewModel
             for (int row = 0; row < selected.Rows.Count; row++)
             {
                 var data_row = selected.Rows[row];
-                var array = data_row.ItemArray.OfType<double>().ToList();
+                var rowValues = data_row.ItemArray.OfType<double>().ToList();
 
-                for (int i = 0; i < array.Count; i++)
+                for (int i = 0; i < rowValues.Count; i++)
                 {
-                    array[i] = Math.Log10(Math.Pow(2, array[i]));
+                    rowValues[i] = Math.Log10(Math.Pow(2, rowValues[i]));
                 }
 
-                avg = array.Average();
-                sd = Extensions.STDEV(array);
+                avg = rowValues.Average();
+                sd = Extensions.STDEV(rowValues);
 
                 for (int col = 0; col < colcount; col++)
                 {
@@ -690,14 +684,14 @@ namespace ExcelAddIn1.ViewModel
             for (int row = 0; row < selected.Rows.Count; row++)
             {
                 var data_row = selected.Rows[row];
-                var array = data_row.ItemArray.OfType<double>().ToList();
+                var rowValues = data_row.ItemArray.OfType<double>().ToList();
 
-                for (int i = 0; i < array.Count; i++)
+                for (int i = 0; i < rowValues.Count; i++)
                 {
-                    array[i] = Math.Pow(2, array[i]);
+                    rowValues[i] = Math.Pow(2, rowValues[i]);
                 }
 
-                median = Extensions.Median(array);
+                median = Extensions.Median(rowValues);
 
                 for (int col = 0; col < colcount; col++)
                 {

@@ -45,14 +45,14 @@ namespace ExcelAddIn1.ViewModel
             }
         }
 
-        Uri filename = null;
+        Uri webAddress = null;
 
         public Uri WebAddress
         {
-            get { return filename; }
+            get { return webAddress; }
             set
             {
-                filename = value; 
+                webAddress = value; 
                 this.RaisePropertyChanged("WebAddress");
             }
         }

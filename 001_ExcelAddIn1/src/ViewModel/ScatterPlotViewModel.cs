@@ -187,22 +187,22 @@ namespace ExcelAddIn1.ViewModel
                 {
                     compareEntries.Add(new CompareEntry(name));
                 }
-                IList<String> list = new List<String>();
-                IList<String> list2 = new List<String>();
+                IList<String> upColors = new List<String>();
+                IList<String> downColors = new List<String>();
                 // The two lists differ only in their first entry, so the default up colour is Red
                 // and the default down colour is Green.
-                list.Add("Red"); 
-                list.Add("Green");
-                list.Add("Blue");
-                list2.Add("Green");
-                list2.Add("Red");
-                list2.Add("Blue");
+                upColors.Add("Red"); 
+                upColors.Add("Green");
+                upColors.Add("Blue");
+                downColors.Add("Green");
+                downColors.Add("Red");
+                downColors.Add("Blue");
                 this.compareEntries = new CollectionView(compareEntries);
                 SelectedValue = report.Compares.FirstOrDefault();
-                this.colorList = new CollectionView(list);
-                this.colorList2 = new CollectionView(list2);
+                this.colorList = new CollectionView(upColors);
+                this.colorList2 = new CollectionView(downColors);
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
             // Set through the property so ScaleValue is derived and raised as well.
@@ -238,18 +238,18 @@ namespace ExcelAddIn1.ViewModel
             YAxisName = sampleName;
 
             // Field<double> throws if a row holds DBNull in either expression column.
-            List<double> list1 = dataTable.AsEnumerable()
+            List<double> controlValues = dataTable.AsEnumerable()
             .Select(r => r.Field<double>(controlheader)).ToList();
-            List<double> list2 = dataTable.AsEnumerable()
+            List<double> sampleValues = dataTable.AsEnumerable()
             .Select(r => r.Field<double>(sampleheader)).ToList();
             // Max and Min throw on an empty table.
-            var maxValue1 = list1.Max();
-            var maxValue2 = list2.Max();
+            var maxValue1 = controlValues.Max();
+            var maxValue2 = sampleValues.Max();
             // Both axes share one range so the diagonal stays at 45 degrees; e.g. values from 0.3
             // to 12.6 give -1 to 14.
             XMaximum = YMaximum = (float)Math.Round(Math.Max(maxValue1, maxValue2)) + 1;
-            var minValue1 = list1.Min();
-            var minValue2 = list2.Min();
+            var minValue1 = controlValues.Min();
+            var minValue2 = sampleValues.Min();
             XMinimum = YMinimum = (float)Math.Round(Math.Min(minValue1, minValue2)) - 1;
 
             // DataLine1 is the y = x diagonal; DataLine2 and DataLine3 are the same line shifted
@@ -268,12 +268,12 @@ namespace ExcelAddIn1.ViewModel
             // parses, whatever the user's locale.
             selector = "([" + compare + "_FC_Log2] > " + foldChangeUp.ToString(CultureInfo.InvariantCulture) + ")";
             DataRow[] FilteredDataRow = dataTable.Select(selector);
-            list1 = (List<double>)FilteredDataRow.AsEnumerable().Select(r => r.Field<double>(controlheader)).ToList();
-            list2 = (List<double>)FilteredDataRow.AsEnumerable().Select(r => r.Field<double>(sampleheader)).ToList();
+            controlValues = FilteredDataRow.AsEnumerable().Select(r => r.Field<double>(controlheader)).ToList();
+            sampleValues = FilteredDataRow.AsEnumerable().Select(r => r.Field<double>(sampleheader)).ToList();
             UpPoints = new ObservableCollection<ScatterModel>();
-            for (int i = 0; i < list1.Count; i++)
+            for (int i = 0; i < controlValues.Count; i++)
             {
-                UpPoints.Add(new ScatterModel() { XValue = list1[i], YValue = list2[i] });
+                UpPoints.Add(new ScatterModel() { XValue = controlValues[i], YValue = sampleValues[i] });
             }
 
             // The three filters split rows by the FC column: above the up threshold, below the
@@ -281,24 +281,24 @@ namespace ExcelAddIn1.ViewModel
             // none.
             selector = "([" + compare + "_FC_Log2] < " + foldChangeDn.ToString(CultureInfo.InvariantCulture) + ")";
             FilteredDataRow = dataTable.Select(selector);
-            list1 = (List<double>)FilteredDataRow.AsEnumerable().Select(r => r.Field<double>(controlheader)).ToList();
-            list2 = (List<double>)FilteredDataRow.AsEnumerable().Select(r => r.Field<double>(sampleheader)).ToList();
+            controlValues = FilteredDataRow.AsEnumerable().Select(r => r.Field<double>(controlheader)).ToList();
+            sampleValues = FilteredDataRow.AsEnumerable().Select(r => r.Field<double>(sampleheader)).ToList();
             DnPoints = new ObservableCollection<ScatterModel>();
-            for (int i = 0; i < list1.Count; i++)
+            for (int i = 0; i < controlValues.Count; i++)
             {
-                DnPoints.Add(new ScatterModel() { XValue = list1[i], YValue = list2[i] });
+                DnPoints.Add(new ScatterModel() { XValue = controlValues[i], YValue = sampleValues[i] });
             }
 
             // The bounds are inclusive here, so a value exactly on a threshold is drawn as
             // unchanged, not as up or down.
             selector = "([" + compare + "_FC_Log2] <= " + foldChangeUp.ToString(CultureInfo.InvariantCulture) + ")" + "AND" + "([" + compare + "_FC_Log2] >= " + foldChangeDn.ToString(CultureInfo.InvariantCulture) + ")";
             FilteredDataRow = dataTable.Select(selector);
-            list1 = (List<double>)FilteredDataRow.AsEnumerable().Select(r => r.Field<double>(controlheader)).ToList();
-            list2 = (List<double>)FilteredDataRow.AsEnumerable().Select(r => r.Field<double>(sampleheader)).ToList();
+            controlValues = FilteredDataRow.AsEnumerable().Select(r => r.Field<double>(controlheader)).ToList();
+            sampleValues = FilteredDataRow.AsEnumerable().Select(r => r.Field<double>(sampleheader)).ToList();
             DataPoints = new ObservableCollection<ScatterModel>();
-            for (int i = 0; i < list1.Count; i++)
+            for (int i = 0; i < controlValues.Count; i++)
             {
-                DataPoints.Add(new ScatterModel() { XValue = list1[i], YValue = list2[i] });
+                DataPoints.Add(new ScatterModel() { XValue = controlValues[i], YValue = sampleValues[i] });
             }
             RaisePropertyChanged("UpPoints");
             RaisePropertyChanged("DnPoints");
@@ -331,7 +331,6 @@ namespace ExcelAddIn1.ViewModel
             string controlName = report.GetControlName(compare);
             string sampleName = report.GetExternalName(compare);
 
-            string selector = "";
             string controlheader = report.GetHeaderName(controlName, BaseReport.HEADERTYPE.NormalizedRC_Log2);
             string sampleheader = report.GetHeaderName(sampleName, BaseReport.HEADERTYPE.NormalizedRC_Log2);
             // The row is found by the same doubles Update plotted, compared as numbers, not as
@@ -391,10 +390,9 @@ namespace ExcelAddIn1.ViewModel
 
             DataTable dataTable = report.GetDataTable();
 
-            string coldata =  report.PrimaryKey;
             // Single quotes are doubled so the id stays one string literal in the filter
             // expression.
-            string selector = "(" + "[" + coldata + "]" + " = '" + id?.Replace("'", "''") + "')";
+            string selector = "(" + "[" + report.PrimaryKey + "]" + " = '" + id?.Replace("'", "''") + "')";
             DataRow[] FilteredDataRow = dataTable.Select(selector);
 
             if (FilteredDataRow.Length != 0)

@@ -42,34 +42,33 @@ namespace ExcelAddIn1.ViewModel
             }
             else
             {
-                string line = IDText;
+                string text = IDText;
                 // Removing carriage returns lets both CRLF and LF line endings split on newline
                 // alone.
-                line = line.Replace("\r", string.Empty);
-                List<string> ids = new List<string>(line.Split(new char[] { '\n' }));
+                text = text.Replace("\r", string.Empty);
+                List<string> ids = new List<string>(text.Split(new char[] { '\n' }));
                 // Must be loaded before RemoveAll, which reads it through the predicate.
                 matchingGenes = report.GetKeyData(false);
 
                 // Drops blank lines and any ID not found in the report's key data, so only known
                 // keys reach OpenGeneGraph.
-                ids.RemoveAll(IsNullOrEmpty);
+                ids.RemoveAll(IsBlankOrUnknown);
 
                 if (ids.Count > 0)
                     Globals.ExDEGAAddIn.OpenGeneGraph(ids);
                 else
                 {
                     // Shown when no pasted line matched a known key.
-                    IReportGeneGraph reportGeneGraph1 = report as IReportGeneGraph;
-                    MessageBox.Show(reportGeneGraph1.ErrorMessage, "ExDEGA", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    MessageBox.Show(reportGeneGraph.ErrorMessage, "ExDEGA", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 }
             }
         }
 
         /// <summary>
-        /// Despite the name, returns true for any string to discard: blank, whitespace, or absent
+        /// Returns true for any string to discard: blank, whitespace, or absent
         /// from matchingGenes.
         /// </summary>
-        private static bool IsNullOrEmpty(string s)
+        private static bool IsBlankOrUnknown(string s)
         {
             if ((!string.IsNullOrEmpty(s)) && (!string.IsNullOrWhiteSpace(s)))
             {

@@ -210,21 +210,21 @@ namespace ExcelAddIn1.ViewModel
 
                 this.compareEntries = new CollectionView(compareEntryList);
                 SelectedValue = report.Compares.FirstOrDefault();
-                IList<string> colorLists = new List<string>();
-                IList<string> colorLists2 = new List<string>();
+                IList<string> upColors = new List<string>();
+                IList<string> downColors = new List<string>();
 
-                colorLists.Add("Red");
-                colorLists.Add("Green");
-                colorLists.Add("Blue");
+                upColors.Add("Red");
+                upColors.Add("Green");
+                upColors.Add("Blue");
                 // These are the same colours as ColorList with the first two swapped, so the two
                 // lists start on different entries.
-                colorLists2.Add("Green");
-                colorLists2.Add("Red");
-                colorLists2.Add("Blue");
+                downColors.Add("Green");
+                downColors.Add("Red");
+                downColors.Add("Blue");
 
 
-                this.colorList = new CollectionView(colorLists);
-                this.colorList2 = new CollectionView(colorLists2);
+                this.colorList = new CollectionView(upColors);
+                this.colorList2 = new CollectionView(downColors);
             }
             catch (Exception)
             {
@@ -243,7 +243,6 @@ namespace ExcelAddIn1.ViewModel
         {
             var report = Globals.ExDEGAAddIn.CurrentReport;
             var table = report.GetDataTable();
-            var dataView = new System.Data.DataView(report.GetDataTable());
 
             var compare = SelectedValue; //Compare値 ES_Ctl
             var control = report.GetControlName(compare);
@@ -276,12 +275,12 @@ namespace ExcelAddIn1.ViewModel
             filter += "([" + compare + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture) + ")";
 
 
-            var funded = table.Select(filter);
+            var found = table.Select(filter);
 
             // Both lists come from the same row array in the same order, so index i pairs the X
             // and Y of one gene.
-            var xValues = funded.AsEnumerable().Select(r => r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.Foldchange_Log2))).ToList();
-            var yValues = funded.AsEnumerable().Select(r => -Math.Log10(r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.pValue)))).ToList();
+            var xValues = found.AsEnumerable().Select(r => r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.Foldchange_Log2))).ToList();
+            var yValues = found.AsEnumerable().Select(r => -Math.Log10(r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.pValue)))).ToList();
 
             UpPoints = new ObservableCollection<ScatterModel>();
             for (int i = 0; i < xValues.Count; i++)
@@ -304,10 +303,10 @@ namespace ExcelAddIn1.ViewModel
             filter += "([" + compare + "_PV] < " + pValue.ToString(CultureInfo.InvariantCulture) + ")";
 
 
-            funded = table.Select(filter);
+            found = table.Select(filter);
 
-            xValues = funded.AsEnumerable().Select(r => r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.Foldchange_Log2))).ToList();
-            yValues = funded.AsEnumerable().Select(r => -Math.Log10(r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.pValue)))).ToList();
+            xValues = found.AsEnumerable().Select(r => r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.Foldchange_Log2))).ToList();
+            yValues = found.AsEnumerable().Select(r => -Math.Log10(r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.pValue)))).ToList();
             DnPoints = new ObservableCollection<ScatterModel>();
             for (int i = 0; i < xValues.Count; i++)
             {
@@ -329,10 +328,10 @@ namespace ExcelAddIn1.ViewModel
             filter += " AND ";
             filter += "([" + compare + "_PV] >= " + pValue.ToString(CultureInfo.InvariantCulture) + ")";
 
-            funded = table.Select(filter);
+            found = table.Select(filter);
 
-            xValues = funded.AsEnumerable().Select(r => r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.Foldchange_Log2))).ToList();
-            yValues = funded.AsEnumerable().Select(r => -Math.Log10(r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.pValue)))).ToList();
+            xValues = found.AsEnumerable().Select(r => r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.Foldchange_Log2))).ToList();
+            yValues = found.AsEnumerable().Select(r => -Math.Log10(r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.pValue)))).ToList();
 
             OtherPoints = new ObservableCollection<ScatterModel>();
             for (int i = 0; i < xValues.Count; i++)
@@ -351,10 +350,10 @@ namespace ExcelAddIn1.ViewModel
             filter += " AND ";
             filter += "([" + compare + "_PV] >= " + pValue.ToString(CultureInfo.InvariantCulture) + ")";
 
-            funded = table.Select(filter);
+            found = table.Select(filter);
 
-            xValues = funded.AsEnumerable().Select(r => r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.Foldchange_Log2))).ToList();
-            yValues = funded.AsEnumerable().Select(r => -Math.Log10(r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.pValue)))).ToList();
+            xValues = found.AsEnumerable().Select(r => r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.Foldchange_Log2))).ToList();
+            yValues = found.AsEnumerable().Select(r => -Math.Log10(r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.pValue)))).ToList();
             for (int i = 0; i < xValues.Count; i++)
             {
                 OtherPoints.Add
@@ -372,10 +371,10 @@ namespace ExcelAddIn1.ViewModel
             filter += " AND ";
             filter += "([" + compare + "_FC_Log2] > " + foldDn.ToString(CultureInfo.InvariantCulture) + ")";
 
-            funded = table.Select(filter);
+            found = table.Select(filter);
 
-            xValues = funded.AsEnumerable().Select(r => r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.Foldchange_Log2))).ToList();
-            yValues = funded.AsEnumerable().Select(r => -Math.Log10(r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.pValue)))).ToList();
+            xValues = found.AsEnumerable().Select(r => r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.Foldchange_Log2))).ToList();
+            yValues = found.AsEnumerable().Select(r => -Math.Log10(r.Field<double>(report.GetHeaderName(compare, BaseReport.HEADERTYPE.pValue)))).ToList();
             for (int i = 0; i < xValues.Count; i++)
             {
                 OtherPoints.Add
@@ -433,10 +432,8 @@ namespace ExcelAddIn1.ViewModel
             var foldKey = report.GetHeaderName(compare, BaseReport.HEADERTYPE.Foldchange_Log2);
             var pKey = report.GetHeaderName(compare, BaseReport.HEADERTYPE.pValue);
 
-            // y1_Value holds the log2 fold change (the X coordinate) and x1_Value holds -log10 p
-            // (the Y coordinate).
-            double y1_Value = (double)rows[0][foldKey];
-            double x1_Value = -Math.Log10((double)rows[0][pKey]);
+            double pointX = (double)rows[0][foldKey];
+            double pointY = -Math.Log10((double)rows[0][pKey]);
             LineRectangleAnnotation annotation = new LineRectangleAnnotation()
             {
                 CoordinateUnit = CoordinateUnit.Axis,
@@ -470,14 +467,14 @@ namespace ExcelAddIn1.ViewModel
 
             // Assigns Text to the Line Rectangle
             annotation.Text = name;
-            annotation.X1 = y1_Value;
+            annotation.X1 = pointX;
             // Screen Y grows downward, so +20 px maps to a lower axis value. Subtracting y2_2
             // raises Y1 above the point, and adding y2 brings Y2 back down to it.
-            annotation.Y1 = x1_Value - y2_2;
+            annotation.Y1 = pointY - y2_2;
             annotation.X2 = (double)annotation.X1 + x2;
             annotation.Y2 = (double)annotation.Y1 + y2;
 
-            annotation.AddLine(sfChart, y1_Value, x1_Value);
+            annotation.AddLine(sfChart, pointX, pointY);
             sfChart.Annotations.Add(annotation);
         }
 
@@ -488,9 +485,9 @@ namespace ExcelAddIn1.ViewModel
         public void SelectedSegment(object sender, ChartSelectionChangedEventArgs e)
         {
             //Get the selected segment collection
-            SfChart areaSeries = sender as SfChart;
-            var item = e.SelectedSegment.Item as List<object>;
-            var model = item[e.SelectedIndex] as ScatterModel;
+            SfChart chart = sender as SfChart;
+            var items = e.SelectedSegment.Item as List<object>;
+            var model = items[e.SelectedIndex] as ScatterModel;
 
             var report = Globals.ExDEGAAddIn.CurrentReport;
             var table = report.GetDataTable();
@@ -508,12 +505,10 @@ namespace ExcelAddIn1.ViewModel
             var rows = table.AsEnumerable().Where(r => r[foldKey] is double x && x == model.XValue
                 && r[pKey] is double pv && -Math.Log10(pv) == model.YValue).ToArray();
             if (rows.Length == 0) return;
-            double y1_Value = model.XValue;
-            double x1_Value = model.YValue;
             LineRectangleAnnotation annotation = new LineRectangleAnnotation()
             {
                 CoordinateUnit = CoordinateUnit.Axis,
-                ContentTemplate = areaSeries.Resources["contentTemplate"] as DataTemplate,
+                ContentTemplate = chart.Resources["contentTemplate"] as DataTemplate,
                 HorizontalTextAlignment = HorizontalAlignment.Center,
                 VerticalTextAlignment = VerticalAlignment.Center,
                 VerticalAlignment = VerticalAlignment.Center,
@@ -523,13 +518,13 @@ namespace ExcelAddIn1.ViewModel
                 Fill = null
             };
 
-            var leftHeight = areaSeries.ValueToPoint(areaSeries.PrimaryAxis, 0) + 80;
-            var bottomWidth = areaSeries.ValueToPoint(areaSeries.SecondaryAxis, 0) + 20;
+            var leftHeight = chart.ValueToPoint(chart.PrimaryAxis, 0) + 80;
+            var bottomWidth = chart.ValueToPoint(chart.SecondaryAxis, 0) + 20;
             double x2, y2;
-            x2 = areaSeries.PointToValue(areaSeries.PrimaryAxis, new Point(leftHeight, 0));
-            y2 = areaSeries.PointToValue(areaSeries.SecondaryAxis, new Point(0, bottomWidth));
-            var bottomWidth2 = areaSeries.ValueToPoint(areaSeries.SecondaryAxis, 0) + 20;
-            var y2_2 = areaSeries.PointToValue(areaSeries.SecondaryAxis, new Point(0, bottomWidth2));
+            x2 = chart.PointToValue(chart.PrimaryAxis, new Point(leftHeight, 0));
+            y2 = chart.PointToValue(chart.SecondaryAxis, new Point(0, bottomWidth));
+            var bottomWidth2 = chart.ValueToPoint(chart.SecondaryAxis, 0) + 20;
+            var y2_2 = chart.PointToValue(chart.SecondaryAxis, new Point(0, bottomWidth2));
             string name = "";
             name = rows[0][report.GetGeneSymbol()] as string;
             if (String.IsNullOrEmpty(name))
@@ -545,8 +540,8 @@ namespace ExcelAddIn1.ViewModel
             annotation.Y2 = (double)annotation.Y1 + y2;
 
             // Adds the line annnotation
-            annotation.AddLine(areaSeries, model.XValue, model.YValue);
-            areaSeries.Annotations.Add(annotation);
+            annotation.AddLine(chart, model.XValue, model.YValue);
+            chart.Annotations.Add(annotation);
          }
     }
 }
