@@ -41,7 +41,7 @@ namespace ExcelAddIn1.Control
             
         }
         
-        private void upbutton_PreviewMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void upDownButton_PreviewMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             DataFilterViewModel vm = Globals.ExDEGAAddIn.CurrentReport.UserInfo.DataFilterViewModel;
             RepeatButton rb = sender as RepeatButton;
@@ -66,8 +66,8 @@ namespace ExcelAddIn1.Control
             {
                 upbutton = this.pValue.Template.FindName("upbutton", this.pValue) as System.Windows.Controls.Primitives.RepeatButton;
                 downbutton = this.pValue.Template.FindName("downbutton", this.pValue) as System.Windows.Controls.Primitives.RepeatButton;
-                if (upbutton != null) upbutton.PreviewMouseDown += new MouseButtonEventHandler(upbutton_PreviewMouseDown);
-                if (downbutton != null) downbutton.PreviewMouseDown += new MouseButtonEventHandler(upbutton_PreviewMouseDown);
+                if (upbutton != null) upbutton.PreviewMouseDown += new MouseButtonEventHandler(upDownButton_PreviewMouseDown);
+                if (downbutton != null) downbutton.PreviewMouseDown += new MouseButtonEventHandler(upDownButton_PreviewMouseDown);
             }
         }
 

@@ -239,7 +239,7 @@ namespace ExcelAddIn1.Control
             }
         }
 
-        private void RunSetupFile(bool test_vertion)
+        private void RunSetupFile(bool test_version)
         {
             ProcessStartInfo processStartInfo = new ProcessStartInfo();
             processStartInfo.FileName = directoryPath + "setup.exe";
@@ -256,7 +256,7 @@ namespace ExcelAddIn1.Control
                 this.Dispatcher.Invoke(new System.Action(() =>
                 {
                     string version = Globals.ExDEGAAddIn.Version;
-                    if (test_vertion || ExDEGAUpdater.New.Equals(version))
+                    if (test_version || ExDEGAUpdater.New.Equals(version))
                     {
                         IsUpdateEnabled = false;
                         MessageBoxResult result = MessageBox.Show("ExDEGA 업데이트가 완료되었습니다.\n업데이트 내용이 적용되기 위해서는 엑셀을 다시 시작해야 합니다.\n종료 하시겠습니까?",
@@ -276,7 +276,6 @@ namespace ExcelAddIn1.Control
 
                 RemoveApplicationFiles();
                 RemoveSetupFile();
-                int endCode = process.ExitCode;
             }
         }
 
@@ -298,11 +297,11 @@ namespace ExcelAddIn1.Control
             if (System.IO.Directory.Exists(directoryPath+ "Application Files")==false)
                 return;
 
-            foreach (var i in directoryInfo.GetFiles())
-                i.Delete();
+            foreach (var file in directoryInfo.GetFiles())
+                file.Delete();
 
-            foreach (var i in directoryInfo.GetDirectories())
-                i.Delete(true);
+            foreach (var subDirectory in directoryInfo.GetDirectories())
+                subDirectory.Delete(true);
 
             Directory.Delete(directoryPath + "Application Files");
         }

@@ -85,7 +85,7 @@ namespace ExcelAddIn1.Control
     private void OnSave(object sender, RoutedEventArgs e)
     {
       // Dispatch depends on the MenuItem x:Name values in XAML. An unlisted name saves nothing.
-      switch ((e.OriginalSource as MenuItem).Name.ToString())
+      switch ((e.OriginalSource as MenuItem).Name)
       {
         case "PieSave":
           PiePlotSave();
@@ -126,7 +126,6 @@ namespace ExcelAddIn1.Control
 
     private void Save(FrameworkElement grid ,string fileName)
     {
-      FrameworkElement dat = grid;
       string format = null;
       format = new FileInfo(fileName).Extension.ToLower(System.Globalization.CultureInfo.InvariantCulture);
       // The encoder follows the chosen extension. Unlisted extensions, such as those picked under
@@ -158,12 +157,12 @@ namespace ExcelAddIn1.Control
           encoder = new BmpBitmapEncoder();
           break;
       }
-      if (dat != null)
+      if (grid != null)
       {
         // Pixel size is the layout size truncated at 96 DPI, e.g. 400.7 x 300.2 gives a 400 x 300
         // image.
-        RenderTargetBitmap renderTarget = new RenderTargetBitmap((int)dat.ActualWidth, (int)dat.ActualHeight, 96, 96, PixelFormats.Pbgra32);
-        renderTarget.Render(dat);
+        RenderTargetBitmap renderTarget = new RenderTargetBitmap((int)grid.ActualWidth, (int)grid.ActualHeight, 96, 96, PixelFormats.Pbgra32);
+        renderTarget.Render(grid);
         encoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(renderTarget));
         // File.Create overwrites an existing file without asking again.
         using (System.IO.Stream stream = System.IO.File.Create(fileName))

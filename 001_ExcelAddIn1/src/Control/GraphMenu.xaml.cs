@@ -20,14 +20,14 @@ namespace ExcelAddIn1.Control
     /// </summary>
     private void OnScatterPlot_Click(object sender, RoutedEventArgs e)
     {
-      ScatterPlotGraphTool s = new ScatterPlotGraphTool();
-      s.Show(Globals.ExDEGAAddIn.Application.ActiveWindow as System.Windows.Forms.IWin32Window);
+      ScatterPlotGraphTool tool = new ScatterPlotGraphTool();
+      tool.Show(Globals.ExDEGAAddIn.Application.ActiveWindow as System.Windows.Forms.IWin32Window);
     }
 
     private void OnVolcanoPlot_Click(object sender, RoutedEventArgs e)
     {
-      VolcanoPlotGraphTool s = new VolcanoPlotGraphTool();
-      s.Show(Globals.ExDEGAAddIn.Application.ActiveWindow as System.Windows.Forms.IWin32Window);
+      VolcanoPlotGraphTool tool = new VolcanoPlotGraphTool();
+      tool.Show(Globals.ExDEGAAddIn.Application.ActiveWindow as System.Windows.Forms.IWin32Window);
     }
 
     private void OnVennDiagram_Click(object sender, RoutedEventArgs e)

@@ -200,22 +200,22 @@ namespace ExcelAddIn1.Control
             ArrayList arr = new ArrayList();
             foreach (DataRow row in tb.Rows)
                 arr.Add(string.Join(";", row.ItemArray.Select(item => item.ToString())));
-            DataTable test = new DataTable();
-            test.Columns.Add("PCR_Cat_No", typeof(string));
-            test.Columns.Add("PathwayDisease_Name", typeof(string));
-            test.Columns.Add("Genelist", typeof(string));
-            DataTable test2 = new DataTable();
-            test2.Columns.Add("PCR_Cat_No", typeof(string));
-            test2.Columns.Add("PathwayDisease_Name", typeof(string));
-            test2.Columns.Add("Genelist", typeof(string));
-            DataTable test3 = new DataTable();
-            test3.Columns.Add("PCR_Cat_No", typeof(string));
-            test3.Columns.Add("PathwayDisease_Name", typeof(string));
-            test3.Columns.Add("Genelist", typeof(string));
-            DataTable test4 = new DataTable();
-            test4.Columns.Add("PCR_Cat_No", typeof(string));
-            test4.Columns.Add("PathwayDisease_Name", typeof(string));
-            test4.Columns.Add("Genelist", typeof(string));
+            DataTable page1 = new DataTable();
+            page1.Columns.Add("PCR_Cat_No", typeof(string));
+            page1.Columns.Add("PathwayDisease_Name", typeof(string));
+            page1.Columns.Add("Genelist", typeof(string));
+            DataTable page2 = new DataTable();
+            page2.Columns.Add("PCR_Cat_No", typeof(string));
+            page2.Columns.Add("PathwayDisease_Name", typeof(string));
+            page2.Columns.Add("Genelist", typeof(string));
+            DataTable page3 = new DataTable();
+            page3.Columns.Add("PCR_Cat_No", typeof(string));
+            page3.Columns.Add("PathwayDisease_Name", typeof(string));
+            page3.Columns.Add("Genelist", typeof(string));
+            DataTable page4 = new DataTable();
+            page4.Columns.Add("PCR_Cat_No", typeof(string));
+            page4.Columns.Add("PathwayDisease_Name", typeof(string));
+            page4.Columns.Add("Genelist", typeof(string));
             pathWay = new List<string>();
             genes = new List<string>();
             // Column 0 must be the pathway name and column 1 the gene list; the split depends on
@@ -227,52 +227,52 @@ namespace ExcelAddIn1.Control
 
                 // The order of these replacements matters. The ", NA\"" pattern must be removed
                 // while its quote still exists. For example, c("A", "B") becomes A, B.
-                strArr[1] = strArr[1].ToString().Replace(",\"", "");
-                strArr[1] = strArr[1].ToString().Replace(", NA\"", "");
-                strArr[1] = strArr[1].ToString().Replace(",NA", "");
-                strArr[1] = strArr[1].ToString().Replace("\"", "");
-                strArr[1] = strArr[1].ToString().Replace("c(", "");
-                strArr[1] = strArr[1].ToString().Replace(")", "");
+                strArr[1] = strArr[1].Replace(",\"", "");
+                strArr[1] = strArr[1].Replace(", NA\"", "");
+                strArr[1] = strArr[1].Replace(",NA", "");
+                strArr[1] = strArr[1].Replace("\"", "");
+                strArr[1] = strArr[1].Replace("c(", "");
+                strArr[1] = strArr[1].Replace(")", "");
                 Console.WriteLine("{0}", strArr[1]);
                 // The species tag separates the catalogue number from the display name. For
                 // example, P1_Human_Foo becomes P1+Foo. A name without the tag yields a single
                 // part, and renameStrArr[1] throws.
-                strArr[0] = strArr[0].ToString().Replace("_Human_", "+");
-                string[] renameStrArr = strArr[0].ToString().Split('+');
+                strArr[0] = strArr[0].Replace("_Human_", "+");
+                string[] renameStrArr = strArr[0].Split('+');
                 // The pages split at 30 rows each. The last bound here is inclusive, and rows past
                 // it stay in the flat lists but appear on no page.
                 if (i < 30)
                 {
-                    test.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page1.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 30 && i < 60)
                 {
-                    test2.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page2.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 60 && i < 90)
                 {
-                    test3.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page3.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 90 && i <= 120)
                 {
-                    test4.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page4.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
 
 
                 // The flat lists keep the '+' form, so the output entries carry both the catalogue
                 // number and the name.
-                pathWay.Add(strArr[0].ToString());
-                genes.Add(strArr[1].ToString());
+                pathWay.Add(strArr[0]);
+                genes.Add(strArr[1]);
                 Console.WriteLine(pathWay.Count);
                 Console.WriteLine(genes.Count);
             }
 
             // The total counts every row returned, including any that fell outside the pages.
             label.Content = "Total list: " + genes.Count.ToString() + " ea";
-            dataGrid.ItemsSource = test.DefaultView; // first table
-            dataGrid_Copy.ItemsSource = test2.DefaultView;
-            dataGrid_Copy1.ItemsSource = test3.DefaultView;
-            dataGrid_Copy2.ItemsSource = test4.DefaultView;
+            dataGrid.ItemsSource = page1.DefaultView; // first table
+            dataGrid_Copy.ItemsSource = page2.DefaultView;
+            dataGrid_Copy1.ItemsSource = page3.DefaultView;
+            dataGrid_Copy2.ItemsSource = page4.DefaultView;
             Console.WriteLine("End");
 
 
@@ -342,9 +342,9 @@ namespace ExcelAddIn1.Control
             using (StreamReader sr = new StreamReader(filePath))
             {
                 string line = sr.ReadLine();
-                string[] value = line.Split(';');
+                string[] fields = line.Split(';');
 
-                foreach (string column in value)
+                foreach (string column in fields)
                 {
                     dt.Columns.Add(column.Trim());
                 }
@@ -352,8 +352,8 @@ namespace ExcelAddIn1.Control
                 while (sr.Peek() >= 0)
                 {
                     line = sr.ReadLine();
-                    value = line.Split(';');
-                    dt.Rows.Add(value);
+                    fields = line.Split(';');
+                    dt.Rows.Add(fields);
                 }
             }
 
@@ -398,66 +398,66 @@ namespace ExcelAddIn1.Control
             ArrayList arr = new ArrayList();
             foreach (DataRow row in tb.Rows)
                 arr.Add(string.Join(";", row.ItemArray.Select(item => item.ToString())));
-            DataTable test = new DataTable();
-            test.Columns.Add("PCR_Cat_No", typeof(string));
-            test.Columns.Add("PathwayDisease_Name", typeof(string));
-            test.Columns.Add("Genelist", typeof(string));
-            DataTable test2 = new DataTable();
-            test2.Columns.Add("PCR_Cat_No", typeof(string));
-            test2.Columns.Add("PathwayDisease_Name", typeof(string));
-            test2.Columns.Add("Genelist", typeof(string));
-            DataTable test3 = new DataTable();
-            test3.Columns.Add("PCR_Cat_No", typeof(string));
-            test3.Columns.Add("PathwayDisease_Name", typeof(string));
-            test3.Columns.Add("Genelist", typeof(string));
-            DataTable test4 = new DataTable();
-            test4.Columns.Add("PCR_Cat_No", typeof(string));
-            test4.Columns.Add("PathwayDisease_Name", typeof(string));
-            test4.Columns.Add("Genelist", typeof(string));
+            DataTable page1 = new DataTable();
+            page1.Columns.Add("PCR_Cat_No", typeof(string));
+            page1.Columns.Add("PathwayDisease_Name", typeof(string));
+            page1.Columns.Add("Genelist", typeof(string));
+            DataTable page2 = new DataTable();
+            page2.Columns.Add("PCR_Cat_No", typeof(string));
+            page2.Columns.Add("PathwayDisease_Name", typeof(string));
+            page2.Columns.Add("Genelist", typeof(string));
+            DataTable page3 = new DataTable();
+            page3.Columns.Add("PCR_Cat_No", typeof(string));
+            page3.Columns.Add("PathwayDisease_Name", typeof(string));
+            page3.Columns.Add("Genelist", typeof(string));
+            DataTable page4 = new DataTable();
+            page4.Columns.Add("PCR_Cat_No", typeof(string));
+            page4.Columns.Add("PathwayDisease_Name", typeof(string));
+            page4.Columns.Add("Genelist", typeof(string));
             pathWay = new List<string>();
             genes = new List<string>();
             for (int i = 0; i < arr.Count; i++)
             {
                 string[] strArr = arr[i].ToString().Split(';');
                 Console.WriteLine("{0}", strArr[0]);
-                strArr[1] = strArr[1].ToString().Replace(",\"", "");
-                strArr[1] = strArr[1].ToString().Replace(", NA\"", "");
-                strArr[1] = strArr[1].ToString().Replace(",NA", "");
-                strArr[1] = strArr[1].ToString().Replace("\"", "");
-                strArr[1] = strArr[1].ToString().Replace("c(", "");
-                strArr[1] = strArr[1].ToString().Replace(")", "");
+                strArr[1] = strArr[1].Replace(",\"", "");
+                strArr[1] = strArr[1].Replace(", NA\"", "");
+                strArr[1] = strArr[1].Replace(",NA", "");
+                strArr[1] = strArr[1].Replace("\"", "");
+                strArr[1] = strArr[1].Replace("c(", "");
+                strArr[1] = strArr[1].Replace(")", "");
                 Console.WriteLine("{0}", strArr[1]);
-                strArr[0] = strArr[0].ToString().Replace("_Human_", "+");
-                string[] renameStrArr = strArr[0].ToString().Split('+');
+                strArr[0] = strArr[0].Replace("_Human_", "+");
+                string[] renameStrArr = strArr[0].Split('+');
                 if (i < 30)
                 {
-                    test.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page1.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 30 && i < 60)
                 {
-                    test2.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page2.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 60 && i < 90)
                 {
-                    test3.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page3.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 90 && i <= 120)
                 {
-                    test4.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page4.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
 
-                pathWay.Add(strArr[0].ToString());
-                genes.Add(strArr[1].ToString());
+                pathWay.Add(strArr[0]);
+                genes.Add(strArr[1]);
                 Console.WriteLine(pathWay.Count);
                 Console.WriteLine(genes.Count);
 
             }
 
             label.Content = "Total list: " + genes.Count.ToString() + " ea";
-            dataGrid.ItemsSource = test.DefaultView; // first table
-            dataGrid_Copy.ItemsSource = test2.DefaultView;
-            dataGrid_Copy1.ItemsSource = test3.DefaultView;
-            dataGrid_Copy2.ItemsSource = test4.DefaultView;
+            dataGrid.ItemsSource = page1.DefaultView; // first table
+            dataGrid_Copy.ItemsSource = page2.DefaultView;
+            dataGrid_Copy1.ItemsSource = page3.DefaultView;
+            dataGrid_Copy2.ItemsSource = page4.DefaultView;
             Console.WriteLine("End");
 
 
@@ -527,26 +527,26 @@ namespace ExcelAddIn1.Control
             ArrayList arr = new ArrayList();
             foreach (DataRow row in tb.Rows)
                 arr.Add(string.Join(";", row.ItemArray.Select(item => item.ToString())));
-            DataTable test = new DataTable();
-            test.Columns.Add("PCR_Cat_No", typeof(string));
-            test.Columns.Add("PathwayDisease_Name", typeof(string));
-            test.Columns.Add("Genelist", typeof(string));
-            DataTable test2 = new DataTable();
-            test2.Columns.Add("PCR_Cat_No", typeof(string));
-            test2.Columns.Add("PathwayDisease_Name", typeof(string));
-            test2.Columns.Add("Genelist", typeof(string));
-            DataTable test3 = new DataTable();
-            test3.Columns.Add("PCR_Cat_No", typeof(string));
-            test3.Columns.Add("PathwayDisease_Name", typeof(string));
-            test3.Columns.Add("Genelist", typeof(string));
-            DataTable test4 = new DataTable();
-            test4.Columns.Add("PCR_Cat_No", typeof(string));
-            test4.Columns.Add("PathwayDisease_Name", typeof(string));
-            test4.Columns.Add("Genelist", typeof(string));
-            DataTable test5 = new DataTable();
-            test5.Columns.Add("PCR_Cat_No", typeof(string));
-            test5.Columns.Add("PathwayDisease_Name", typeof(string));
-            test5.Columns.Add("Genelist", typeof(string));
+            DataTable page1 = new DataTable();
+            page1.Columns.Add("PCR_Cat_No", typeof(string));
+            page1.Columns.Add("PathwayDisease_Name", typeof(string));
+            page1.Columns.Add("Genelist", typeof(string));
+            DataTable page2 = new DataTable();
+            page2.Columns.Add("PCR_Cat_No", typeof(string));
+            page2.Columns.Add("PathwayDisease_Name", typeof(string));
+            page2.Columns.Add("Genelist", typeof(string));
+            DataTable page3 = new DataTable();
+            page3.Columns.Add("PCR_Cat_No", typeof(string));
+            page3.Columns.Add("PathwayDisease_Name", typeof(string));
+            page3.Columns.Add("Genelist", typeof(string));
+            DataTable page4 = new DataTable();
+            page4.Columns.Add("PCR_Cat_No", typeof(string));
+            page4.Columns.Add("PathwayDisease_Name", typeof(string));
+            page4.Columns.Add("Genelist", typeof(string));
+            DataTable page5 = new DataTable();
+            page5.Columns.Add("PCR_Cat_No", typeof(string));
+            page5.Columns.Add("PathwayDisease_Name", typeof(string));
+            page5.Columns.Add("Genelist", typeof(string));
             pathWay_Mouse = new List<string>();
             genes_Mouse = new List<string>();
             for (int i = 0; i < arr.Count; i++)
@@ -554,38 +554,38 @@ namespace ExcelAddIn1.Control
                 string[] strArr = arr[i].ToString().Split(';');
                 Console.WriteLine("{0}", strArr[0]);
 
-                strArr[1] = strArr[1].ToString().Replace(",\"", "");
-                strArr[1] = strArr[1].ToString().Replace(", NA\"", "");
-                strArr[1] = strArr[1].ToString().Replace(",NA", "");
-                strArr[1] = strArr[1].ToString().Replace("\"", "");
-                strArr[1] = strArr[1].ToString().Replace("c(", "");
-                strArr[1] = strArr[1].ToString().Replace(")", "");
+                strArr[1] = strArr[1].Replace(",\"", "");
+                strArr[1] = strArr[1].Replace(", NA\"", "");
+                strArr[1] = strArr[1].Replace(",NA", "");
+                strArr[1] = strArr[1].Replace("\"", "");
+                strArr[1] = strArr[1].Replace("c(", "");
+                strArr[1] = strArr[1].Replace(")", "");
                 Console.WriteLine("{0}", strArr[1]);
-                strArr[0] = strArr[0].ToString().Replace("_Mouse_", "+");
-                string[] renameStrArr = strArr[0].ToString().Split('+');
+                strArr[0] = strArr[0].Replace("_Mouse_", "+");
+                string[] renameStrArr = strArr[0].Split('+');
                 if (i < 30)
                 {
-                    test.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page1.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 30 && i < 60)
                 {
-                    test2.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page2.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 60 && i < 90)
                 {
-                    test3.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page3.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 90 && i < 120)
                 {
-                    test4.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page4.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 120 && i <= 129)
                 {
-                    test5.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page5.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
 
-                pathWay_Mouse.Add(strArr[0].ToString());
-                genes_Mouse.Add(strArr[1].ToString());
+                pathWay_Mouse.Add(strArr[0]);
+                genes_Mouse.Add(strArr[1]);
                 Console.WriteLine(pathWay_Mouse.Count);
                 Console.WriteLine(genes_Mouse.Count);
 
@@ -593,11 +593,11 @@ namespace ExcelAddIn1.Control
             }
 
             label_Copy.Content = "Total list: " + genes_Mouse.Count.ToString() + " ea";
-            dataGrid1.ItemsSource = test.DefaultView; // first table
-            dataGrid_Copy3.ItemsSource = test2.DefaultView;
-            dataGrid_Copy4.ItemsSource = test3.DefaultView;
-            dataGrid_Copy5.ItemsSource = test4.DefaultView;
-            dataGrid_Copy12.ItemsSource = test5.DefaultView;
+            dataGrid1.ItemsSource = page1.DefaultView; // first table
+            dataGrid_Copy3.ItemsSource = page2.DefaultView;
+            dataGrid_Copy4.ItemsSource = page3.DefaultView;
+            dataGrid_Copy5.ItemsSource = page4.DefaultView;
+            dataGrid_Copy12.ItemsSource = page5.DefaultView;
             Console.WriteLine("End");
 
 
@@ -807,75 +807,75 @@ namespace ExcelAddIn1.Control
             ArrayList arr = new ArrayList();
             foreach (DataRow row in tb.Rows)
                 arr.Add(string.Join(";", row.ItemArray.Select(item => item.ToString())));
-            DataTable test = new DataTable();
-            test.Columns.Add("PCR_Cat_No", typeof(string));
-            test.Columns.Add("PathwayDisease_Name", typeof(string));
-            test.Columns.Add("Genelist", typeof(string));
-            DataTable test2 = new DataTable();
-            test2.Columns.Add("PCR_Cat_No", typeof(string));
-            test2.Columns.Add("PathwayDisease_Name", typeof(string));
-            test2.Columns.Add("Genelist", typeof(string));
-            DataTable test3 = new DataTable();
-            test3.Columns.Add("PCR_Cat_No", typeof(string));
-            test3.Columns.Add("PathwayDisease_Name", typeof(string));
-            test3.Columns.Add("Genelist", typeof(string));
-            DataTable test4 = new DataTable();
-            test4.Columns.Add("PCR_Cat_No", typeof(string));
-            test4.Columns.Add("PathwayDisease_Name", typeof(string));
-            test4.Columns.Add("Genelist", typeof(string));
-            DataTable test5 = new DataTable();
-            test5.Columns.Add("PCR_Cat_No", typeof(string));
-            test5.Columns.Add("PathwayDisease_Name", typeof(string));
-            test5.Columns.Add("Genelist", typeof(string));
+            DataTable page1 = new DataTable();
+            page1.Columns.Add("PCR_Cat_No", typeof(string));
+            page1.Columns.Add("PathwayDisease_Name", typeof(string));
+            page1.Columns.Add("Genelist", typeof(string));
+            DataTable page2 = new DataTable();
+            page2.Columns.Add("PCR_Cat_No", typeof(string));
+            page2.Columns.Add("PathwayDisease_Name", typeof(string));
+            page2.Columns.Add("Genelist", typeof(string));
+            DataTable page3 = new DataTable();
+            page3.Columns.Add("PCR_Cat_No", typeof(string));
+            page3.Columns.Add("PathwayDisease_Name", typeof(string));
+            page3.Columns.Add("Genelist", typeof(string));
+            DataTable page4 = new DataTable();
+            page4.Columns.Add("PCR_Cat_No", typeof(string));
+            page4.Columns.Add("PathwayDisease_Name", typeof(string));
+            page4.Columns.Add("Genelist", typeof(string));
+            DataTable page5 = new DataTable();
+            page5.Columns.Add("PCR_Cat_No", typeof(string));
+            page5.Columns.Add("PathwayDisease_Name", typeof(string));
+            page5.Columns.Add("Genelist", typeof(string));
             pathWay_Mouse = new List<string>();
             genes_Mouse = new List<string>();
             for (int i = 0; i < arr.Count; i++)
             {
                 string[] strArr = arr[i].ToString().Split(';');
                 Console.WriteLine("{0}", strArr[0]);
-                strArr[1] = strArr[1].ToString().Replace(",\"", "");
-                strArr[1] = strArr[1].ToString().Replace(", NA\"", "");
-                strArr[1] = strArr[1].ToString().Replace(",NA", "");
-                strArr[1] = strArr[1].ToString().Replace("\"", "");
-                strArr[1] = strArr[1].ToString().Replace("c(", "");
-                strArr[1] = strArr[1].ToString().Replace(")", "");
+                strArr[1] = strArr[1].Replace(",\"", "");
+                strArr[1] = strArr[1].Replace(", NA\"", "");
+                strArr[1] = strArr[1].Replace(",NA", "");
+                strArr[1] = strArr[1].Replace("\"", "");
+                strArr[1] = strArr[1].Replace("c(", "");
+                strArr[1] = strArr[1].Replace(")", "");
                 Console.WriteLine("{0}", strArr[1]);
-                strArr[0] = strArr[0].ToString().Replace("_Mouse_", "+");
-                string[] renameStrArr = strArr[0].ToString().Split('+');
+                strArr[0] = strArr[0].Replace("_Mouse_", "+");
+                string[] renameStrArr = strArr[0].Split('+');
                 if (i < 30)
                 {
-                    test.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page1.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 30 && i < 60)
                 {
-                    test2.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page2.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 60 && i < 90)
                 {
-                    test3.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page3.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 90 && i < 120)
                 {
-                    test4.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page4.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 120 && i <= 150)
                 {
-                    test5.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page5.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
 
-                pathWay_Mouse.Add(strArr[0].ToString());
-                genes_Mouse.Add(strArr[1].ToString());
+                pathWay_Mouse.Add(strArr[0]);
+                genes_Mouse.Add(strArr[1]);
                 Console.WriteLine(pathWay_Mouse.Count);
                 Console.WriteLine(genes_Mouse.Count);
 
             }
 
             label_Copy.Content = "Total list: " + genes_Mouse.Count.ToString() + " ea";
-            dataGrid1.ItemsSource = test.DefaultView; // first table
-            dataGrid_Copy3.ItemsSource = test2.DefaultView;
-            dataGrid_Copy4.ItemsSource = test3.DefaultView;
-            dataGrid_Copy5.ItemsSource = test4.DefaultView;
-            dataGrid_Copy12.ItemsSource = test5.DefaultView;
+            dataGrid1.ItemsSource = page1.DefaultView; // first table
+            dataGrid_Copy3.ItemsSource = page2.DefaultView;
+            dataGrid_Copy4.ItemsSource = page3.DefaultView;
+            dataGrid_Copy5.ItemsSource = page4.DefaultView;
+            dataGrid_Copy12.ItemsSource = page5.DefaultView;
             Console.WriteLine("End");
 
 
@@ -910,30 +910,30 @@ namespace ExcelAddIn1.Control
             ArrayList arr = new ArrayList();
             foreach (DataRow row in tb.Rows)
                 arr.Add(string.Join(";", row.ItemArray.Select(item => item.ToString())));
-            DataTable test = new DataTable();
-            test.Columns.Add("PCR_Cat_No", typeof(string));
-            test.Columns.Add("PathwayDisease_Name", typeof(string));
-            test.Columns.Add("Genelist", typeof(string));
-            DataTable test2 = new DataTable();
-            test2.Columns.Add("PCR_Cat_No", typeof(string));
-            test2.Columns.Add("PathwayDisease_Name", typeof(string));
-            test2.Columns.Add("Genelist", typeof(string));
-            DataTable test3 = new DataTable();
-            test3.Columns.Add("PCR_Cat_No", typeof(string));
-            test3.Columns.Add("PathwayDisease_Name", typeof(string));
-            test3.Columns.Add("Genelist", typeof(string));
-            DataTable test4 = new DataTable();
-            test4.Columns.Add("PCR_Cat_No", typeof(string));
-            test4.Columns.Add("PathwayDisease_Name", typeof(string));
-            test4.Columns.Add("Genelist", typeof(string));
-            DataTable test5 = new DataTable();
-            test5.Columns.Add("PCR_Cat_No", typeof(string));
-            test5.Columns.Add("PathwayDisease_Name", typeof(string));
-            test5.Columns.Add("Genelist", typeof(string));
-            DataTable test6 = new DataTable();
-            test6.Columns.Add("PCR_Cat_No", typeof(string));
-            test6.Columns.Add("PathwayDisease_Name", typeof(string));
-            test6.Columns.Add("Genelist", typeof(string));
+            DataTable page1 = new DataTable();
+            page1.Columns.Add("PCR_Cat_No", typeof(string));
+            page1.Columns.Add("PathwayDisease_Name", typeof(string));
+            page1.Columns.Add("Genelist", typeof(string));
+            DataTable page2 = new DataTable();
+            page2.Columns.Add("PCR_Cat_No", typeof(string));
+            page2.Columns.Add("PathwayDisease_Name", typeof(string));
+            page2.Columns.Add("Genelist", typeof(string));
+            DataTable page3 = new DataTable();
+            page3.Columns.Add("PCR_Cat_No", typeof(string));
+            page3.Columns.Add("PathwayDisease_Name", typeof(string));
+            page3.Columns.Add("Genelist", typeof(string));
+            DataTable page4 = new DataTable();
+            page4.Columns.Add("PCR_Cat_No", typeof(string));
+            page4.Columns.Add("PathwayDisease_Name", typeof(string));
+            page4.Columns.Add("Genelist", typeof(string));
+            DataTable page5 = new DataTable();
+            page5.Columns.Add("PCR_Cat_No", typeof(string));
+            page5.Columns.Add("PathwayDisease_Name", typeof(string));
+            page5.Columns.Add("Genelist", typeof(string));
+            DataTable page6 = new DataTable();
+            page6.Columns.Add("PCR_Cat_No", typeof(string));
+            page6.Columns.Add("PathwayDisease_Name", typeof(string));
+            page6.Columns.Add("Genelist", typeof(string));
             pathWay_Rat = new List<string>();
             genes_Rat = new List<string>();
             for (int i = 0; i < arr.Count; i++)
@@ -941,42 +941,42 @@ namespace ExcelAddIn1.Control
                 string[] strArr = arr[i].ToString().Split(';');
                 Console.WriteLine("{0}", strArr[0]);
 
-                strArr[1] = strArr[1].ToString().Replace(",\"", "");
-                strArr[1] = strArr[1].ToString().Replace(", NA\"", "");
-                strArr[1] = strArr[1].ToString().Replace(",NA", "");
-                strArr[1] = strArr[1].ToString().Replace("\"", "");
-                strArr[1] = strArr[1].ToString().Replace("c(", "");
-                strArr[1] = strArr[1].ToString().Replace(")", "");
+                strArr[1] = strArr[1].Replace(",\"", "");
+                strArr[1] = strArr[1].Replace(", NA\"", "");
+                strArr[1] = strArr[1].Replace(",NA", "");
+                strArr[1] = strArr[1].Replace("\"", "");
+                strArr[1] = strArr[1].Replace("c(", "");
+                strArr[1] = strArr[1].Replace(")", "");
                 Console.WriteLine("{0}", strArr[1]);
-                strArr[0] = strArr[0].ToString().Replace("_Rat_", "+");
-                string[] renameStrArr = strArr[0].ToString().Split('+');
+                strArr[0] = strArr[0].Replace("_Rat_", "+");
+                string[] renameStrArr = strArr[0].Split('+');
                 if (i < 30)
                 {
-                    test.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page1.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 30 && i < 60)
                 {
-                    test2.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page2.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 60 && i < 90)
                 {
-                    test3.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page3.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 90 && i < 120)
                 {
-                    test4.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page4.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 120 && i < 150)
                 {
-                    test5.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page5.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 150 && i < 180)
                 {
-                    test6.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page6.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
 
-                pathWay_Rat.Add(strArr[0].ToString());
-                genes_Rat.Add(strArr[1].ToString());
+                pathWay_Rat.Add(strArr[0]);
+                genes_Rat.Add(strArr[1]);
                 Console.WriteLine(pathWay_Rat.Count);
                 Console.WriteLine(genes_Rat.Count);
 
@@ -984,12 +984,12 @@ namespace ExcelAddIn1.Control
             }
 
             label_Copy1.Content = "Total list: " + genes_Rat.Count.ToString() + " ea";
-            dataGrid2.ItemsSource = test.DefaultView; // first table
-            dataGrid_Copy6.ItemsSource = test2.DefaultView;
-            dataGrid_Copy7.ItemsSource = test3.DefaultView;
-            dataGrid_Copy8.ItemsSource = test4.DefaultView;
-            dataGrid_Copy13.ItemsSource = test5.DefaultView;
-            dataGrid_Copy14.ItemsSource = test6.DefaultView;
+            dataGrid2.ItemsSource = page1.DefaultView; // first table
+            dataGrid_Copy6.ItemsSource = page2.DefaultView;
+            dataGrid_Copy7.ItemsSource = page3.DefaultView;
+            dataGrid_Copy8.ItemsSource = page4.DefaultView;
+            dataGrid_Copy13.ItemsSource = page5.DefaultView;
+            dataGrid_Copy14.ItemsSource = page6.DefaultView;
             Console.WriteLine("End");
 
 
@@ -1224,84 +1224,84 @@ namespace ExcelAddIn1.Control
             ArrayList arr = new ArrayList();
             foreach (DataRow row in tb.Rows)
                 arr.Add(string.Join(";", row.ItemArray.Select(item => item.ToString())));
-            DataTable test = new DataTable();
-            test.Columns.Add("PCR_Cat_No", typeof(string));
-            test.Columns.Add("PathwayDisease_Name", typeof(string));
-            test.Columns.Add("Genelist", typeof(string));
-            DataTable test2 = new DataTable();
-            test2.Columns.Add("PCR_Cat_No", typeof(string));
-            test2.Columns.Add("PathwayDisease_Name", typeof(string));
-            test2.Columns.Add("Genelist", typeof(string));
-            DataTable test3 = new DataTable();
-            test3.Columns.Add("PCR_Cat_No", typeof(string));
-            test3.Columns.Add("PathwayDisease_Name", typeof(string));
-            test3.Columns.Add("Genelist", typeof(string));
-            DataTable test4 = new DataTable();
-            test4.Columns.Add("PCR_Cat_No", typeof(string));
-            test4.Columns.Add("PathwayDisease_Name", typeof(string));
-            test4.Columns.Add("Genelist", typeof(string));
-            DataTable test5 = new DataTable();
-            test5.Columns.Add("PCR_Cat_No", typeof(string));
-            test5.Columns.Add("PathwayDisease_Name", typeof(string));
-            test5.Columns.Add("Genelist", typeof(string));
-            DataTable test6 = new DataTable();
-            test6.Columns.Add("PCR_Cat_No", typeof(string));
-            test6.Columns.Add("PathwayDisease_Name", typeof(string));
-            test6.Columns.Add("Genelist", typeof(string));
+            DataTable page1 = new DataTable();
+            page1.Columns.Add("PCR_Cat_No", typeof(string));
+            page1.Columns.Add("PathwayDisease_Name", typeof(string));
+            page1.Columns.Add("Genelist", typeof(string));
+            DataTable page2 = new DataTable();
+            page2.Columns.Add("PCR_Cat_No", typeof(string));
+            page2.Columns.Add("PathwayDisease_Name", typeof(string));
+            page2.Columns.Add("Genelist", typeof(string));
+            DataTable page3 = new DataTable();
+            page3.Columns.Add("PCR_Cat_No", typeof(string));
+            page3.Columns.Add("PathwayDisease_Name", typeof(string));
+            page3.Columns.Add("Genelist", typeof(string));
+            DataTable page4 = new DataTable();
+            page4.Columns.Add("PCR_Cat_No", typeof(string));
+            page4.Columns.Add("PathwayDisease_Name", typeof(string));
+            page4.Columns.Add("Genelist", typeof(string));
+            DataTable page5 = new DataTable();
+            page5.Columns.Add("PCR_Cat_No", typeof(string));
+            page5.Columns.Add("PathwayDisease_Name", typeof(string));
+            page5.Columns.Add("Genelist", typeof(string));
+            DataTable page6 = new DataTable();
+            page6.Columns.Add("PCR_Cat_No", typeof(string));
+            page6.Columns.Add("PathwayDisease_Name", typeof(string));
+            page6.Columns.Add("Genelist", typeof(string));
             pathWay_Rat = new List<string>();
             genes_Rat = new List<string>();
             for (int i = 0; i < arr.Count; i++)
             {
                 string[] strArr = arr[i].ToString().Split(';');
                 Console.WriteLine("{0}", strArr[0]);
-                strArr[1] = strArr[1].ToString().Replace(",\"", "");
-                strArr[1] = strArr[1].ToString().Replace(", NA\"", "");
-                strArr[1] = strArr[1].ToString().Replace(",NA", "");
-                strArr[1] = strArr[1].ToString().Replace("\"", "");
-                strArr[1] = strArr[1].ToString().Replace("c(", "");
-                strArr[1] = strArr[1].ToString().Replace(")", "");
+                strArr[1] = strArr[1].Replace(",\"", "");
+                strArr[1] = strArr[1].Replace(", NA\"", "");
+                strArr[1] = strArr[1].Replace(",NA", "");
+                strArr[1] = strArr[1].Replace("\"", "");
+                strArr[1] = strArr[1].Replace("c(", "");
+                strArr[1] = strArr[1].Replace(")", "");
                 Console.WriteLine("{0}", strArr[1]);
-                strArr[0] = strArr[0].ToString().Replace("_Rat_", "+");
-                string[] renameStrArr = strArr[0].ToString().Split('+');
+                strArr[0] = strArr[0].Replace("_Rat_", "+");
+                string[] renameStrArr = strArr[0].Split('+');
                 if (i < 30)
                 {
-                    test.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page1.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 30 && i < 60)
                 {
-                    test2.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page2.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 60 && i < 90)
                 {
-                    test3.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page3.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 90 && i < 120)
                 {
-                    test4.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page4.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 120 && i < 150)
                 {
-                    test5.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page5.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
                 else if (i >= 150 && i < 180)
                 {
-                    test6.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
+                    page6.Rows.Add(new object[] { renameStrArr[0], renameStrArr[1], strArr[1] });
                 }
 
-                pathWay_Rat.Add(strArr[0].ToString());
-                genes_Rat.Add(strArr[1].ToString());
+                pathWay_Rat.Add(strArr[0]);
+                genes_Rat.Add(strArr[1]);
                 Console.WriteLine(pathWay_Rat.Count);
                 Console.WriteLine(genes_Rat.Count);
 
             }
 
             label_Copy1.Content = "Total list: " + genes_Rat.Count.ToString() + " ea";
-            dataGrid2.ItemsSource = test.DefaultView; // first table
-            dataGrid_Copy6.ItemsSource = test2.DefaultView;
-            dataGrid_Copy7.ItemsSource = test3.DefaultView;
-            dataGrid_Copy8.ItemsSource = test4.DefaultView;
-            dataGrid_Copy13.ItemsSource = test5.DefaultView;
-            dataGrid_Copy14.ItemsSource = test6.DefaultView;
+            dataGrid2.ItemsSource = page1.DefaultView; // first table
+            dataGrid_Copy6.ItemsSource = page2.DefaultView;
+            dataGrid_Copy7.ItemsSource = page3.DefaultView;
+            dataGrid_Copy8.ItemsSource = page4.DefaultView;
+            dataGrid_Copy13.ItemsSource = page5.DefaultView;
+            dataGrid_Copy14.ItemsSource = page6.DefaultView;
             Console.WriteLine("End");
 
 

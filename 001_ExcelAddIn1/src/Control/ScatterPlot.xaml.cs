@@ -123,9 +123,9 @@ namespace ExcelAddIn1.Control
 
             // The count must be odd for the three-colour overload; 101 puts black exactly at index
             // 50, the centre used by the index mapping below.
-            List<Color> list = ColorUtils.RgbLinearInterpolate(down, System.Windows.Media.Colors.Black, up, 101);
+            List<Color> colors = ColorUtils.RgbLinearInterpolate(down, System.Windows.Media.Colors.Black, up, 101);
 
-            ChartColorModel cm = new ChartColorModel();
+            ChartColorModel centerColorModel = new ChartColorModel();
             foreach (var item in viewModel.DataPoints)
             {
 
@@ -150,69 +150,45 @@ namespace ExcelAddIn1.Control
                 index = Math.Min(100, index);
                 // One brush per point, added in DataPoints order, so the CustomBrushes index
                 // matches the point index in CenterSeries.
-                cm.CustomBrushes.Add(new SolidColorBrush(list[index]));
+                centerColorModel.CustomBrushes.Add(new SolidColorBrush(colors[index]));
             }
 
-            var upColorOld = up;
-            ChartColorModel cm1 = new ChartColorModel();
+            ChartColorModel upColorModel = new ChartColorModel();
             foreach (var item in viewModel.UpPoints)
             {
-                var foldValue = (float)Math.Log(viewModel.FoldValue, 2);  
-
-
-
-
-                var value = (float)(item.YValue - item.XValue) / foldValue;
-
-                int index = (int)(50 + (value * 50.5f));
-                index = Math.Max(0, index);
-                index = Math.Min(100, index);
-                cm1.CustomBrushes.Add(new SolidColorBrush(upColorOld));
+                upColorModel.CustomBrushes.Add(new SolidColorBrush(up));
             }
 
-            var downColorOld = down;
-            ChartColorModel cm2 = new ChartColorModel();
-            // cm1 and cm2 get one brush per point of their series; every brush in each model is a
+            ChartColorModel downColorModel = new ChartColorModel();
+            // upColorModel and downColorModel get one brush per point of their series; every brush in each model is a
             // single flat colour.
             foreach (var item in viewModel.DnPoints)
             {
-                var foldValue = (float)Math.Log(viewModel.FoldValue, 2);
-
-
-
-
-                var value = (float)(item.YValue - item.XValue) / foldValue;
-
-                int index = (int)(50 + (value * 50.5f));
-                index = Math.Max(0, index);
-                index = Math.Min(100, index);
-                cm2.CustomBrushes.Add(new SolidColorBrush(downColorOld));
+                downColorModel.CustomBrushes.Add(new SolidColorBrush(down));
             }
 
-            var upColorLine = up;
-            ChartColorModel cm3 = new ChartColorModel();
-            cm3.CustomBrushes.Add(new SolidColorBrush(upColorLine));
+            ChartColorModel upLineColorModel = new ChartColorModel();
+            upLineColorModel.CustomBrushes.Add(new SolidColorBrush(up));
 
-            var downColorLine = down;
-            ChartColorModel cm4 = new ChartColorModel();
-            cm4.CustomBrushes.Add(new SolidColorBrush(downColorLine));
+            ChartColorModel downLineColorModel = new ChartColorModel();
+            downLineColorModel.CustomBrushes.Add(new SolidColorBrush(down));
 
             // The model is set to null first so the series picks up the new ColorModel instead of
             // keeping the previous one.
             CenterSeries.ColorModel = null;
-            CenterSeries.ColorModel = cm;
+            CenterSeries.ColorModel = centerColorModel;
 
             UpSeries.ColorModel = null;
-            UpSeries.ColorModel = cm1;
+            UpSeries.ColorModel = upColorModel;
 
             DnSeries.ColorModel = null;
-            DnSeries.ColorModel = cm2;
+            DnSeries.ColorModel = downColorModel;
 
             UpLine.ColorModel = null;
-            UpLine.ColorModel = cm3;
+            UpLine.ColorModel = upLineColorModel;
 
             DnLine.ColorModel = null;
-            DnLine.ColorModel = cm4;
+            DnLine.ColorModel = downLineColorModel;
         }
 
         /// <summary>
@@ -222,7 +198,6 @@ namespace ExcelAddIn1.Control
         /// <param name="fileName"></param>
         private void Save(FrameworkElement grid, string fileName)
         {
-            FrameworkElement view = (FrameworkElement)grid;
             string extension = null;
             extension = new FileInfo(fileName)
             .Extension.ToLower(CultureInfo.InvariantCulture);
@@ -256,12 +231,12 @@ namespace ExcelAddIn1.Control
                     encoder = new BmpBitmapEncoder();
                     break;
             }
-            if (view != null)
+            if (grid != null)
             {
                 // The bitmap size comes from the element's ActualWidth and ActualHeight at 96 DPI,
                 // so a zero size (element not laid out) fails to create the image.
-                RenderTargetBitmap image = new RenderTargetBitmap((int)view.ActualWidth, (int)view.ActualHeight, 96d, 96d, PixelFormats.Pbgra32);
-                image.Render(view);
+                RenderTargetBitmap image = new RenderTargetBitmap((int)grid.ActualWidth, (int)grid.ActualHeight, 96d, 96d, PixelFormats.Pbgra32);
+                image.Render(grid);
 
                 encoder.Frames.Add(BitmapFrame.Create(image));
                 using (Stream fileStream = File.Create(fileName))
@@ -297,7 +272,7 @@ namespace ExcelAddIn1.Control
         {
             // Dispatches on the clicked MenuItem's x:Name, so renaming "DeleteAll" in XAML
             // silently disables this branch.
-            switch ((e.OriginalSource as MenuItem).Name.ToString()) {
+            switch ((e.OriginalSource as MenuItem).Name) {
                 case "Selector":
                     break;
                 case "DeleteAll":
@@ -345,10 +320,10 @@ namespace ExcelAddIn1.Control
         {
             System.Diagnostics.Debug.WriteLine("DeleteCommand");
 
-            var button = sender as MenuItem;
+            var menuItem = sender as MenuItem;
             // The annotation template binds the TextBlock to a string, which the menu item
             // inherits as its DataContext.
-            AnnotationDelete((string)button.DataContext);
+            AnnotationDelete((string)menuItem.DataContext);
         }
 
         /// <summary>
@@ -463,30 +438,30 @@ namespace ExcelAddIn1.Control
             var Hi = (int)Math.Floor((h / 60.0)) % 6;
             var f = h / 60.0 - Math.Floor((h / 60.0));
 
-            var o1 = v * (1.0 - s);
-            var o2 = v * (1.0 - f * s);
-            var o3 = v * (1.0 - (1 - f) * s);
+            var p = v * (1.0 - s);
+            var q = v * (1.0 - f * s);
+            var t = v * (1.0 - (1 - f) * s);
 
             System.Windows.Media.Color ret;
             switch (Hi)
             {
                 case 0:
-                    ret = GetRgb(v, o3, o1);
+                    ret = GetRgb(v, t, p);
                     break;
                 case 1:
-                    ret = GetRgb(o2, v, o1);
+                    ret = GetRgb(q, v, p);
                     break;
                 case 2:
-                    ret = GetRgb(o1, v, o3);
+                    ret = GetRgb(p, v, t);
                     break;
                 case 3:
-                    ret = GetRgb(o1, o2, v);
+                    ret = GetRgb(p, q, v);
                     break;
                 case 4:
-                    ret = GetRgb(o3, o1, v);
+                    ret = GetRgb(t, p, v);
                     break;
                 case 5:
-                    ret = GetRgb(v, o1, o2);
+                    ret = GetRgb(v, p, q);
                     break;
                 default:
                     ret = System.Windows.Media.Color.FromArgb(255, 0, 0, 0);

@@ -99,30 +99,24 @@ namespace ExcelAddIn1.Control
             if (ViewModel.DownColor == "Green"){downcolor = Colors.Green;}
 
 
-            List<Color> colors = ColorUtils.RgbLinearInterpolate(downcolor, Colors.Black, upcolor, 101);
-
-            Color upcolorom = upcolor;
             ChartColorModel customcolorUp = new ChartColorModel();
             // One brush per point, so the brush count matches the point count.
             foreach (var item in ViewModel.UpPoints)
             {
-                customcolorUp.CustomBrushes.Add(new SolidColorBrush(upcolorom));
+                customcolorUp.CustomBrushes.Add(new SolidColorBrush(upcolor));
             }
 
-            Color dncolorom = downcolor;
             ChartColorModel customcolorDn = new ChartColorModel();
             foreach (var item in ViewModel.DnPoints)
             {
-                customcolorDn.CustomBrushes.Add(new SolidColorBrush(dncolorom));
+                customcolorDn.CustomBrushes.Add(new SolidColorBrush(downcolor));
             }
 
-            Color upcolor1 = upcolor;
             ChartColorModel customcolorUpLine = new ChartColorModel();
-            customcolorUpLine.CustomBrushes.Add(new SolidColorBrush(upcolor1));
+            customcolorUpLine.CustomBrushes.Add(new SolidColorBrush(upcolor));
 
-            Color downcolor1 = downcolor;
             ChartColorModel customcolorDnLine = new ChartColorModel();
-            customcolorDnLine.CustomBrushes.Add(new SolidColorBrush(downcolor1));
+            customcolorDnLine.CustomBrushes.Add(new SolidColorBrush(downcolor));
 
             UpSeries.ColorModel = null;
             UpSeries.ColorModel = customcolorUp;
@@ -147,8 +141,6 @@ namespace ExcelAddIn1.Control
         /// </summary>
         private void Save(FrameworkElement grid, string fileName)
         {
-            FrameworkElement element = grid;
-
             string fileExt = null;
             fileExt = new FileInfo(fileName).Extension.ToLower(CultureInfo.InvariantCulture);
 
@@ -180,12 +172,12 @@ namespace ExcelAddIn1.Control
                     break;
             }
 
-            if (element != null)
+            if (grid != null)
             {
                 // At 96 DPI one unit is one pixel, so a 640.7 x 480.2 grid gives a 640 x 480
                 // image.
-                RenderTargetBitmap bitmap = new RenderTargetBitmap((int)element.ActualWidth, (int)element.ActualHeight, 96, 96, PixelFormats.Pbgra32);
-                bitmap.Render(element);
+                RenderTargetBitmap bitmap = new RenderTargetBitmap((int)grid.ActualWidth, (int)grid.ActualHeight, 96, 96, PixelFormats.Pbgra32);
+                bitmap.Render(grid);
                 encoder.Frames.Add(BitmapFrame.Create(bitmap));
                 using (Stream stm = File.Create(fileName))
                 {
@@ -209,7 +201,7 @@ namespace ExcelAddIn1.Control
         {
             var menu = e.OriginalSource as MenuItem;
             // Items are told apart by their x:Name.
-            switch (menu.Name.ToString())
+            switch (menu.Name)
             {
                 case "Selector":
                     break;
@@ -243,8 +235,8 @@ namespace ExcelAddIn1.Control
         private void OnAnnotationDelete_Click(object sender, RoutedEventArgs e)
         {
             Debug.WriteLine("DeleteCommand");
-            var control = sender as MenuItem;
-            AnnotationDelete((string)control.DataContext);
+            var menuItem = sender as MenuItem;
+            AnnotationDelete((string)menuItem.DataContext);
         }
         #endregion
 
@@ -256,8 +248,8 @@ namespace ExcelAddIn1.Control
             // entry.
             var str = viewModel.GeneSelectList;
             string[] separator = { "\r\n"};
-            var Lists = str.Split(separator, StringSplitOptions.RemoveEmptyEntries);
-            foreach (var item in Lists)
+            var lines = str.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+            foreach (var item in lines)
             {
                 viewModel?.Selected(scatterchart, item);
             }
@@ -269,8 +261,8 @@ namespace ExcelAddIn1.Control
             VolcanoPlotViewModel viewModel = this.DataContext as VolcanoPlotViewModel;
             var str = viewModel.GeneSelectList;
             string[] separator = { "\r\n" };
-            var Lists = str.Split(separator, StringSplitOptions.RemoveEmptyEntries);
-            foreach (var item in Lists)
+            var lines = str.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+            foreach (var item in lines)
             {
                 AnnotationDelete(item);
             }
@@ -284,13 +276,13 @@ namespace ExcelAddIn1.Control
             {
                 upbutton = this.pValue.Template.FindName("upbutton", this.pValue) as RepeatButton;
                 downbutton = this.pValue.Template.FindName("downbutton", this.pValue) as RepeatButton;
-                if (upbutton != null) upbutton.PreviewMouseDown += upbutton_PreviewMouseDown;
-                if (downbutton != null) downbutton.PreviewMouseDown += upbutton_PreviewMouseDown;
+                if (upbutton != null) upbutton.PreviewMouseDown += upDownButton_PreviewMouseDown;
+                if (downbutton != null) downbutton.PreviewMouseDown += upDownButton_PreviewMouseDown;
 
             }
         }
 
-        private void upbutton_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        private void upDownButton_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             VolcanoPlotViewModel ViewModel = this.DataContext as VolcanoPlotViewModel;
 

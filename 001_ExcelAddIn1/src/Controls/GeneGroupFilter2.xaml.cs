@@ -11,7 +11,7 @@ namespace ExcelAddIn1.Controls
             EMode_VennDiagram,
         }
 
-        private bool OpenReportUpdater = false;
+        private bool isReportUpdaterOpen = false;
         public System.Action SelectRemoveEvent;
         public System.Action<string, bool> SelectedGeneGroupEvent;
 
@@ -81,9 +81,9 @@ namespace ExcelAddIn1.Controls
         {
             // Blocks a second updater dialog. The flag is cleared only in OnUpdateToolClosed, so
             // if Closed never fires the button stays inert.
-            if (OpenReportUpdater) return;
+            if (isReportUpdaterOpen) return;
 
-            OpenReportUpdater = true;
+            isReportUpdaterOpen = true;
             ReportUpdateTool dialog = new ReportUpdateTool();
             dialog.Closed += OnUpdateToolClosed;
             dialog.Report = report;
@@ -92,7 +92,7 @@ namespace ExcelAddIn1.Controls
 
         void OnUpdateToolClosed()
         {
-            OpenReportUpdater = false;
+            isReportUpdaterOpen = false;
         }
 
         void OnAllGenes_Click(object sender, System.Windows.RoutedEventArgs e)

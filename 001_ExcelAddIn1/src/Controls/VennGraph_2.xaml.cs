@@ -70,8 +70,8 @@ namespace ExcelAddIn1.Controls
 		/// </summary>
 		public void FilterAllRegionGenes()
 		{
-			var rnaCounts = model.GetAllGenes("");
-			Globals.ExDEGAAddIn.CurrentReport.FilterWithKey(rnaCounts.ToArray(), true);
+			var allGenes = model.GetAllGenes("");
+			Globals.ExDEGAAddIn.CurrentReport.FilterWithKey(allGenes.ToArray(), true);
 		}
 
 		#region 表示する文字列のプロパティ
@@ -174,8 +174,8 @@ namespace ExcelAddIn1.Controls
 			// untouched.
 			if (selectRegion == null)
 			{
-				var rnaCounts = model.GetAllGenes("");
-				Globals.ExDEGAAddIn.CurrentReport.FilterWithKey(rnaCounts.ToArray(), true);
+				var allGenes = model.GetAllGenes("");
+				Globals.ExDEGAAddIn.CurrentReport.FilterWithKey(allGenes.ToArray(), true);
 			}
 			else
 			{
@@ -189,19 +189,19 @@ namespace ExcelAddIn1.Controls
 
 		private void OnSaveGraphWithImage(object sender, RoutedEventArgs e)
 		{
-			var d = new System.Windows.Forms.SaveFileDialog
+			var dialog = new System.Windows.Forms.SaveFileDialog
 			{
 				Filter = @"Image Files (*.jpg)|*.jpg",
 				RestoreDirectory = true,
 			};
-			if (System.Windows.Forms.DialogResult.OK == d.ShowDialog())
+			if (System.Windows.Forms.DialogResult.OK == dialog.ShowDialog())
 			{
 				// A file that cannot be written (locked or read-only) is reported instead of escaping.
 				try
 				{
-					using (var s = d.OpenFile())
+					using (var stream = dialog.OpenFile())
 					{
-						if (s != null)
+						if (stream != null)
 						{
 							// At 96 DPI the 420x280 control renders to a 420x280 pixel bitmap. The
 							// casts truncate fractions.
@@ -214,8 +214,8 @@ namespace ExcelAddIn1.Controls
 
 							var jpegEncoder = new System.Windows.Media.Imaging.JpegBitmapEncoder();
 							jpegEncoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(bmp));
-							jpegEncoder.Save(s);
-							s.Close();
+							jpegEncoder.Save(stream);
+							stream.Close();
 						}
 					}
 				}

@@ -233,8 +233,8 @@ namespace ExcelAddIn1.Controls
             Globals.ExDEGAAddIn.GetAnalysisTool(ExDEGA.Properties.Resources.STR_DEFAULTSHEETNAME).UnSelectSample();
 
             string key = selectRegion.Name.Remove(0, "region".Length);
-            var upGenes = model.GetContraGenes(key);
-            Globals.ExDEGAAddIn.CurrentReport.FilterWithKey(upGenes.ToArray(), true);
+            var contraGenes = model.GetContraGenes(key);
+            Globals.ExDEGAAddIn.CurrentReport.FilterWithKey(contraGenes.ToArray(), true);
         }
 
         private void OnDn_Click(object sender, RoutedEventArgs e)
@@ -302,13 +302,13 @@ namespace ExcelAddIn1.Controls
                         rtb.Freeze();
 
                         //エンコーダの取得
-                        JpegBitmapEncoder pbe = new JpegBitmapEncoder();
+                        JpegBitmapEncoder jpegEncoder = new JpegBitmapEncoder();
 
                         //作成したBitmapSourceをエンコーダに渡す
-                        pbe.Frames.Add(BitmapFrame.Create(rtb));
+                        jpegEncoder.Frames.Add(BitmapFrame.Create(rtb));
 
                         //エンコーダに応じた形式で書き出し
-                        pbe.Save(stream);
+                        jpegEncoder.Save(stream);
                         // The file is only closed here, after Save has written every byte.
                         stream.Close();
                     }
