@@ -86,7 +86,7 @@ namespace ExcelAddIn1
             get
             {
                 object value = ExcelUtils.GetProperties(sheet, "Version");
-                // A missing property reads as an empty string, and so does a non-string value.
+                // A missing property reads as an empty string, a non-string value as null.
                 return (value != null) ? value as string : string.Empty;
             }
 
@@ -155,8 +155,8 @@ namespace ExcelAddIn1
         }
 
         /// <summary>
-        /// A general getter with the same rule as the named ones: a missing property or a
-        /// non-string value comes back as an empty string.
+        /// A general getter with the same rule as the named ones: a missing property comes back
+        /// as an empty string, a non-string value as null.
         /// </summary>
         public string GetProperties(string name)
         {
